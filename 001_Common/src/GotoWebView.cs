@@ -120,7 +120,7 @@ public class GotoWebView : PopUpWindowBase
         // SE再生実行
         Common.AudioManager.Instance.Play("SE_ok_button");
         // 削除アニメーション
-        WindowDeleteAnim(gameObject, null, false);
+        WindowBase.WindowDeleteAnim(gameObject, null, false);
         // 切断
         eConect = Conect.NONE;
         // LoadCompleteデリゲートから削除
@@ -137,10 +137,10 @@ public class GotoWebView : PopUpWindowBase
     {
         // While an animation is running, the error window is left in place and only this popup is
         // hidden.
-        if (!isAnim)
+        if (!WindowBase.isAnim)
         {
             //閉じるアニメーション
-            WindowDeleteAnim(ErrorWindow, null, false);
+            WindowBase.WindowDeleteAnim(ErrorWindow, null, false);
             // Webview情報完全削除        
             Destroy(_webView);
         }

@@ -911,6 +911,13 @@ public class LoadAssetBundle
         AssetBundleUnLoad (www);
         _accessLoadingFiles.Remove(bundleName + ":" + spriteName);
     }
+	/// <summary>
+	/// LoadSetSingleSpriteと同じ(名前順のリスト、見つからない名前はnull)
+	/// </summary>
+	public IEnumerator LoadResourcesMultiple(string bundleName, List<string> spriteNames, Action<List<Sprite>> SpriteSet)
+	{
+		return LoadSetSingleSprite(bundleName, spriteNames, SpriteSet);
+	}
 	public IEnumerator LoadSetSingleSprite(string bundleNames, List<string> spriteNames, Action<List<Sprite>> SpriteSet)
 	{        
         bundleNames = CheckPlatForm (bundleNames);

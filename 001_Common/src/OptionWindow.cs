@@ -93,7 +93,7 @@ public class OptionWindow : OptionBase
 
 			// The first field times 60 plus the second; for example, "2:30" gives 150.
 			string[] getTime =  userData["recover_time"].ToString().Split(':');
-            growthMaster[] growthData = GameDataModule.GetData<growthMaster>(Common.CommonConst.MASTER_RES_DATA[1]);
+            List<growthMaster> growthData = GameDataModule.GetData<growthMaster>(Common.CommonConst.MASTER_RES_DATA[1]);
             growthMaster resData = GameDataModule.Find<growthMaster>(growthData, rowData => rowData.level == System.Convert.ToInt32(userData["rank"]));
 
             // The point already counted down by recover_time is excluded, so it is not counted

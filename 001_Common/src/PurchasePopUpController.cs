@@ -196,7 +196,7 @@ public class PurchasePopUpController : MonoBehaviour
                 StartCoroutine (SetTexture (elementController.PriceIcon, "yen", SIZE_PRICE_ICON));
 
                 callbackParamerter = new CallBackButtonController.Paramerter (this.gameObject, "OnBuyButton", list [i] as JsonObject);
-                elementController.Set (false, false, list [i] as JsonObject, string.Empty, 0, 0, callbackParamerter);
+                elementController.Set (false, false, list [i] as JsonObject, string.Empty, 0, 0, callbackParamerter, false);
 
                 // Builds one row per frame so a long list does not stall a single frame.
                 yield return null;

@@ -16,6 +16,19 @@ public class SortController : MonoBehaviour
     /// </summary>
     const int FLAG_REVERSE_FILTER = -1;
 
+    /// <summary>
+    /// ショップのソートボタンのフラグ(1 << ShopManager.SortType)
+    /// </summary>
+    public enum ID
+    {
+        ALL = 1,
+        EVOLVE = 1 << 1,
+        ITEM = 1 << 2,
+        NET_MISSILE = 1 << 3,
+        FURNITURE = 1 << 4,
+        GIRLY_PRODUCT = 1 << 5
+    }
+
     [Serializable]
     public class SortButtonParameter
     {

@@ -46,7 +46,7 @@ public class SplashManager : MonoBehaviour
 		}
 
 		// Load the title scene behind a FADE_TIME fade; FadeMake then starts that fade.
-		FadeBase.Instance.FadeInLoadLevel (Common.CommonConst.SCENE_MST[(int)Application.SceneMstId.TITLE], FADE_TIME);
+		FadeBase.Instance.FadeInLoadLevel (Common.CommonConst.SCENE_MST[(int)Common.CommonConst.SCENE_NAMES.TITLE], FADE_TIME);
 		FadeBase.Instance.FadeMake();
 	}
 

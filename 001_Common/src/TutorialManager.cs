@@ -31,6 +31,22 @@ public class TutorialManager : MonoBehaviour, IDragHandler, IBeginDragHandler, I
 
     private bool IsMin = false;
     private bool IsMax = false;
+
+    /// <summary>
+    /// user_tutorialの値(ミッション画面: 1-3 おやじ捕獲, 4-6 阻止シ隊, 7-9 置物破壊)
+    /// </summary>
+    public enum NEW_TUTORIAL_STATUS
+    {
+        MISSION_SELECT = 1,
+        MISSION_OYAJI_1,
+        MISSION_OYAJI_2,
+        MISSION_THIEF_1,
+        MISSION_THIEF_2,
+        MISSION_THIEF_3,
+        MISSION_RAG_1,
+        MISSION_RAG_2,
+        MISSION_RAG_3
+    }
   
 
     /// <summary>

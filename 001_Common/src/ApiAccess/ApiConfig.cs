@@ -248,7 +248,7 @@ namespace ApiAccess
 		// -------------------------------------------------
 		// ドメイン
 		// -------------------------------------------------
-		public static string ALLEVAN_API_DOMAIN { get { return "https://www.account-service.example/id/api/"; } }
+		public static string ALLEVAN_API_DOMAIN { get { return System.Environment.GetEnvironmentVariable("ALLEVAN_API_DOMAIN") ?? "https://www.account-service.example/id/api/"; } }
 		
 		// ログイン
 		public static string ALLEVAN_LOGIN { get { return ALLEVAN_API_DOMAIN + "account_login"; } }
@@ -269,7 +269,7 @@ namespace ApiAccess
 			// "apisystem_appver".
 			get
 			{
-				return "https://www.game-server.example/game2/api/";
+				return System.Environment.GetEnvironmentVariable("OYAJI_API_DOMAIN") ?? "https://www.game-server.example/game2/api/";
 			}
 		}
 

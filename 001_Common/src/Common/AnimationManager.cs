@@ -7,6 +7,9 @@ namespace Common
 {
 	public class AnimationManager : MonoBehaviour {
 
+		/// <summary>1フレームの秒数 (GameManager sets 30 frames a second).</summary>
+		public const float FRAME_TO_SECONDS = 1f / 30f;
+
 		/// <summary>
 		/// 海っぽい背景的なもの動かそう.
 		/// </summary>

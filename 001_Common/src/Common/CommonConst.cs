@@ -133,7 +133,11 @@ namespace Common
             /// <summary>
             /// おやじ
             /// </summary>
-            OYAJI = 30
+            OYAJI = 30,
+            // Other names of the same categories (evolve_master, net_master, oyaji_master rows).
+            CAPSULE = EVOLVE,
+            NET_VALUTE = NET,
+            OYAJI_ITEM = OYAJI
         }
 
         //レアリティ
@@ -154,6 +158,18 @@ namespace Common
         /// </summary>
         public static readonly string[] MASTER_RES_DATA = new string[] {"new_map_master", "growth_master","item_master"
             ,"mission_master", "mob_master", "object_master","oyaji_master", "position_master", "shop_master", "smallmap_master","girly_shop_master","gold_master","special_item_master","stamina_master","type_master","net_master","evolve_master","EventMissionMaster"};
+
+        /// <summary>
+        /// MASTER_RES_DATAの添字
+        /// </summary>
+        public enum MASTER_RES_LIST
+        {
+            MAP_DATA = 0,
+            USER_DATA = 1,
+            MISSION_DATA = 3,
+            OYAJI_DATA = 6,
+            EVENT_MISSION_DATA = 17
+        }
 
         //エラーメッセージ
         public static Dictionary<int, string> ERROR_MSG = new Dictionary<int, string>()
@@ -345,6 +361,39 @@ namespace Common
         };
 
         /// <summary>
+        /// SCENE_MSTの添字
+        /// </summary>
+        public enum SCENE_NAMES
+        {
+            MISSIONMAIN = 4,
+            TITLE = 7,
+            MAPMAIN = 8
+        }
+
+        /// <summary>
+        /// MsgConst.CAUTION_MSGの添字
+        /// </summary>
+        public enum CAUTION_MSG_TYPE
+        {
+            NOT_ENOUGH_GIRLY = 10,
+            STAMINA_MSG = 11
+        }
+
+        /// <summary>
+        /// メッセージポップの文字サイズ
+        /// </summary>
+        public struct _ANIME_SPEED
+        {
+            public const int _35 = 35;
+            public const int _40 = 40;
+        }
+
+        public struct _COMMON_INT
+        {
+            public const int _1 = 1;
+        }
+
+        /// <summary>
         /// Color32 channels are bytes 0–255; alpha 255 is fully opaque. These are mutable static
         /// fields, so a reassignment changes the colour for every later reader.
         /// </summary>
@@ -469,6 +518,29 @@ namespace Common
         //ガチャ消費物タイプ
         public const int GACHA_ITEM = 0;
         public const int GACHA_ORB = 1;
+
+        public enum _gachaContentsType
+        {
+            ITEM = GACHA_ITEM,
+            ORB = GACHA_ORB
+        }
+
+        //ガチャのレアリティ(TOP_RARITYが最高)
+        public enum _gachaRarity
+        {
+            NONE = 0,
+            RARE = 1,
+            SUPER_RARE = 2,
+            ULTRA_RARE = TOP_RARITY
+        }
+
+        //レアリティテキスト画像の添字
+        public enum _gachaResultRarity
+        {
+            RARE = 0,
+            SUPER_RARE = 1,
+            ULTRA_RARE = 2
+        }
 
         //ガチャ消費数
         public const int NORMAL_GACHA_CONSUME_CNT = 1;

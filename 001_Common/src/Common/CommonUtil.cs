@@ -49,7 +49,7 @@ namespace Common
     * @return sprite テクスチャ
     * 画像を貼っ付ける
     */
-    public Sprite[] SetTexture(Image img, string filePath, Vector2 texturePos, bool isNativeSize, bool isMultple = false)
+    public Sprite[] SetTexture(Image img, string filePath, Vector2 texturePos = default(Vector2), bool isNativeSize = false, bool isMultple = false)
     {
       // Sized for a single sprite. In multiple mode the array is replaced by every sprite at the
       // path, and only the first one is shown.
@@ -648,6 +648,25 @@ namespace Common
         }
       }
       return true;
+    }
+    // 指定したListが空かどうか
+    // @result true or false
+    public static bool IsEmpty(System.Collections.IList checkList)
+    {
+      return checkList == null || checkList.Count <= 0;
+    }
+    // addListのうち、listにも自身の前にも同じ名前がないものを返す
+    public List<T> UniqueList<T>(List<T> list, List<T> addList) where T : UnityEngine.Object
+    {
+      List<T> result = new List<T>();
+      foreach (T add in addList)
+      {
+        if (add != null && !list.Exists(e => e.name == add.name) && !result.Exists(e => e.name == add.name))
+        {
+          result.Add(add);
+        }
+      }
+      return result;
     }
     /// <summary>
     /// Categories 0 and 1 share a bundle. Any category not listed returns null.

@@ -92,6 +92,13 @@ namespace Common
 			{ 1 , "招待したいおやじのページにて、階層を\n選択し、招待ボタンを押しましょう。\nすると、マンションにおやじが遊びに\n来てくれます。"}, 
 		};
 
+        /// <summary>TUTORIAL_MSG_12の添字</summary>
+        public enum TUTORIAL_MSG_12_INDEX
+        {
+            TEST = 0,
+            CHANGE_FLOOR = 1
+        }
+
         /// <summary>チュートリアルメッセージ辞書</summary>
         public static Dictionary<int, string> TUTORIAL_MSG_13 = new Dictionary<int, string>() { 
 			{ 0 , "～好物～\nマンションにおやじを招待したら、\n好物をあげてみましょう。\n好物をあげるおやじを長押しして\nみてください。"}, 

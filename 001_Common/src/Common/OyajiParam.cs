@@ -33,6 +33,9 @@ namespace Common
 			public int typeId;
 			public int beforeOyajiId;
 			public int afterOyajiId;
+			public float size;
+			public int evolution;
+			public int obstacle_coll;
 		}
 	}
 }

@@ -17,6 +17,7 @@ namespace Common
 			public int SR_table;
 			public int UR_required_exp;
 			public int UR_table;
+			public string rare_name;
 		}
 	}
 }

@@ -13,6 +13,7 @@ namespace Common
 			public string rare;
 			public int element;
 			public string graphics;
+			public string orb_owner;
 		}
 	}
 }

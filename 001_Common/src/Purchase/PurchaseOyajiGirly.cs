@@ -568,7 +568,7 @@ namespace Purchase
 			}
 			else
 			{
-				msgPopUp = CommonUtil.Instance.ShowMsgPop(string.Format("未反映の購入結果の反映に失敗しました。\n\nErrorCode:{0}", Convert.ToString(receiveData["buygirly_result"])),
+				msgPopUp = CommonUtil.Instance.ShowMsgPop(string.Format("未反映の購入結果の反映に失敗しました。\n\nErrorCode:{0}", Convert.ToString(receiveData[KEY_BUY_RESULT])),
 														  40,
 														  true,
 														  OnRetryShopBuyGirlyAPI,

@@ -145,7 +145,7 @@ namespace Scene
 								_maskImage.gameObject.SetActive(true);
 								PlayerPrefs.SetInt("next_scene", 25);
 								PlayerPrefs.Save();
-								FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[25]);
+								FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[25], 1f);
 								FadeBase.Instance.FadeMake();
 
 							});
@@ -418,7 +418,7 @@ namespace Scene
 								StopAllCoroutines();
 								PlayerPrefs.SetInt("next_scene", 25);
 								PlayerPrefs.Save();
-								FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[25]);
+								FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[25], 1f);
 								FadeBase.Instance.FadeMake();
 							}));
 						}

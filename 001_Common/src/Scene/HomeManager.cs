@@ -383,7 +383,7 @@ namespace Scene
             // Ends the loading set in Awake and fades in the home screen.
             FadeBase.Instance.LoadingOn = false;
             // fadeout
-            FadeBase.Instance.FadeOut();
+            FadeBase.Instance.FadeOut(1f);
 
             // With a login bonus, the tutorial is deferred until the notice popup closes so both
             // do not show at once.

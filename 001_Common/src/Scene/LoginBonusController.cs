@@ -269,7 +269,7 @@ namespace Scene
 			GameDataModule.LoadData<LoginBonus>(CSV_LOGIN_BONUS);	
 
 			//アイテムマスターcsvを読み込む
-			if(GameDataModule.GetData<ItemManager>(CSV_ITEM_MASTER)==null)GameDataModule.LoadData<ItemMaster>(CSV_ITEM_MASTER);
+			if(GameDataModule.GetData<ItemMaster>(CSV_ITEM_MASTER)==null)GameDataModule.LoadData<ItemMaster>(CSV_ITEM_MASTER);
 
 			//エボルブマスターcsvを読み込む
 			if(GameDataModule.GetData<EvolveMaster>(CSV_EVOLVE_MASTER)==null)GameDataModule.LoadData<EvolveMaster>(CSV_EVOLVE_MASTER);

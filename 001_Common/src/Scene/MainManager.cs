@@ -1635,7 +1635,7 @@ namespace Scene
                 }
             }
 
-            CharaManager.OyajiImgLoad(oyajiIds.ToArray());
+            OyajiController.OyajiImgLoad(oyajiIds.ToArray());
 
             for (int i = 0; i < oyajiList.Count; i++)
             {
@@ -1681,7 +1681,7 @@ namespace Scene
                                             };
                 newOyajiObj.GetComponent<OyajiAIController>().CharaSetting(param);
                 newOyajiObj = null;
-                targetOyajiData = null;
+                targetOyajiData = default(OyajiParam);
                 sprites = null;
                 param = null;
             }

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using Common;
 using ApiAccess;
 using Common.DataAccess;
-using Common.ScreenModule;
 
 namespace Scene
 {
@@ -27,7 +26,7 @@ namespace Scene
 		int _setMakeOverPageCnt = 1;
 		RectTransform _floor = null;
 		Text _makeOverName = null;
-		InteriorMaster _selectInteriorData = null;
+		InteriorMaster _selectInteriorData = default(InteriorMaster);
 		IList _dataList;
 		bool _isRun = false;
 

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using Common;
 using ApiAccess;
 using Common.DataAccess;
-using Common.ScreenModule;
 
 namespace Scene
 {

@@ -4,7 +4,6 @@ using UnityEngine.Events;
 using System.Collections;
 
 using Common;
-using Common.ScreenModule;
 
 namespace Scene
 {

@@ -208,6 +208,15 @@ namespace Scene
 
 		private IEnumerator SetInitialScore(IDictionary receiveData)
 		{
+			// 背景画像(BackTop0..3, BackCenter0..2, BackUnder0..2)
+			yield return StartCoroutine(new LoadAssetBundle().LoadSetSingleSprite(CommonConst.ASSET_BUNDLE_NAMES["PUZZLE_IMAGE"], null, (sprites) =>
+			{
+				foreach(var sprite in sprites)
+				{
+					_imagePool[sprite.name] = sprite;
+				}
+			}));
+
 			IList numArray = new List<string>();
 
 			foreach(IDictionary data in (IList)receiveData["items"])

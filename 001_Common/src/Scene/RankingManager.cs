@@ -7,8 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Common;
 using ApiAccess;
-using WindowDefine;
-using OfferWall;
 
 
 namespace Scene

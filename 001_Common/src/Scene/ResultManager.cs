@@ -167,7 +167,7 @@ namespace Scene
         /// </summary>
         private void TutorialCheck()
         {
-            switch (global::PlayerPrefs.GetInt("user_tutorial"))
+            switch (PlayerPrefs.GetInt("user_tutorial"))
             {
                 case 3:
                     this.Tutorial_1();
@@ -188,7 +188,7 @@ namespace Scene
         public void Tutorial_1()
         {
             CommonUtil.PointerOption pointerOption = null;
-            int num = global::PlayerPrefs.GetInt("user_tutorial_check");
+            int num = PlayerPrefs.GetInt("user_tutorial_check");
             if (num == 0)
             {
                 string text = MsgConst.TUTORIAL_MSG_4[0];
@@ -208,7 +208,7 @@ namespace Scene
                         {
                             {
                                 "user_id",
-                                global::PlayerPrefs.GetString("user_id")
+                                PlayerPrefs.GetString("user_id")
                                 },
                             {
                                 "tutorial",
@@ -216,9 +216,9 @@ namespace Scene
                             }
                         };
                         ApiAccess.ApiModule.ModuleInstance.AccessStart(new ApiAccess.ApiRequest(ApiAccess.ApiConfig.USER_DATA_TUTORIAL_FLAG, dictionary));
-                        global::PlayerPrefs.SetInt("user_tutorial", 4);
-                        global::PlayerPrefs.SetInt("user_tutorial_check", 0);
-                        global::PlayerPrefs.Save();
+                        PlayerPrefs.SetInt("user_tutorial", 4);
+                        PlayerPrefs.SetInt("user_tutorial_check", 0);
+                        PlayerPrefs.Save();
                     });
                 };
 
@@ -236,7 +236,7 @@ namespace Scene
         public void Tutorial_2()
         {
             CommonUtil.PointerOption pointerOption = null;
-            int num = global::PlayerPrefs.GetInt("user_tutorial_check");
+            int num = PlayerPrefs.GetInt("user_tutorial_check");
             if (num == 0)
             {
                 string text = MsgConst.TUTORIAL_MSG_7[0];
@@ -254,7 +254,7 @@ namespace Scene
                         {
                             {
                                 "user_id",
-                                global::PlayerPrefs.GetString("user_id")
+                                PlayerPrefs.GetString("user_id")
                                 },
                             {
                                 "tutorial",
@@ -262,9 +262,9 @@ namespace Scene
                             }
                         };
                         ApiAccess.ApiModule.ModuleInstance.AccessStart(new ApiAccess.ApiRequest(ApiAccess.ApiConfig.USER_DATA_TUTORIAL_FLAG, dictionary));
-                        global::PlayerPrefs.SetInt("user_tutorial", 7);
-                        global::PlayerPrefs.SetInt("user_tutorial_check", 0);
-                        global::PlayerPrefs.Save();
+                        PlayerPrefs.SetInt("user_tutorial", 7);
+                        PlayerPrefs.SetInt("user_tutorial_check", 0);
+                        PlayerPrefs.Save();
                     });
                 };
 
@@ -288,7 +288,7 @@ namespace Scene
         {
             CommonUtil.PointerOption pointerOption = null;
             base.transform.Find("BtnTransMission").GetComponent<Button>().interactable = false;
-            int num = global::PlayerPrefs.GetInt("user_tutorial_check");
+            int num = PlayerPrefs.GetInt("user_tutorial_check");
             switch (num)
             {
                 case 0:
@@ -320,7 +320,7 @@ namespace Scene
                         {
                             {
                                 "user_id",
-                                global::PlayerPrefs.GetString("user_id")
+                                PlayerPrefs.GetString("user_id")
                                 },
                             {
                                 "tutorial",
@@ -328,9 +328,9 @@ namespace Scene
                             }
                         };
                         ApiAccess.ApiModule.ModuleInstance.AccessStart(new ApiAccess.ApiRequest(ApiAccess.ApiConfig.USER_DATA_TUTORIAL_FLAG, dictionary));
-                        global::PlayerPrefs.SetInt("user_tutorial", 10);
-                        global::PlayerPrefs.SetInt("user_tutorial_check", 0);
-                        global::PlayerPrefs.Save();
+                        PlayerPrefs.SetInt("user_tutorial", 10);
+                        PlayerPrefs.SetInt("user_tutorial_check", 0);
+                        PlayerPrefs.Save();
                     });
                     break;
             }
@@ -346,8 +346,8 @@ namespace Scene
             {
                 if (isSave)
                 {
-                    global::PlayerPrefs.SetInt("user_tutorial_check", nowCheckPoint + 1);
-                    global::PlayerPrefs.Save();
+                    PlayerPrefs.SetInt("user_tutorial_check", nowCheckPoint + 1);
+                    PlayerPrefs.Save();
                 }
                 if (CommonUtil.Instance._skipBtn != null)
                 {
@@ -375,16 +375,16 @@ namespace Scene
                 this._FiveAdMask.gameObject.SetActive(true);
                 this._fiveAd.GetComponent<FiveCTR>().LoadStart(delegate
                 {
-                    global::PlayerPrefs.SetInt("next_scene", (int)sceneName);
-                    global::PlayerPrefs.Save();
+                    PlayerPrefs.SetInt("next_scene", (int)sceneName);
+                    PlayerPrefs.Save();
                     FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[11], 1f);
                     FadeBase.Instance.FadeMake();
                 });
             }
             else
             {
-                global::PlayerPrefs.SetInt("next_scene", (int)sceneName);
-                global::PlayerPrefs.Save();
+                PlayerPrefs.SetInt("next_scene", (int)sceneName);
+                PlayerPrefs.Save();
                 FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[11], 1f);
                 FadeBase.Instance.FadeMake();
             }
@@ -529,10 +529,10 @@ namespace Scene
             // The counter wraps from MAIN_GAME_RESULT_AD * 10 back to MAIN_GAME_RESULT_AD instead
             // of 0, so it stays a multiple on the wrap. An ad is prepared on every
             // MAIN_GAME_RESULT_AD-th result.
-            int fiveLoadCheckNum = global::PlayerPrefs.GetInt("fiveload");
-            global::PlayerPrefs.SetInt("fiveload", fiveLoadCheckNum == (CommonConst.MAIN_GAME_RESULT_AD * 10)? CommonConst.MAIN_GAME_RESULT_AD : fiveLoadCheckNum + 1);
-            global::PlayerPrefs.Save();
-            if (global::PlayerPrefs.GetInt("fiveload") != 0 && global::PlayerPrefs.GetInt("fiveload") % CommonConst.MAIN_GAME_RESULT_AD == 0)
+            int fiveLoadCheckNum = PlayerPrefs.GetInt("fiveload");
+            PlayerPrefs.SetInt("fiveload", fiveLoadCheckNum == (CommonConst.MAIN_GAME_RESULT_AD * 10)? CommonConst.MAIN_GAME_RESULT_AD : fiveLoadCheckNum + 1);
+            PlayerPrefs.Save();
+            if (PlayerPrefs.GetInt("fiveload") != 0 && PlayerPrefs.GetInt("fiveload") % CommonConst.MAIN_GAME_RESULT_AD == 0)
             {
                 this._fiveAd = FiveCTR.MakeFiveAd();
             }

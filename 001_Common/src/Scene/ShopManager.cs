@@ -1064,22 +1064,22 @@ namespace Scene {
 
 			switch(bitFlag)
 			{
-			case (int)Common.SortController.ID.ALL:
+			case (int)SortController.ID.ALL:
 				type = SortType.NONE;
 				break;
-			case (int)Common.SortController.ID.EVOLVE:
+			case (int)SortController.ID.EVOLVE:
 				type = SortType.EVOLVE;
 				break;
-			case (int)Common.SortController.ID.ITEM:
+			case (int)SortController.ID.ITEM:
 				type = SortType.ITEM;
 				break;
-			case (int)Common.SortController.ID.NET_MISSILE:
+			case (int)SortController.ID.NET_MISSILE:
 				type = SortType.NET;
 				break;
-			case (int)Common.SortController.ID.FURNITURE:
+			case (int)SortController.ID.FURNITURE:
 				type = SortType.HOME;
 				break;
-			case (int)Common.SortController.ID.GIRLY_PRODUCT:
+			case (int)SortController.ID.GIRLY_PRODUCT:
 				type = SortType.GIRLY_PRODUCT;
 				break;
 			}

@@ -199,7 +199,7 @@ namespace Scene {
 			_nameBtn.onClick.AddListener (() => NameRegistration ());
 
 			// Records the title as the current view name for shared utilities.
-			CommonUtil.Instance.accessNowViewName = CommonConst.SCENE_MST[(int) Application.SceneMstId.TITLE];
+			CommonUtil.Instance.accessNowViewName = CommonConst.SCENE_MST[(int) CommonConst.SCENE_NAMES.TITLE];
         }
 
 		/// <summary>
@@ -285,7 +285,7 @@ namespace Scene {
 			_maintenanceRloadBtn.onClick.AddListener(
 				() => {
 					AudioManager.Instance.Play("SE_ok_button", false, 0f); //OK音
-					FadeBase.Instance.FadeInLoadLevel (CommonConst.SCENE_MST[(int)Application.SceneMstId.TITLE], 1f);
+					FadeBase.Instance.FadeInLoadLevel (CommonConst.SCENE_MST[(int)CommonConst.SCENE_NAMES.TITLE], 1f);
 					FadeBase.Instance.FadeMake ();
 				}
 			);
@@ -497,7 +497,7 @@ namespace Scene {
 			sendData["user"] = sendUserData;
 			IDictionary sendApiData = new Dictionary<string, object>();
 			sendApiData["user_id"] = PlayerPrefs.GetString("user_id");
-			sendData["API"] = sendApiData;
+			sendData["api"] = sendApiData;
 			// These two requests have no callback, so their responses are not handled here.
 			ApiRequest userLoginRequest = new ApiRequest(ApiConfig.INHERTING_INHERITINGCODE, sendData);
 			ApiModule.ModuleInstance.SetApiRequest(userLoginRequest);
@@ -705,7 +705,7 @@ namespace Scene {
 		public void OnReloadButton()
 		{
 			// Reloading the title scene reruns Start and the full login chain.
-			FadeBase.Instance.FadeInLoadLevel (CommonConst.SCENE_MST[(int)Application.SceneMstId.TITLE],1f); //フェード
+			FadeBase.Instance.FadeInLoadLevel (CommonConst.SCENE_MST[(int)CommonConst.SCENE_NAMES.TITLE],1f); //フェード
 		}
 
 		#endregion

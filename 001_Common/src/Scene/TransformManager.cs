@@ -186,6 +186,14 @@ namespace Scene
         }
 
         /// <summary>
+        /// おやじ変身(変身後の画像に差し替える)
+        /// </summary>
+        public static void OyajiTransform()
+        {
+            _oyajiImage.sprite = FindObjectOfType<TransformManager>()._oyajiAfterImg;
+        }
+
+        /// <summary>
         /// 自クラスを強制的に破棄
         /// </summary>
         private void Destoracter()

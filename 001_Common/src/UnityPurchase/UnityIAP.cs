@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.XR.iOS;
 using System;
 using UnityEngine.UI;
 using UnityEngine.Events;
@@ -7,7 +6,6 @@ using UnityEngine.SceneManagement;
 
 using UnityEngine.Purchasing;
 using System.Collections.Generic;
-using Extension;
 
 using UnityEngine.Serialization;
 using System.Linq;

@@ -446,7 +446,7 @@ namespace Common.DataAccess
 			{
 				// Data tables are stored encrypted. Any error message from the encoder is reported
 				// as a capacity error.
-				FileEncoder fileEncoder		= new FileEncoder("FILE_ENCRYPTION_KEY");
+				FileEncoder fileEncoder		= new FileEncoder("<file-encoder-key>");
 				yield return StartCoroutine(fileEncoder.EncryptWriteFile(memCache, fStream));
                 if (!string.IsNullOrEmpty(fileEncoder.errorMessage))
                 {
