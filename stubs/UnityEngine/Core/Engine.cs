@@ -30,7 +30,11 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			foreach (var go in objects.ToArray()) go.destroyed = true;
+			foreach (var go in objects.ToArray())
+			{
+				go.destroyed = true;
+				foreach (var c in go.components) c.destroyed = true;
+			}
 			objects = new List<GameObject>();
 			pendingDestroy.Clear();
 			activeScene = ""; pendingScene = null;
@@ -65,6 +69,7 @@ namespace UnityEngine
 		/// <summary>Awake and OnEnable of a new component, now or once its object is first active.</summary>
 		internal static void Started(Component c)
 		{
+			if (c.gameObject.isAsset) return;
 			if (building != null) { building.Add(c); return; }
 			if (c is MonoBehaviour mb && c.gameObject.activeInHierarchy) Wake(mb);
 		}
@@ -89,7 +94,7 @@ namespace UnityEngine
 
 		internal static void ActivationChanged(GameObject go, bool nowActive)
 		{
-			if (building != null) return;
+			if (building != null || go.isAsset) return;
 			foreach (var mb in Subtree(go).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToArray())
 			{
 				if (nowActive) { if (mb.gameObject.activeInHierarchy) Wake(mb); }
@@ -275,7 +280,7 @@ namespace UnityEngine
 			if (t == typeof(Object)) t = typeof(GameObject);
 			if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
 			{
-				var go = new GameObject(name, true) { isBlank = true };
+				var go = new GameObject(name, true) { isBlank = true, isAsset = owner.gameObject.isAsset };
 				go.transform.SetParent(owner.transform, false);
 				if (t == typeof(GameObject)) return go;
 				if (typeof(Transform).IsAssignableFrom(t)) return go.transform;
@@ -288,8 +293,14 @@ namespace UnityEngine
 		}
 
 		/// <summary>A blank asset (Sprite, AudioClip, prefab GameObject, ...) of the asked type and name.</summary>
-		internal static Object Blank(Type t, string name)
+		internal static Object Blank(Type t, string name, Action<GameObject> prefab = null)
 		{
+			if (prefab != null)
+			{
+				var asset = new GameObject(name, true) { isBlank = true, isAsset = true };
+				prefab(asset);
+				return t == typeof(GameObject) || t == typeof(Object) ? asset : (Object)asset.GetComponent(t);
+			}
 			if (t == typeof(GameObject) || t == typeof(Object)) return new GameObject(name, true) { isBlank = true, isAsset = true };
 			if (typeof(Component).IsAssignableFrom(t))
 			{

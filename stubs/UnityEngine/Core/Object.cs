@@ -121,12 +121,16 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			var c = components.FirstOrDefault(x => type.IsInstanceOfType(x));
-			if (c == null && isBlank && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface && !isAsset)
+			if (c == null && isBlank && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface)
 				c = AddComponent(type);
 			return c;
 		}
 		public Component GetComponent(string type) { return components.FirstOrDefault(x => x.GetType().Name == type); }
-		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
+		public T[] GetComponents<T>()
+		{
+			var found = components.OfType<T>().ToArray();
+			return found.Length == 0 && isBlank && GetComponent<T>() != null ? new[] { GetComponent<T>() } : found;
+		}
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
@@ -178,9 +182,10 @@ namespace UnityEngine
 		{
 			if (name.Contains("/"))
 			{
+				// A leading '/' anchors the path at a root object; otherwise it may start at any object.
 				var path = name.TrimStart('/');
 				int cut = path.IndexOf('/');
-				foreach (var root in Engine.Live().Where(g => g.transform.parent == null && g.name == path.Substring(0, cut)))
+				foreach (var root in Engine.Live().Where(g => (g.transform.parent == null || !name.StartsWith("/")) && g.name == path.Substring(0, cut)))
 				{
 					var t = root.transform.FindExisting(path.Substring(cut + 1));
 					if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;

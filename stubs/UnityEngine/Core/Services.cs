@@ -150,7 +150,7 @@ namespace UnityEngine
 		{
 			var key = type.FullName + ":" + path;
 			if (!loaded.TryGetValue(key, out var o) || o == null)
-				loaded[key] = o = Placeholders.Blank(type, path.Substring(path.LastIndexOf('/') + 1));
+				loaded[key] = o = Placeholders.Blank(type, path.Substring(path.LastIndexOf('/') + 1), Host.Prefab(path));
 			return o;
 		}
 		public static T[] LoadAll<T>(string path) where T : Object { return new[] { Load<T>(path) }; }
@@ -186,6 +186,11 @@ namespace UnityEngine
 			Directory.CreateDirectory(Application.persistentDataPath);
 		}
 
+		static readonly Dictionary<string, Action<GameObject>> prefabs = new Dictionary<string, Action<GameObject>>();
+		/// <summary>What a Resources prefab held that the game relies on (its components), as the scene list does for scenes.</summary>
+		public static void RegisterPrefab(string resourcesPath, Action<GameObject> build) { prefabs[resourcesPath] = build; }
+		internal static Action<GameObject> Prefab(string path) { return prefabs.TryGetValue(path, out var b) ? b : null; }
+
 		public static void RegisterScene(string name, Action build)
 		{
 			Engine.scenes[name] = build;
@@ -213,6 +218,8 @@ namespace UnityEngine
 			return true;
 		}
 		public static GameObject[] AllObjects() { return Engine.Live().ToArray(); }
+		/// <summary>The components an object holds (a blank placeholder's answering aside).</summary>
+		public static Component[] ComponentsOf(GameObject go) { return go.components.ToArray(); }
 		public static string PathOf(GameObject go)
 		{
 			var path = go.name;

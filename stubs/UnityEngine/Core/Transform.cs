@@ -83,14 +83,13 @@ namespace UnityEngine
 		/// <summary>Finds a child by path; a blank placeholder answers a missing child with a new blank one.</summary>
 		public Transform FindChild(string path)
 		{
-			var found = FindExisting(path);
-			if (found != null || !go.isBlank) return found;
 			var t = this;
 			foreach (var part in path.Split('/'))
 			{
 				var next = t.FindExisting(part);
 				if (next == null)
 				{
+					if (!t.go.isBlank) return null;
 					var child = new GameObject(part, true) { isBlank = true, isAsset = t.go.isAsset };
 					child.transform.SetParent(t, false);
 					next = child.transform;

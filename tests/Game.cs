@@ -1,0 +1,81 @@
+// Starts the game as the start does (scene list, scene load, frames), against a fresh server stand-in.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+	public static class Game
+	{
+		/// <summary>One data folder for the whole run: CommonConst keeps the path it saw first.</summary>
+		public static readonly string DataDir = Path.Combine(Path.GetTempPath(), "oyaji-tests-" + Environment.ProcessId);
+		public static GameServer.Server Server { get; private set; }
+
+		/// <summary>A fresh server, an empty device, then the scene's start (Player's scene list).</summary>
+		public static void Start(string scene, Action<GameServer.Server> setUp = null, Action prepareDevice = null)
+		{
+			Server?.Stop();
+			Server = new GameServer.Server();
+			Server.Start();
+			setUp?.Invoke(Server);
+			Environment.SetEnvironmentVariable("ALLEVAN_API_DOMAIN", Server.AccountDomain);
+			Environment.SetEnvironmentVariable("OYAJI_API_DOMAIN", Server.GameDomain);
+			if (Directory.Exists(DataDir)) Directory.Delete(DataDir, true);
+			Host.LogToConsole = false;
+			Host.Reset(DataDir);
+			AndroidJavaObject.Calls.Clear();
+			prepareDevice?.Invoke();
+			Player.Scenes.Register();
+			Host.LoadScene(scene);
+		}
+
+		static string downloaded;
+
+		/// <summary>
+		/// A scene as a returning player reaches it: Title's login chain on a device that holds the game
+		/// data (downloaded once through the Download scene, then copied), then the scene is loaded.
+		/// </summary>
+		public static void StartAt(string scene, Action<GameServer.Server> setUp = null)
+		{
+			if (downloaded == null)
+			{
+				Start("Title");
+				Until(() => Sent("userdata_apologydistribution").Length > 0);
+				Run("tap UI/Title/StartButton");
+				Until(() => GameObject.Find("UI/Download/MsgPopUp/PopUp/OKButton") != null);
+				Run("tap UI/Download/MsgPopUp/PopUp/OKButton");
+				Until(() => GameObject.Find("UI/Download/OKButton") != null, 60f);
+				PlayerPrefs.DeleteKey("next_scene");
+				PlayerPrefs.Save();
+				downloaded = DataDir + "-downloaded";
+				Copy(DataDir, downloaded);
+			}
+			Start("Title", setUp, () => Copy(downloaded, DataDir));
+			Assert.True(Until(() => Sent("userdata_apologydistribution").Length > 0), "Title's login chain did not finish");
+			Host.RunSeconds(0.5f);
+			UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
+			Assert.True(Until(() => Host.ActiveScene == scene, 5f));
+		}
+
+		static void Copy(string from, string to)
+		{
+			foreach (var dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories)) Directory.CreateDirectory(dir.Replace(from, to));
+			foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories)) File.Copy(file, file.Replace(from, to), true);
+		}
+
+		public static string Run(string command) { return Player.Commands.Run(command); }
+
+		public static bool Until(Func<bool> condition, float seconds = 30f) { return Host.RunUntil(condition, seconds); }
+
+		public static string[] Texts()
+		{
+			return Host.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => Host.ComponentsOf(g).OfType<UnityEngine.UI.Text>()).Select(t => t.text).ToArray();
+		}
+
+		public static GameServer.Request[] Sent(string endpoint) { return Server.Requests.Where(r => r.Endpoint == endpoint).ToArray(); }
+	}
+}
