@@ -52,9 +52,19 @@ public partial class Server
     {
         DataDir = dataDir ?? Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "data");
         State = JsonNode.Parse(File.ReadAllText(Path.Combine(DataDir, "seed.json"))).AsObject();
+        // Each area's seed (seed.<area>.json) adds its keys; objects present in both are merged.
+        foreach (var file in Directory.GetFiles(DataDir, "seed.*.json").OrderBy(f => f))
+            Merge(State, JsonNode.Parse(File.ReadAllText(file)).AsObject());
         foreach (var m in GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
             if (m.ReturnType == typeof(object) && m.GetParameters() is [{ ParameterType: var t }] && t == typeof(Request))
                 Handlers[m.Name] = m.CreateDelegate<Func<Request, object>>(this);
+    }
+
+    static void Merge(JsonObject into, JsonObject from)
+    {
+        foreach (var (key, value) in from.ToArray())
+            if (into[key] is JsonObject a && value is JsonObject b) Merge(a, b);
+            else into[key] = value?.DeepClone();
     }
 
     /// <summary>Starts listening on 127.0.0.1:port (0 = a free port) and returns the port.</summary>
