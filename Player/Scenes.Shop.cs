@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using UnityEditor.Events;
 using Object = UnityEngine.Object;
 using SCENES = Common.BaseBtnController.SCENES;
 using ACTION = Common.BaseBtnController.ACTION;
@@ -38,7 +39,53 @@ namespace Player
 			Tap(s + "/SortPopUp/CloseButton", sort.OnClose);
 			Set(shop, "tabList", tabs, "scrRect", B(s + "/ScrollView"), "listContainer", B(s + "/ScrollView/Content"),
 				"pageController", page, "sortPopUp", sort,
-				"sortButton", Tap(s + "/SortButton", shop.OpenSortPopUp), "indicator", Add<IndicatorController>(s + "/Indicator", false));
+				"sortButton", Tap(s + "/SortButton", shop.OpenSortPopUp), "indicator", Add<IndicatorController>(s + "/Indicator", false),
+				"contents", Resources.Load<GameObject>("Prefab/UI/Shop/ShopElement"));
+		}
+
+		/// <summary>Removes the blanks the engine made for fields of a prefab's component that the build then wired to its own objects.</summary>
+		static T Prune<T>(T c, params string[] fields) where T : Component
+		{
+			foreach (Transform t in c.transform.Cast<Transform>().Where(t => fields.Contains(t.name)).ToArray()) Object.DestroyImmediate(t.gameObject);
+			return c;
+		}
+
+		/// <summary>What the shop's prefabs held that the game relies on (ShopElement: the list row the Shop scene points at).</summary>
+		static void ShopPrefabs()
+		{
+			// The store object: PurchaseOyajiGirly listens to UnityIAP's events through calls wired in the inspector.
+			Host.RegisterPrefab("Purchase/Purchase", go =>
+			{
+				var iap = Set(go.AddComponent<UnityPurchase.UnityIAP>(), "m_restoreFinish", new UnityPurchase.UnityIAP.RestoreFinishEvent());
+				var purchase = Prune(Set(go.AddComponent<Purchase.PurchaseOyajiGirly>(), "unityIAP", iap, "displayParent", null), "unityIAP", "displayParent");
+				UnityEventTools.AddPersistentListener(iap.initializeSuccess, purchase.OnInitializeSuccess);
+				UnityEventTools.AddPersistentListener(iap.initializeFailed, purchase.OnInitializeFailed);
+				UnityEventTools.AddPersistentListener(iap.purchaseSuccess, purchase.OnPurchaseSuccessEvent);
+				UnityEventTools.AddPersistentListener(iap.purchaseFailed, purchase.OnPurchaseFailedEvent);
+			});
+			// A row: owned count (4 digits) with the buy button, exchange item count, quantity arrows, open button.
+			Host.RegisterPrefab("Prefab/UI/Shop/ShopElement", go =>
+			{
+				var t = go.transform;
+				t.FindChild("OpenButton").GetComponent<Button>();
+				for (int i = 0; i < 4; i++) { t.FindChild("Has/Number/Digit" + i).GetComponent<Image>(); t.FindChild("Exchange/Number/Digit" + i).GetComponent<Image>(); }
+				var buy = t.FindChild("Has/BuyButton").GetComponent<CallBackButtonController>();
+				var row = Prune(Set(go.AddComponent<ShopElementController>(), "hasNumberParent", t.FindChild("Has/Number"),
+					"hasExchangeNumberParent", t.FindChild("Exchange/Number"), "callBackButton", buy,
+					"leftArrow", t.FindChild("LeftArrow").gameObject, "rightArrow", t.FindChild("RightArrow").gameObject),
+					"hasNumberParent", "hasExchangeNumberParent", "callBackButton", "leftArrow", "rightArrow");
+				UnityEventTools.AddPersistentListener(buy.GetComponent<Button>().onClick, buy.OnButton);
+				UnityEventTools.AddPersistentListener(t.FindChild("LeftArrow").GetComponent<Button>().onClick, row.OnCountDown);
+				UnityEventTools.AddPersistentListener(t.FindChild("RightArrow").GetComponent<Button>().onClick, row.OnCountUp);
+			});
+			// The stage's girly shop (Main): rows of the ShopElement prefab under PopUp/List, a close button.
+			Host.RegisterPrefab("Prefab/UI/Main/ProductPopUp", go =>
+			{
+				var t = go.transform;
+				var shop = Prune(Set(go.AddComponent<PurchasePopUpController>(), "prefab", Resources.Load<GameObject>("Prefab/UI/Shop/ShopElement"),
+					"listParent", t.FindChild("PopUp/List"), "popUp", t.FindChild("PopUp").gameObject, "mask", t.FindChild("Mask").gameObject), "prefab", "listParent", "popUp", "mask");
+				UnityEventTools.AddPersistentListener(t.FindChild("PopUp/CloseButton").GetComponent<Button>().onClick, shop.OnClose);
+			});
 		}
 
 		static void GachaList()

@@ -86,6 +86,9 @@ public class iTween : MonoBehaviour
 
     void Update()
     {
+        // An iTween without arguments is a blank placeholder's answer to GetComponent<iTween>() (ShowMsgPop
+        // looks one up to destroy it), not a tween.
+        if (args == null) return;
         float dt = B("ignoretimescale") ? Time.unscaledDeltaTime : Time.deltaTime;
         if (!running)
         {

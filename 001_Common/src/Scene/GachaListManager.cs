@@ -249,7 +249,7 @@ namespace Scene
 					_msgPopup.SetActive(true);
 					WindowBase.WindowAppearanceAnim( _msgPopup, null );
 					//	メッセージ挿入
-					( _msgPopup.transform.FindChild( "PopUp/Msg" ) ).GetComponent<Text>().text = MsgConst.CAUTION_MSG[151];
+					( _msgPopup.transform.FindChild( "PopUp/Msg" ) ).GetComponent<Text>().text = MsgConst.CAUTION_MSG[152];
 					//	ガチャチケット挿入
 					( _msgPopup.transform.FindChild( "PopUp/TicketImage" ) ).GetComponent<Image>().sprite = _gathaTicketList[1];
 					//	消費ガチャチケット枚数
@@ -304,7 +304,7 @@ namespace Scene
 					_msgPopup.SetActive(true);
 					WindowBase.WindowAppearanceAnim( _msgPopup, null );
 					//	メッセージ挿入
-					( _msgPopup.transform.FindChild( "PopUp/Msg" ) ).GetComponent<Text>().text = MsgConst.CAUTION_MSG[152];
+					( _msgPopup.transform.FindChild( "PopUp/Msg" ) ).GetComponent<Text>().text = MsgConst.CAUTION_MSG[151];
 					//	ガチャチケット挿入
 					( _msgPopup.transform.FindChild( "PopUp/TicketImage" ) ).GetComponent<Image>().sprite = _gathaTicketList[2];
 					//	消費ガチャチケット枚数

@@ -584,6 +584,7 @@ namespace Scene
                 _miniMapFrame.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 0.15f, Screen.height * 0.15f);
             //-------------------------------
             _mainCamera = UnityEngine.Object.FindObjectOfType<Camera>();
+            _manager = this;
             FadeBase.Instance.SetBeforeTransitionAction(Destoracter);
             _missionData = new MissionMaster();
             _advFlg = -1;

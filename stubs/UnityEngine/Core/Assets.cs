@@ -1,6 +1,6 @@
 // Stand-in for Unity's asset types (Sprite, Texture2D, AudioClip, ...), AssetBundle (in the stand-in's own
-// small file format: the line "UnityStandInAssetBundle", then one asset name per line) and WWW over
-// HttpClient and file://.
+// small file format: the line "UnityStandInAssetBundle", then one asset name per line, "name*N" for a sprite
+// sheet of N sprites) and WWW over HttpClient and file://.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -68,6 +68,7 @@ namespace UnityEngine
 	{
 		const string Magic = "UnityStandInAssetBundle";
 		readonly List<string> assets = new List<string>();
+		readonly Dictionary<string, string[]> subAssets = new Dictionary<string, string[]>();
 
 		internal static AssetBundle FromBytes(byte[] bytes)
 		{
@@ -75,7 +76,13 @@ namespace UnityEngine
 			var lines = Encoding.UTF8.GetString(bytes).Replace("\r", "").Split('\n');
 			if (lines[0] != Magic) { Debug.LogError("Failed to decompress data for the AssetBundle"); return null; }
 			var bundle = new AssetBundle();
-			bundle.assets.AddRange(lines.Skip(1).Where(l => l.Length > 0));
+			// "name*N": a sprite sheet whose N sub-assets are name_0 .. name_{N-1}.
+			foreach (var l in lines.Skip(1).Where(l => l.Length > 0))
+			{
+				var cut = l.Split('*');
+				bundle.assets.Add(cut[0]);
+				if (cut.Length > 1) bundle.subAssets[cut[0]] = Enumerable.Range(0, int.Parse(cut[1])).Select(i => cut[0] + "_" + i).ToArray();
+			}
 			return bundle;
 		}
 		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) { return new AssetBundleCreateRequest { assetBundle = FromBytes(binary) }; }
@@ -94,7 +101,11 @@ namespace UnityEngine
 		public Object[] LoadAllAssets() { return LoadAllAssets<Object>(); }
 		public Object[] LoadAllAssets(Type type) { return assets.Select(a => LoadAsset(a, type)).ToArray(); }
 		public AssetBundleRequest LoadAllAssetsAsync<T>() where T : Object { return new AssetBundleRequest { allAssets = LoadAllAssets<T>() }; }
-		public T[] LoadAssetWithSubAssets<T>(string name) where T : Object { return Contains(name) ? new[] { LoadAsset<T>(name) } : new T[0]; }
+		public T[] LoadAssetWithSubAssets<T>(string name) where T : Object
+		{
+			if (subAssets.TryGetValue(name, out var subs)) return subs.Select(n => (T)Placeholders.Blank(typeof(T), n)).ToArray();
+			return Contains(name) ? new[] { LoadAsset<T>(name) } : new T[0];
+		}
 		public void Unload(bool unloadAllLoadedObjects) { destroyed = true; }
 	}
 

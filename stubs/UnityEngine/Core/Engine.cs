@@ -30,6 +30,8 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
+			// As when the player quits: live objects get OnDisable/OnDestroy (the game clears its static state there).
+			foreach (var go in Live().Where(g => g.transform.parent == null).ToArray()) DestroyNow(go);
 			foreach (var go in objects.ToArray())
 			{
 				go.destroyed = true;

@@ -99,6 +99,7 @@ namespace UnityEngine
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object waiting;
 		internal float resumeAt;
+		internal int frame;
 		internal bool done;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; root = routine; stack.Push(routine); }
@@ -114,8 +115,10 @@ namespace UnityEngine
 				case WaitForSeconds _: return !endOfFrame && Time.time >= resumeAt;
 				case Coroutine c: return c.done;
 				case AsyncOperation op: return op.isDone;
+				// As in Unity, a coroutine that yields null or a WWW is resumed no earlier than the next frame.
+				case WWW www: return Time.frameCount > frame && !www.keepWaiting;
 				case CustomYieldInstruction y: return !y.keepWaiting;
-				default: return !endOfFrame;
+				default: return !endOfFrame && Time.frameCount > frame;
 			}
 		}
 
@@ -137,6 +140,7 @@ namespace UnityEngine
 				var y = top.Current;
 				if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { stack.Push(nested); continue; }
 				waiting = y;
+				frame = Time.frameCount;
 				if (y is WaitForSeconds w) resumeAt = Time.time + w.seconds;
 				if (y is Coroutine c && c.done) continue;
 				return;

@@ -41,7 +41,7 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static string persistentDataPath { get; internal set; } = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH") ?? Path.GetFullPath("PlayerData");
-		public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "tmp"); } }
+		public static string temporaryCachePath { get { return Directory.CreateDirectory(Path.Combine(persistentDataPath, "tmp")).FullName; } }
 		public static string dataPath { get { return persistentDataPath; } }
 		public static string streamingAssetsPath { get { return Path.Combine(persistentDataPath, "StreamingAssets"); } }
 		public static string version = "1.0.0";
@@ -143,7 +143,8 @@ namespace UnityEngine
 	public static class Resources
 	{
 		internal static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
+		/// <summary>Untyped: the asset the path holds (the project's Audio folder holds clips).</summary>
+		public static Object Load(string path) { return Load(path, path.StartsWith("Audio/") ? typeof(AudioClip) : typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 		/// <summary>What the project's Resources folder held is not here: a blank placeholder of the asked type and name.</summary>
 		public static Object Load(string path, Type type)

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.UI controls and layout: Selectable, Button, Slider, Dropdown,
 // InputField, ScrollRect, LayoutElement, VerticalLayoutGroup, RectMask2D. Values and events behave as in
-// Unity; there is no rendering, layout pass or built-in pointer handling beyond Button's click.
+// Unity; there is no rendering, layout pass or built-in pointer handling beyond Button's click (controls take presses).
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -9,7 +9,7 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
 	[RequireComponent(typeof(RectTransform))]
-	public class Selectable : UIBehaviour
+	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
 	{
 		public bool interactable = true;
 		public Graphic targetGraphic;
@@ -24,6 +24,9 @@ namespace UnityEngine.UI
 
 		protected override void Awake() { if (targetGraphic == null) targetGraphic = GetComponent<Graphic>(); }
 		public virtual bool IsInteractable() { return interactable; }
+		// A control takes the presses on it (Unity shows them as its pressed state), so they do not reach handlers above it.
+		public virtual void OnPointerDown(PointerEventData eventData) { }
+		public virtual void OnPointerUp(PointerEventData eventData) { }
 	}
 
 	public class Button : Selectable, IPointerClickHandler
@@ -72,9 +75,11 @@ namespace UnityEngine.UI
 			public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
 		}
 
+		[Serializable] public class DropdownEvent : UnityEvent<int> { }
 		[SerializeField] private Text m_CaptionText;
 		public List<OptionData> options = new List<OptionData>();
 		[SerializeField] private int m_Value;
+		public DropdownEvent onValueChanged = new DropdownEvent();
 
 		/// <summary>The caption label; on a blank placeholder, its child "Label" as in Unity's default dropdown.</summary>
 		public Text captionText
@@ -92,6 +97,7 @@ namespace UnityEngine.UI
 				if (value == m_Value || options.Count == 0) return;
 				m_Value = Mathf.Clamp(value, 0, options.Count - 1);
 				RefreshShownValue();
+				onValueChanged.Invoke(m_Value);
 			}
 		}
 

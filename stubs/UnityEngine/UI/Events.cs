@@ -1,7 +1,9 @@
-// Stand-in for Unity's UnityEngine.Events: UnityAction delegates and UnityEvent with runtime listeners.
-// Persistent (inspector-wired) calls come only from scenes and prefabs, which do not exist here.
+// Stand-in for Unity's UnityEngine.Events: UnityAction delegates and UnityEvent with runtime listeners and
+// persistent (inspector-wired) calls, which the start's scene and prefab builds add with UnityEventTools.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -26,7 +28,24 @@ namespace UnityEngine.Events
 			return live;
 		}
 		public void RemoveAllListeners() { calls.Clear(); }
-		public int GetPersistentEventCount() { return 0; }
+
+		// Persistent calls are serialized (target, method name, a string argument set in the inspector or none), so
+		// Instantiate copies them with targets remapped.
+		[Serializable] private class PersistentCall { public Object target; public string method, argument; }
+		[SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+		internal void AddPersistentCall(Delegate call, string argument = null) { m_PersistentCalls.Add(new PersistentCall { target = (Object)call.Target, method = call.Method.Name, argument = argument }); }
+		public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
+		// Persistent calls run before runtime listeners, as in Unity.
+		protected void InvokePersistent(params object[] args)
+		{
+			foreach (var p in m_PersistentCalls.ToArray())
+			{
+				var a = p.argument != null ? new object[] { p.argument } : args;
+				if (p.target != null)
+					p.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+						.First(m => m.Name == p.method && m.GetParameters().Length == a.Length).Invoke(p.target, a);
+			}
+		}
 	}
 
 	[Serializable]
@@ -34,7 +53,7 @@ namespace UnityEngine.Events
 	{
 		public void AddListener(UnityAction call) { AddCall(call); }
 		public void RemoveListener(UnityAction call) { RemoveCall(call); }
-		public void Invoke() { foreach (var c in Calls<UnityAction>()) c(); }
+		public void Invoke() { InvokePersistent(); foreach (var c in Calls<UnityAction>()) c(); }
 	}
 
 	[Serializable]
@@ -42,7 +61,7 @@ namespace UnityEngine.Events
 	{
 		public void AddListener(UnityAction<T0> call) { AddCall(call); }
 		public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
-		public void Invoke(T0 arg0) { foreach (var c in Calls<UnityAction<T0>>()) c(arg0); }
+		public void Invoke(T0 arg0) { InvokePersistent(arg0); foreach (var c in Calls<UnityAction<T0>>()) c(arg0); }
 	}
 
 	[Serializable]
@@ -50,6 +69,20 @@ namespace UnityEngine.Events
 	{
 		public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
 		public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
-		public void Invoke(T0 arg0, T1 arg1) { foreach (var c in Calls<UnityAction<T0, T1>>()) c(arg0, arg1); }
+		public void Invoke(T0 arg0, T1 arg1) { InvokePersistent(arg0, arg1); foreach (var c in Calls<UnityAction<T0, T1>>()) c(arg0, arg1); }
+	}
+}
+
+namespace UnityEditor.Events
+{
+	using UnityEngine.Events;
+
+	// Stand-in for the editor's UnityEventTools: how a scene or prefab gets its inspector-wired calls.
+	public static class UnityEventTools
+	{
+		public static void AddPersistentListener(UnityEvent e, UnityAction call) { e.AddPersistentCall(call); }
+		public static void AddPersistentListener<T0>(UnityEvent<T0> e, UnityAction<T0> call) { e.AddPersistentCall(call); }
+		public static void AddPersistentListener<T0, T1>(UnityEvent<T0, T1> e, UnityAction<T0, T1> call) { e.AddPersistentCall(call); }
+		public static void AddStringPersistentListener(UnityEventBase e, UnityAction<string> call, string argument) { e.AddPersistentCall(call, argument); }
 	}
 }
