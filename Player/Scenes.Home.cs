@@ -25,10 +25,11 @@ namespace Player
 			const string p = "UI/Parent";
 			var mask = B(p + "/Mask", false);
 			var etc = Add<EtcMenuManager>(p + "/EtcMenu");
-			// The Infomation button opens the in-app web view on the information page (setting OYAJI_INFO_URL).
+			// The Infomation button opens the in-app web view on the game's news page, CommonConst.NEWS_URL (the setting
+			// OYAJI_INFO_URL points it elsewhere).
 			var web = Add<GotoWebView>(p + "/InfomationPopUp", false);
 			var info = B(p + "/EtcMenu/Infomation_Btn").GetComponent<Button>();
-			UnityEventTools.AddStringPersistentListener(info.onClick, web.SetWebView, Environment.GetEnvironmentVariable("OYAJI_INFO_URL") ?? "http://game-site.example/sp/app/info/");
+			UnityEventTools.AddStringPersistentListener(info.onClick, web.SetWebView, Environment.GetEnvironmentVariable("OYAJI_INFO_URL") ?? CommonConst.NEWS_URL);
 			Set(etc, "Mask", mask,
 				"OptionPopUp_Go", Set(Add<OptionWindow>(p + "/OptionPopUp", false), "Mask", mask),
 				"CodePublicationPopUp_Go", Add<CodePublicationPopUp>(p + "/CodePublicationPopUp", false),

@@ -26,7 +26,7 @@ namespace Tests
 			Environment.SetEnvironmentVariable("OYAJI_API_DOMAIN", Server.GameDomain);
 			if (Directory.Exists(DataDir)) Directory.Delete(DataDir, true);
 			Host.LogToConsole = false;
-			Host.Reset(DataDir);
+			Host.Reset(DataDir, randomSeed: 1);
 			AndroidJavaObject.Calls.Clear();
 			prepareDevice?.Invoke();
 			Player.Scenes.Register();

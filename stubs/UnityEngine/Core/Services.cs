@@ -175,8 +175,9 @@ namespace UnityEngine
 		static readonly List<string> order = new List<string>();
 
 		/// <summary>Destroys everything and starts again with time 0 and the given data folder.</summary>
-		public static void Reset(string persistentDataPath)
+		public static void Reset(string persistentDataPath, int? randomSeed = null)
 		{
+			if (randomSeed.HasValue) Random.Seed(randomSeed.Value);
 			Engine.Reset();
 			Resources.loaded.Clear();
 			PlayerPrefs.Unload();

@@ -5,7 +5,8 @@ namespace UnityEngine
 {
     public static class Random
     {
-        static readonly System.Random rng = new System.Random();
+        static System.Random rng = new System.Random();
+        internal static void Seed(int seed) => rng = new System.Random(seed);
 
         // 2^24 + 1 evenly spaced values from 0 to 1, both ends included, as in Unity.
         static float Value() => rng.Next(0x1000001) / (float)0x1000000;
