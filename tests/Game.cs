@@ -18,15 +18,16 @@ namespace Tests
 		/// <summary>A fresh server, an empty device, then the scene's start (Player's scene list).</summary>
 		public static void Start(string scene, Action<GameServer.Server> setUp = null, Action prepareDevice = null)
 		{
+			Host.LogToConsole = false;
+			Host.Reset(DataDir, randomSeed: 1);
 			Server?.Stop();
 			Server = new GameServer.Server();
 			Server.Start();
 			setUp?.Invoke(Server);
 			Environment.SetEnvironmentVariable("ALLEVAN_API_DOMAIN", Server.AccountDomain);
 			Environment.SetEnvironmentVariable("OYAJI_API_DOMAIN", Server.GameDomain);
-			if (Directory.Exists(DataDir)) Directory.Delete(DataDir, true);
-			Host.LogToConsole = false;
-			Host.Reset(DataDir, randomSeed: 1);
+			Directory.Delete(DataDir, true);
+			Directory.CreateDirectory(DataDir);
 			AndroidJavaObject.Calls.Clear();
 			prepareDevice?.Invoke();
 			Player.Scenes.Register();

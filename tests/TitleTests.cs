@@ -46,6 +46,15 @@ namespace Tests
 		}
 
 		[Fact]
+		public void PushesAreNotScheduledWhileTheSwitchIsOff()
+		{
+			Game.Start("Title", prepareDevice: () => { PlayerPrefs.SetInt(LocalNotificationController.PREFSKEY_LOCAL_NOTIFICATION_ACTIVE, 0); PlayerPrefs.Save(); });
+			Assert.True(Game.Until(() => Game.Sent("userdata_apologydistribution").Length > 0));
+			Host.RunSeconds(0.5f);
+			Assert.DoesNotContain(AndroidJavaObject.Calls, c => c.method == "sendNotification");
+		}
+
+		[Fact]
 		public void MaintenanceShowsTheServersTextAndReloadRunsTitleAgain()
 		{
 			Title(s => s.State["maintenance"] = true, "user_login");

@@ -1,0 +1,45 @@
+// The game's network layer (ApiAccess.ApiModule) as the jobs use it: errors and the retry.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class ApiTests
+	{
+		const string Pop = "UI/ApiErrorPopUp(Clone)/";
+
+		[Fact]
+		public void AServerErrorShowsItsMessageAndRetrySendsTheRequestAgain()
+		{
+			int calls = 0;
+			Game.Start("Title", s =>
+			{
+				var answer = s.Handlers["userdata_registuser"];
+				s.Handlers["userdata_registuser"] = r => ++calls == 1 ? throw new GameServer.ApiError(500) : answer(r);
+			});
+			Assert.True(Game.Until(() => GameObject.Find(Pop + "ErrorCode") != null));
+			var screen = Game.Run("look");
+			Assert.Contains("text " + Pop + "ErrorCode: Error Code : 500", screen);
+			Assert.Contains("text " + Pop + "Message: " + ApiAccess.ApiConfig.ErrorMessage.GetMessage(ApiAccess.ApiConfig.ResponseCode.SEVER_ERROR), screen);
+			Assert.Empty(Game.Sent("userdata_userdata"));
+			Game.Run("tap " + Pop + "ButtonContainer/ButtonRetry");
+			Assert.True(Game.Until(() => Game.Sent("userdata_apologydistribution").Length > 0));
+			Assert.Equal(2, calls);
+			Assert.False(GameObject.Find(Pop + "ErrorCode") != null);
+		}
+
+		[Fact]
+		public void AnAppVersionErrorOffersOnlyTheWayBackToTitle()
+		{
+			Game.Start("Title", s => s.Handlers["userdata_userdata"] = r => throw new GameServer.ApiError(426));
+			Assert.True(Game.Until(() => GameObject.Find(Pop + "ErrorCode") != null));
+			var screen = Game.Run("look");
+			Assert.Contains("text " + Pop + "ErrorCode: Error Code : 426", screen);
+			Assert.DoesNotContain(Pop + "ButtonContainer/ButtonRetry", screen);
+			Game.Run("tap " + Pop + "ButtonContainer/ButtonLoadTitle");
+			Assert.True(Game.Until(() => Game.Sent("account_start").Length == 2));
+			Assert.Equal("Title", Host.ActiveScene);
+		}
+	}
+}
