@@ -1,7 +1,9 @@
 // Starts the game as the start does (scene list, scene load, frames), against a fresh server stand-in.
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -20,8 +22,10 @@ namespace Tests
 		{
 			Host.LogToConsole = false;
 			Host.Reset(DataDir, randomSeed: 1);
+			FreshStatics();
 			Server?.Stop();
-			Server = new GameServer.Server();
+			var now = DateTime.Now;
+			Server = new GameServer.Server { Clock = () => now };   // stands still in a test: stamina and dates do not hang on the machine's speed
 			Server.Start();
 			setUp?.Invoke(Server);
 			Environment.SetEnvironmentVariable("ALLEVAN_API_DOMAIN", Server.AccountDomain);
@@ -32,6 +36,25 @@ namespace Tests
 			prepareDevice?.Invoke();
 			Player.Scenes.Register();
 			Host.LoadScene(scene);
+		}
+
+		static (FieldInfo field, object value, bool empty)[] firstStatics;
+
+		/// <summary>
+		/// As a new app start has them: the game's and the plug-ins' static fields get back the values they had
+		/// before the first test, and the lists and tables empty then are emptied (this process keeps them). A test
+		/// that hands the game a static value sets it in its setUp.
+		/// </summary>
+		static void FreshStatics()
+		{
+			firstStatics ??= new[] { typeof(LoadAssetBundle).Assembly, typeof(iTween).Assembly }.SelectMany(a => a.GetTypes()).Where(t => !t.ContainsGenericParameters)
+				.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)).Where(f => !f.IsLiteral && !f.IsInitOnly)
+				.Select(f => { var v = f.GetValue(null); return (f, v, v is ICollection c && c.Count == 0); }).ToArray();
+			foreach (var (f, v, empty) in firstStatics)
+			{
+				f.SetValue(null, v);
+				if (empty) { (v as IList)?.Clear(); (v as IDictionary)?.Clear(); }
+			}
 		}
 
 		static string downloaded;

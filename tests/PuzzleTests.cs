@@ -101,9 +101,7 @@ namespace Tests
 		public void ResultShowsScoresRaisesOrbLevelsAndEveryThirdReturnShowsAnAd()
 		{
 			const string r = "UI/Parents/PuzzleResult";
-			PuzzleResultManager._score = 25000;   // what the round hands over
-			PuzzleResultManager._combo = 12;
-			Game.StartAt("PuzzleResult");
+			Game.StartAt("PuzzleResult", s => { PuzzleResultManager._score = 25000; PuzzleResultManager._combo = 12; });   // what the round hands over
 			var skip = GameObject.Find(r + "/SkipButton");
 			Assert.True(Game.Until(() => !skip.activeSelf, 30));
 			Assert.Equal(new[] { "25,000", "12", "250pt", "25,000", "25,000" },

@@ -124,15 +124,20 @@ namespace UnityEngine
 	internal static class Network
 	{
 		internal static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
-		static readonly List<Task> pending = new List<Task>();
-		internal static void Add(Task t) { lock (pending) pending.Add(t); }
-		/// <summary>The frame loop waits for replies, so the network looks instant in frame time.</summary>
+		static readonly List<Func<Task>> pending = new List<Func<Task>>();
+		internal static void Add(Func<Task> fetch) { pending.Add(fetch); }
+		/// <summary>
+		/// Requests go out when the next frame starts, one at a time in the order they were made, and the frame
+		/// waits for each reply: the network looks instant in frame time, and between frames what the server got
+		/// does not depend on thread timing.
+		/// </summary>
 		internal static void WaitPending()
 		{
-			Task[] tasks;
-			lock (pending) { tasks = pending.ToArray(); pending.Clear(); }
-			if (tasks.Length > 0) Task.WaitAll(tasks, TimeSpan.FromSeconds(30));
+			var fetches = pending.ToArray();
+			pending.Clear();
+			foreach (var fetch in fetches) fetch().Wait(TimeSpan.FromSeconds(30));
 		}
+		internal static void Reset() { pending.Clear(); }
 	}
 
 	/// <summary>WWW over HttpClient (GET, or POST when there is a body) and file://.</summary>
@@ -150,7 +155,7 @@ namespace UnityEngine
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
-			Network.Add(Task.Run(() => Fetch(postData, headers)));
+			Network.Add(() => Task.Run(() => Fetch(postData, headers)));
 		}
 
 		async Task Fetch(byte[] postData, Dictionary<string, string> headers)

@@ -192,6 +192,7 @@ namespace UnityEngine
 	public static class Physics2D
 	{
 		static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
+		internal static void Reset() { touching.Clear(); }
 
 		internal static bool Overlaps(Collider2D a, Collider2D b)
 		{

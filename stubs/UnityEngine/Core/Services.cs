@@ -179,6 +179,10 @@ namespace UnityEngine
 		{
 			if (randomSeed.HasValue) Random.Seed(randomSeed.Value);
 			Engine.Reset();
+			Network.Reset();
+			Physics2D.Reset();
+			UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.Reset();
+			Purchasing.StandInStore.Reset();
 			Resources.loaded.Clear();
 			PlayerPrefs.Unload();
 			Time.Reset();

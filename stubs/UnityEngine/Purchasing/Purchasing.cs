@@ -116,6 +116,7 @@ namespace UnityEngine.Purchasing
 
         // Test hook: the next InitiatePurchase is paid, with this receipt.
         public static void NextPurchasePaid(string receipt) => nextReceipt = receipt;
+        internal static void Reset() { nextReceipt = null; Confirmed.Clear(); }
 
         readonly IStoreListener listener;
         public ProductCollection products { get; }

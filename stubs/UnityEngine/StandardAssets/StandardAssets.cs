@@ -19,5 +19,6 @@ namespace UnityStandardAssets.CrossPlatformInput
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         public static float GetAxisRaw(string name) => axes.TryGetValue(name, out var v) ? v : 0f;
         public static void SetAxis(string name, float value) => axes[name] = value;
+        internal static void Reset() => axes.Clear();
     }
 }
