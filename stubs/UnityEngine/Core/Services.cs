@@ -45,7 +45,7 @@ namespace UnityEngine
 		public static string dataPath { get { return persistentDataPath; } }
 		public static string streamingAssetsPath { get { return Path.Combine(persistentDataPath, "StreamingAssets"); } }
 		public static string version = "1.0.0";
-		public static string bundleIdentifier = "com.example.oyaji";
+		public static string bundleIdentifier = "com.example.game";
 		public static string identifier { get { return bundleIdentifier; } }
 		public static RuntimePlatform platform = RuntimePlatform.Android;
 		public static bool isMobilePlatform = true, isEditor = false, isPlaying = true, runInBackground;
