@@ -320,6 +320,76 @@ namespace Tests
 			Assert.Empty(Host.Exceptions);
 		}
 
+		/// <summary>A stage with only `item` in the deck (on the map stage if `map`), its slot selected into the centre.</summary>
+		static string Equip(int item, Action<GameServer.Server> setUp = null, bool map = false)
+		{
+			Assert.Empty(Host.Exceptions);   // none on the stage before
+			ToStage(0, s => { s.State["new_user"]["deck"]["item_id"] = item; setUp?.Invoke(s); }, map);
+			Started();
+			Game.Run("tap " + O + "/WeaponInventory/Item_1");
+			return O + "/WeaponInventory/Item_1";
+		}
+		static string Uses(string slot) { return GameObject.Find(slot + "/CaptureCnt/Num2").GetComponent<Image>().sprite.name; }
+
+		[Fact]
+		public void ItemSkillsFillTheGaugeThrowFormationsWipePaintBreakAddTimeMagnetAndStopAllAndGiveExp()
+		{
+			var slot = Equip(4);
+			var gauge = MainManager.GetMainManager()._getGauge;
+			Game.Run("tap " + slot);
+			Assert.True(gauge.fillAmount == 1 && Active(O + "/Gauge") && Active(slot + "/SkillActivate") && !Btn(slot).interactable);
+			Assert.True(Game.Until(() => !Active(O + "/Gauge"), 6f) && gauge.fillAmount == 0);
+			Assert.True(Game.Until(() => Btn(slot).interactable, 21f));
+			slot = Equip(5);
+			var cursor = GameObject.Find("scrMapBG/Map/Corsor").transform;
+			Assert.Equal(new[] { 125f, 400, -125, -400 }, cursor.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.localPosition.x));
+			Game.Run("tap " + slot);
+			Assert.Equal(4, GameObject.Find("scrMapBG/Map").GetComponentsInChildren<NetController>().Length);
+			slot = Equip(8, s => Missions(s, 1));
+			var paint = GameObject.Find(O + "/DamageView").transform;
+			Func<float> hp = () => Enumerable.Range(0, 5).Sum(i => GameObject.Find(O + "/HP/Heart" + i + "/Fill").GetComponent<Image>().fillAmount);
+			Assert.True(Game.Until(() => paint.childCount > 0, 60f) && hp() < 5);
+			Game.Run("tap " + slot);
+			Host.Frame();
+			Assert.Equal((0, 5f), (paint.childCount, hp()));
+			slot = Equip(9);
+			Aim(Spawned<ObjectManager>()[0].transform);
+			Game.Run("tap " + slot);
+			Assert.Equal("1", Text(O + "/Score"));
+			Assert.True(Game.Until(() => Spawned<ObjectManager>().Length == 1, 1f) && Btn(slot).interactable);
+			slot = Equip(10);
+			float left = Timer();
+			Game.Run("tap " + slot);
+			Host.Frame();
+			Assert.Equal(left + 30, Timer(), 0);
+			Host.RunSeconds(11f);
+			Assert.False(Btn(slot).interactable);
+			slot = Equip(11);
+			Game.Run("tap " + slot);
+			Assert.Equal("item_magnet_0", GameObject.Find("scrMapBG/Map/Net").GetComponentInChildren<SpriteRenderer>()?.sprite?.name);
+			Assert.Equal(CommonConst.NUM_MST[2], Uses(slot));
+			slot = Equip(12);
+			Game.Run("tap " + slot);
+			Assert.Equal(CommonConst.NUM_MST[2], Uses(slot));
+			Host.Frame();
+			var mobs = Spawned<MobController>().Select(m => m.transform.localPosition).ToArray();
+			Host.RunSeconds(4.5f);
+			Assert.Equal(mobs, Spawned<MobController>().Select(m => m.transform.localPosition));
+			Assert.True(Game.Until(() => !mobs.SequenceEqual(Spawned<MobController>().Select(m => m.transform.localPosition)), 3f));
+			foreach (var item in new[] { 6, 7 })
+			{
+				slot = Equip(item, null, true);
+				Assert.True(Active(slot + "/SkillActivate") && !Btn(slot).interactable);
+				Aim(Spawned<ObjectManager>()[0].transform);
+				for (int i = 0; i < 12; i++) Game.Run($"tap {O}/Launcher/btnObjectBreak");
+				Game.Run($"tap {O}/GameEnd/Button");
+				Ok();
+				Assert.True(Game.Until(() => Game.Sent("result_results").Length > 0));
+				Assert.Equal("2", Game.Sent("result_results")[0]["exp"]);
+			}
+			Assert.Empty(Host.Exceptions);
+		}
+
 		/// <summary>Retires from the stage: the mission-failed pop-up; its retry asks to spend girly.</summary>
 		static void RetireAndRetry(int girly)
 		{
