@@ -134,6 +134,8 @@ public partial class Server
 
     // Helpers for handlers: JSON values as int/bool/string whatever their JSON kind.
     internal static int I(JsonNode n) => n == null ? 0 : (int)double.Parse(n.ToString(), CultureInfo.InvariantCulture);
+    /// <summary>A form field as a number (0 when absent).</summary>
+    internal static int FormInt(Request r, string key) => I(JsonValue.Create(r[key]));
     internal static bool B(JsonNode n) => n != null && n.ToString() is "true" or "1";
     internal static string Rand(int length, string chars = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789")
         => new(Enumerable.Range(0, length).Select(_ => chars[Random.Shared.Next(chars.Length)]).ToArray());

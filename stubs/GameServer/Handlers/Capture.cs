@@ -10,7 +10,6 @@ namespace GameServer;
 
 public partial class Server
 {
-    static int Num(Request r, string key) => I(JsonValue.Create(r[key]));
     string[] MissionRow(string id, bool isEvent) => Master(isEvent ? "EventMissionMaster" : "mission_master").FirstOrDefault(m => m[0] == id) ?? throw new ApiError(400);
     JsonObject Missions(JsonObject u, bool isEvent) => (u[isEvent ? "event_missions" : "missions"] ??= new JsonObject()).AsObject();
     string[] Growth(JsonObject u) => Master("growth_master").First(g => g[1] == I(u["user_data"]["rank"]).ToString());
@@ -47,8 +46,8 @@ public partial class Server
     object deck_deckupdate(Request r)
     {
         var u = User(r);
-        if (Num(r, "cost") > int.Parse(Growth(u)[2])) throw new ApiError(400);
-        foreach (var k in new[] { "oyaji1", "oyaji2", "oyaji3", "item_id", "net_skin" }) u["deck"][k] = Num(r, k);
+        if (FormInt(r, "cost") > int.Parse(Growth(u)[2])) throw new ApiError(400);
+        foreach (var k in new[] { "oyaji1", "oyaji2", "oyaji3", "item_id", "net_skin" }) u["deck"][k] = FormInt(r, k);
         return null;
     }
 
@@ -115,15 +114,15 @@ public partial class Server
                 }
                 for (int i = 0; key == "obj" && i < n; i++) { reward.Add(new JsonObject { ["category"] = 0, ["item_id"] = id }); Give(u, 3, id, 1); }
             }
-        if (Num(r, "item_id") is var item and > 0) Give(u, 2, item, -1);
-        int oldRank = I(d["rank"]), exp = I(d["total_exp"]) + Num(r, "exp");
+        if (FormInt(r, "item_id") is var item and > 0) Give(u, 2, item, -1);
+        int oldRank = I(d["rank"]), exp = I(d["total_exp"]) + FormInt(r, "exp");
         d["total_exp"] = exp; d["money"] = I(d["money"]) + money;
         d["rank"] = Master("growth_master").Where(g => exp >= int.Parse(g[3])).Max(g => int.Parse(g[1]));
         string pt = isEvent ? "eranking_pt" : "ranking_pt";
         u[pt] = I(u[pt]) + points;
         return new
         {
-            complete_result = 0, get_exp = Num(r, "exp"), get_money = money, old_rank = oldRank, new_rank = d["rank"],
+            complete_result = 0, get_exp = FormInt(r, "exp"), get_money = money, old_rank = oldRank, new_rank = d["rank"],
             total_exp = exp, total_money = d["money"], ranking_pt = isEvent ? 0 : points, eranking_pt = isEvent ? points : 0, reward,
         };
     }

@@ -13,7 +13,6 @@ public partial class Server
 {
     static readonly string[] Rares = ["N", "R", "SR", "UR"];
     string[] OrbRow(int id) => Master("Puzzle_OrbMaster").First(m => m[0] == id.ToString());
-    static int FormInt(Request r, string key) => I(JsonValue.Create(r[key]));
     static JsonNode Held(JsonObject u, string list, string key, int id) => (u[list] ??= new JsonArray()).AsArray().FirstOrDefault(x => I(x[key]) == id);
     static int[] Slate(JsonObject u) => u["slate"].AsArray().Select(I).ToArray();
     /// <summary>An owned orb's score: the master's base score plus 10 per plus.</summary>

@@ -227,8 +227,7 @@ namespace UnityEngine
 				}
 			}
 			finally { building = null; }
-			foreach (var c in made.OfType<MonoBehaviour>().ToArray())
-				if (c.gameObject.activeInHierarchy) Wake(c);
+			Awaken(made);
 			if (!first)
 				foreach (var mb in Behaviours()) Messages.Send(mb, "OnLevelWasLoaded", activeSceneIndex, true);
 		}
@@ -297,17 +296,13 @@ namespace UnityEngine
 		/// <summary>A blank asset (Sprite, AudioClip, prefab GameObject, ...) of the asked type and name.</summary>
 		internal static Object Blank(Type t, string name, Action<GameObject> prefab = null)
 		{
-			if (prefab != null)
+			if (prefab != null || t == typeof(GameObject) || t == typeof(Object) || typeof(Component).IsAssignableFrom(t))
 			{
 				var asset = new GameObject(name, true) { isBlank = true, isAsset = true };
-				prefab(asset);
-				return t == typeof(GameObject) || t == typeof(Object) ? asset : (Object)asset.GetComponent(t);
-			}
-			if (t == typeof(GameObject) || t == typeof(Object)) return new GameObject(name, true) { isBlank = true, isAsset = true };
-			if (typeof(Component).IsAssignableFrom(t))
-			{
-				var go = new GameObject(name, true) { isBlank = true, isAsset = true };
-				return typeof(Transform).IsAssignableFrom(t) ? go.transform : Engine.Attach(go, t);
+				prefab?.Invoke(asset);
+				if (t == typeof(GameObject) || t == typeof(Object)) return asset;
+				if (prefab != null) return asset.GetComponent(t);
+				return typeof(Transform).IsAssignableFrom(t) ? asset.transform : Engine.Attach(asset, t);
 			}
 			var o = (Object)Activator.CreateInstance(t, true);
 			o.name = name;

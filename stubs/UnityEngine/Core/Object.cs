@@ -129,7 +129,9 @@ namespace UnityEngine
 		public T[] GetComponents<T>()
 		{
 			var found = components.OfType<T>().ToArray();
-			return found.Length == 0 && isBlank && GetComponent<T>() != null ? new[] { GetComponent<T>() } : found;
+			if (found.Length > 0 || !isBlank) return found;
+			var answer = GetComponent<T>();
+			return answer != null ? new[] { answer } : found;
 		}
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive)
