@@ -1,5 +1,6 @@
 // The start: sets up the engine stand-in, registers the scene list, loads a scene and runs frames,
-// reading commands (Commands) from standard input until EOF or "quit".
+// reading commands (Commands) from standard input until EOF, "quit" or Application.Quit; PlayerPrefs are saved
+// at the end, as the application saves them when it quits.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -25,8 +26,9 @@ namespace Player
 			Host.LoadScene(scene);
 			Host.RunSeconds(seconds);
 			string line;
-			while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+			while (!Host.QuitRequested && (line = Console.ReadLine()) != null && line.Trim() != "quit")
 				Console.Write(Commands.Run(line));
+			PlayerPrefs.Save();
 		}
 	}
 
@@ -44,7 +46,7 @@ namespace Player
 			GameObject target = null;
 			if (words.Length > 1 && words[0] != "wait")
 			{
-				target = GameObject.Find(words[1]);
+				target = Find(words[1]);
 				if (target == null) return "not found: " + words[1] + "\n";
 			}
 			switch (words[0])
@@ -80,8 +82,18 @@ namespace Player
 					Bubble(target, drag, ExecuteEvents.endDragHandler);
 					Bubble(target, drag, ExecuteEvents.pointerUpHandler);
 					break;
+				case "hold" when words.Length > 2:
+					var hold = new PointerEventData { position = target.transform.position };
+					Bubble(target, hold, ExecuteEvents.pointerDownHandler);
+					Host.RunSeconds(float.Parse(words[2], CultureInfo.InvariantCulture));
+					Bubble(target, hold, ExecuteEvents.pointerUpHandler);
+					break;
 				case "wait" when words.Length > 1:
 					Host.RunSeconds(float.Parse(words[1], CultureInfo.InvariantCulture));
+					break;
+				case "look" when target != null:
+					foreach (var go in Tree(target).Where(g => g.activeInHierarchy))
+						output.Append("object ").Append(Host.PathOf(go)).Append(string.Format(CultureInfo.InvariantCulture, " ({0:0.#}, {1:0.#})\n", go.transform.position.x, go.transform.position.y));
 					break;
 				case "look":
 					output.Append("scene ").Append(Host.ActiveScene).Append('\n');
@@ -97,6 +109,26 @@ namespace Player
 					return "unknown command: " + line + "\n";
 			}
 			return output.ToString();
+		}
+
+		/// <summary>GameObject.Find, where a step may carry an index: Name[2] is the third active object of that name there.</summary>
+		static GameObject Find(string path)
+		{
+			var steps = path.Split('/');
+			int first = Array.FindIndex(steps, s => s.EndsWith("]"));
+			if (first < 0) return GameObject.Find(path);
+			var go = first == 0 ? null : GameObject.Find(string.Join("/", steps, 0, first));
+			if (first > 0 && go == null) return null;
+			foreach (var step in steps.Skip(first))
+			{
+				int open = step.EndsWith("]") ? step.LastIndexOf('[') : step.Length;
+				string name = step.Substring(0, open);
+				int index = open < step.Length ? int.Parse(step.Substring(open + 1, step.Length - open - 2), CultureInfo.InvariantCulture) : 0;
+				var candidates = go == null ? Host.AllObjects().Where(g => g.transform.parent == null) : go.transform.Cast<Transform>().Select(t => t.gameObject);
+				go = candidates.Where(g => g.activeInHierarchy && g.name == name).ElementAtOrDefault(index);
+				if (go == null) return null;
+			}
+			return go;
 		}
 
 		/// <summary>The object and its children, depth first in sibling order.</summary>

@@ -141,8 +141,8 @@ namespace Player
 				go.transform.localScale = new Vector3(100, 100, 1);
 			});
 			Host.RegisterPrefab("Prefab/UI/Main/GameClear", go => Animations(go, 4));
-			Host.RegisterPrefab("Prefab/UI/Main/MissionFailed", go => Animations(go, 7));
-			Host.RegisterPrefab("Prefab/UI/Main/GameOver", go => Animations(go, 7));
+			Host.RegisterPrefab("Prefab/UI/Main/MissionFailed", go => { Animations(go, 7); Goes(go.transform.FindChild("BtnBack").gameObject, Common.BaseBtnController.SCENES.MISSION); });
+			Host.RegisterPrefab("Prefab/UI/Main/GameOver", go => { Animations(go, 7); Goes(go.transform.FindChild("BtnBack").gameObject, Common.BaseBtnController.SCENES.MAPSELECT); });
 		}
 
 		static void MainScene()
@@ -161,6 +161,7 @@ namespace Player
 			Box(G("scrMapBG/View"), "ViewLayer", Screen.width, Screen.height);
 			Add<Canvas>(o);
 			Rect(o, Screen.width, Screen.height);
+			Add<UnityStandardAssets.CrossPlatformInput.Joystick>(o + "/JoyStick");
 			Tap(o + "/MenuBtn", () => main.GamePause(true));
 			Trigger(o + "/btnShield", main.swichShield);
 			var slots = Enumerable.Range(0, 5).Select(i =>

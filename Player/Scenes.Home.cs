@@ -25,6 +25,7 @@ namespace Player
 			const string p = "UI/Parent";
 			var mask = B(p + "/Mask", false);
 			var etc = Add<EtcMenuManager>(p + "/EtcMenu");
+			Nav(p + "/EtcMenu/Tutorial_Btn", SCENES.TUTORIAL);
 			// The Infomation button opens the in-app web view on the game's news page, CommonConst.NEWS_URL (the setting
 			// OYAJI_INFO_URL points it elsewhere).
 			var web = Add<GotoWebView>(p + "/InfomationPopUp", false);
@@ -114,11 +115,20 @@ namespace Player
 		static void HomePrefabs()
 		{
 			Host.RegisterPrefab("Prefab/UI/Common/FiveAdObject", go => go.AddComponent<FiveCTR>());
-			// An oyaji of the mansion (HomeManager._oyajiObj): its speech balloon is hidden until it talks.
+			// An oyaji of the mansion (HomeManager._oyajiObj): its speech balloon is hidden until it talks; pointer down
+			// and up reach it through an EventTrigger (a tap talks, a hold opens the detail pop-up).
 			Host.RegisterPrefab("Prefab/UI/Home/HomeOyaji", go =>
 			{
-				Move(go.AddComponent<HomeOyajiController>(), "_balloon", "_balloonImg", "_tweetText");
+				var oyaji = go.AddComponent<HomeOyajiController>();
+				Move(oyaji, "_balloon", "_balloonImg", "_tweetText");
 				go.transform.FindChild("_balloon").gameObject.SetActive(false);
+				var trigger = go.AddComponent<EventTrigger>();
+				foreach (var (id, call) in new (EventTriggerType, UnityAction)[] { (EventTriggerType.PointerDown, oyaji.OyajiPointerDown), (EventTriggerType.PointerUp, oyaji.OyajiPointerUp) })
+				{
+					var entry = new EventTrigger.Entry { eventID = id };
+					UnityEventTools.AddVoidPersistentListener(entry.callback, call);
+					trigger.triggers.Add(entry);
+				}
 			});
 			// The item that drops onto a fed oyaji (DetailPopUpManager._itemObj).
 			Host.RegisterPrefab("Prefab/UI/Home/FavoriteItem", go => go.AddComponent<ItemManager>());

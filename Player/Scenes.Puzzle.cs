@@ -47,7 +47,7 @@ namespace Player
 				"_submitBtn", B(b + "/OyajiDetail/SubmitButton"), "_submitBtnTxt", B(b + "/OyajiDetail/SubmitButton/Text"),
 				"_inputFloor", B(b + "/OyajiDetail/Floor"), "_perfectionRate", B(b + "/Perfection/Rate"));
 			made[b + "/OyajiDetail/Floor"].GetComponent<Dropdown>().onValueChanged.AddListener(_ => book.ChangeFloor());
-			var tut = Add<PictureBookTutorialManager>("UI/TutorialManager");
+			var tut = Set(Add<PictureBookTutorialManager>("UI/TutorialManager"), "_goToHomeBtn", Nav(b + "/HomeButton", SCENES.HOME));
 			tut.enabled = false;
 		}
 
@@ -62,6 +62,8 @@ namespace Player
 				"_overlayUI", G("OverlayUI"), "_scrollMng", Add<ScrollManager>(m + "/Ranking"),
 				"_rewardBtn", Tap(m + "/RewardButton", mini.ShowAchievementRewardPop), "_pageTxt", B(m + "/Ranking/Page"),
 				"_leftBtn", Tap(m + "/Ranking/LeftButton", () => mini.PageFeed(1)), "_rightBtn", Tap(m + "/Ranking/RightButton", () => mini.PageFeed(-1)));
+			Nav(m + "/PuzzleButton", SCENES.PUZZLE_START);
+			Nav(m + "/ShopButton", SCENES.MINI_GAME_SHOP);
 		}
 
 		static void PuzzleGameStart()
@@ -84,11 +86,11 @@ namespace Player
 				made[s + "/Items/Frame" + i + "/isSelect"].SetActive(false);
 				made[s + "/Items/Frame" + i + "/frame"].SetActive(false);
 			}
-			Tap(s + "/ReturnButton", start.ReturnButton);
+			Goes(Tap(s + "/ReturnButton", start.ReturnButton), SCENES.MINI_GAME);
 			Tap(s + "/StartButton", start.StartButton);
 			Set(start, "_staminaUsePlayBtn", Tap(s + "/StartPopUp/StaminaButton", () => start.UseNumCheck(0)),
 				"_goldUsePlayBtn", Tap(s + "/StartPopUp/GoldButton", () => start.UseNumCheck(1)), "_gameStartMsg", B(s + "/StartPopUp/Message"));
-			Tap(s + "/OrbSetButton", start.OrbSetButton);
+			Goes(Tap(s + "/OrbSetButton", start.OrbSetButton), SCENES.ORB_SET);
 		}
 
 		static void Puzzle()
@@ -158,8 +160,9 @@ namespace Player
 			Set(result, "_rankOnj", N(r + "/Ranking/Rank", 3), "_rank", Enumerable.Range(0, 3).Select(i => Data(Nested(t, "Ranking"), r + "/Ranking/Rank" + i)).ToArray(),
 				"_orbItem", Enumerable.Range(0, 5).Select(i => Data(Nested(t, "OrbClass"), r + "/Orbs/Orb" + i, "orbId", -1)).ToArray(),
 				"_scrollMng", Add<ScrollManager>(r + "/Ranking"), "_newRecode", B(r + "/NewRecord", false));
-			Tap(r + "/RetryButton", result.RetryButton);
-			Set(result, "_returnBtn", Tap(r + "/ReturnButton", result.RetuneButton), "_skipButton", Tap(r + "/SkipButton", result.SkipButton));
+			Goes(Tap(r + "/RetryButton", result.RetryButton), SCENES.PUZZLE);
+			Goes(Tap(r + "/RetuneButton", result.RetuneButton), SCENES.ORB_SET);
+			Set(result, "_returnBtn", B(r + "/ReturnButton"), "_skipButton", Tap(r + "/SkipButton", result.SkipButton));
 		}
 
 		static void MiniGameShop()
@@ -177,6 +180,7 @@ namespace Player
 			page.onPageChange.AddListener(shop.OnPageButton);
 			Set(shop, "tabList", tabs, "pageController", page, "listParent", B(s + "/ScrollView/Viewport/Content").transform,
 				"prefabListObject", Resources.Load<GameObject>("Prefab/UI/Shop/ShopElement"));
+			Nav(s + "/ReturnButton", SCENES.PUZZLE_START);
 		}
 
 		/// <summary>What the puzzle and ranking prefabs held that the game relies on.</summary>

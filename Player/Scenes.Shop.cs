@@ -117,5 +117,12 @@ namespace Player
 				"_yajirushi01", B(g + "/Room/yajirushi1", false), "_yajirushi02", arrow2, "_rotateText", rotate,
 				"_cardBoard", B(g + "/CardBoard", false), "_gachaObj", B(g + "/GachaObj", false));
 		}
+
+		/// <summary>The draw's result: no script of its own here, only its way back to the list.</summary>
+		static void GachaResult()
+		{
+			Ui();
+			Nav("UI/GachaResult/ReturnButton", SCENES.GACHA_LIST);
+		}
 	}
 }

@@ -1,8 +1,9 @@
 // Stand-in for Unity's Standard Assets the game uses: BloomOptimized (an image effect; nothing is rendered,
-// it holds the intensity the game animates) and CrossPlatformInputManager (virtual axes; the start or a
-// test sets them with SetAxis, unset axes read 0).
+// it holds the intensity the game animates), CrossPlatformInputManager (virtual axes; unset axes read 0) and
+// the on-screen Joystick that sets them while it is dragged.
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace UnityStandardAssets.ImageEffects
 {
@@ -20,5 +21,26 @@ namespace UnityStandardAssets.CrossPlatformInput
         public static float GetAxisRaw(string name) => axes.TryGetValue(name, out var v) ? v : 0f;
         public static void SetAxis(string name, float value) => axes[name] = value;
         internal static void Reset() => axes.Clear();
+    }
+
+    /// <summary>An on-screen stick: a drag sets both axes from its offset (MovementRange is full tilt), release sets them to 0.</summary>
+    public class Joystick : MonoBehaviour, IDragHandler, IPointerUpHandler
+    {
+        public int MovementRange = 100;
+        public string horizontalAxisName = "Horizontal";
+        public string verticalAxisName = "Vertical";
+
+        public void OnDrag(PointerEventData data)
+        {
+            var offset = data.position - (Vector2)transform.position;
+            CrossPlatformInputManager.SetAxis(horizontalAxisName, Mathf.Clamp(offset.x, -MovementRange, MovementRange) / MovementRange);
+            CrossPlatformInputManager.SetAxis(verticalAxisName, Mathf.Clamp(offset.y, -MovementRange, MovementRange) / MovementRange);
+        }
+
+        public void OnPointerUp(PointerEventData data)
+        {
+            CrossPlatformInputManager.SetAxis(horizontalAxisName, 0f);
+            CrossPlatformInputManager.SetAxis(verticalAxisName, 0f);
+        }
     }
 }

@@ -29,18 +29,18 @@ namespace UnityEngine.Events
 		}
 		public void RemoveAllListeners() { calls.Clear(); }
 
-		// Persistent calls are serialized (target, method name, a string argument set in the inspector or none), so
-		// Instantiate copies them with targets remapped.
-		[Serializable] private class PersistentCall { public Object target; public string method, argument; }
+		// Persistent calls are serialized (target, method name, a string argument set in the inspector, or none, or no
+		// arguments at all for a void method), so Instantiate copies them with targets remapped.
+		[Serializable] private class PersistentCall { public Object target; public string method, argument; public bool isVoid; }
 		[SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
-		internal void AddPersistentCall(Delegate call, string argument = null) { m_PersistentCalls.Add(new PersistentCall { target = (Object)call.Target, method = call.Method.Name, argument = argument }); }
+		internal void AddPersistentCall(Delegate call, string argument = null, bool isVoid = false) { m_PersistentCalls.Add(new PersistentCall { target = (Object)call.Target, method = call.Method.Name, argument = argument, isVoid = isVoid }); }
 		public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
 		// Persistent calls run before runtime listeners, as in Unity.
 		protected void InvokePersistent(params object[] args)
 		{
 			foreach (var p in m_PersistentCalls.ToArray())
 			{
-				var a = p.argument != null ? new object[] { p.argument } : args;
+				var a = p.argument != null ? new object[] { p.argument } : p.isVoid ? new object[0] : args;
 				if (p.target != null)
 					p.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
 						.First(m => m.Name == p.method && m.GetParameters().Length == a.Length).Invoke(p.target, a);
@@ -83,6 +83,7 @@ namespace UnityEditor.Events
 		public static void AddPersistentListener(UnityEvent e, UnityAction call) { e.AddPersistentCall(call); }
 		public static void AddPersistentListener<T0>(UnityEvent<T0> e, UnityAction<T0> call) { e.AddPersistentCall(call); }
 		public static void AddPersistentListener<T0, T1>(UnityEvent<T0, T1> e, UnityAction<T0, T1> call) { e.AddPersistentCall(call); }
+		public static void AddVoidPersistentListener(UnityEventBase e, UnityAction call) { e.AddPersistentCall(call, isVoid: true); }
 		public static void AddStringPersistentListener(UnityEventBase e, UnityAction<string> call, string argument) { e.AddPersistentCall(call, argument); }
 	}
 }
