@@ -159,11 +159,11 @@ namespace Tests
 		[Fact]
 		public void DeckKeepsWithinTheCostAndDepartsToTheStage()
 		{
-			ToMission(s => Owns(s, 1, 2, 3));
+			ToMission(s => Owns(s, 0, 1, 2));
 			PlayerPrefs.SetInt("user_item_tutorial", 5);
 			Game.Run($"tap {Card(0)}/Content/Receipt/Button");
-			Assert.True(Game.Until(() => Active(D + "/OyajiList/3")));
-			foreach (var id in new[] { 1, 2, 3 }) Game.Run($"tap {D}/OyajiList/{id}");
+			Assert.True(Game.Until(() => Active(D + "/OyajiList/2")));
+			foreach (var id in new[] { 0, 1, 2 }) Game.Run($"tap {D}/OyajiList/{id}");
 			Assert.Contains("6 / 3", Game.Texts());
 			Game.Run($"tap {D}/OKButton");
 			Assert.Contains(MsgConst.CAUTION_MSG[12], Game.Texts());
@@ -178,8 +178,8 @@ namespace Tests
 			Game.Run($"tap {D}/GoToMapPopup/OKButton");
 			Assert.True(Game.Until(() => Host.ActiveScene == "Main" && Game.Sent("main_maingamedata").Length > 0));
 			var deck = Game.Sent("deck_deckupdate").Single();
-			Assert.Equal(("3", "1", "2", "-1", "2", "1"), (deck["cost"], deck["oyaji1"], deck["oyaji2"], deck["oyaji3"], deck["item_id"], deck["net_skin"]));
-			Assert.Equal("[{\"oyaji_id\":1}]", Game.Sent("update_downnewflag").Single()["oyaji"]);
+			Assert.Equal(("3", "0", "1", "-1", "2", "1"), (deck["cost"], deck["oyaji1"], deck["oyaji2"], deck["oyaji3"], deck["item_id"], deck["net_skin"]));
+			Assert.Equal("[{\"oyaji_id\":0}]", Game.Sent("update_downnewflag").Single()["oyaji"]);
 			Assert.True(Active(O + "/WeaponInventory/Item_3") && !Active(O + "/WeaponInventory/Item_4"));
 			Assert.Empty(Host.Exceptions);
 		}
@@ -197,7 +197,7 @@ namespace Tests
 		public void StageSpawnsItsDataCountsDownAndFailsAtTimeUp()
 		{
 			ToStage();
-			Assert.Equal(new[] { 1, 2, 3 }, Spawned<OyajiController>().Select(o => o._getOyajiData.id).OrderBy(i => i));
+			Assert.Equal(new[] { 0, 1, 2 }, Spawned<OyajiController>().Select(o => o._getOyajiData.id).OrderBy(i => i));
 			Assert.Equal(2, Spawned<MobController>().Length);
 			Assert.Equal(2, Spawned<ObjectManager>().Length);
 			Assert.True(Game.Until(() => Active(O + "/CountDown"), 1f) && Timer() == 180);
@@ -226,7 +226,7 @@ namespace Tests
 			Assert.True(Active(Net + "/CoolTime") && !Btn(Net).interactable);
 			Assert.True(Game.Until(() => mob == null, 2f));
 			Assert.True(Game.Until(() => !Active(Net + "/CoolTime"), 10f));
-			var oyaji = Spawned<OyajiController>().First(o => o._getOyajiData.id == 1);
+			var oyaji = Spawned<OyajiController>().First(o => o._getOyajiData.id == 0);
 			var left = GameObject.Find(O + "/CaptureInfo/Num2").GetComponent<Image>();
 			Assert.Equal(CommonConst.NUM_MST[1], left.sprite.name);
 			Throw(oyaji);
@@ -236,7 +236,7 @@ namespace Tests
 			Assert.True(Game.Until(() => Host.ActiveScene == "Result"));
 			var result = Game.Sent("result_results").Single();
 			Assert.Equal("10", result["exp"]);
-			Assert.Contains("{\"oyaji_id\":1,\"oyaji_num\":1}", result["oyaji_info"]);
+			Assert.Contains("{\"oyaji_id\":0,\"oyaji_num\":1}", result["oyaji_info"]);
 			Assert.Contains("mob_num", result["mob_info"]);
 			Assert.Single(Game.Sent("mission_newmissionreward"));
 			Assert.True(Game.Until(() => Game.Texts().Contains("クリア報酬をプレゼントBOXに\n送りました。"), 20f));
@@ -294,8 +294,8 @@ namespace Tests
 		{
 			ToStage(0, s =>
 			{
-				Owns(s, 1, 2);
-				foreach (var (k, v) in new[] { ("oyaji1", 1), ("oyaji2", 2), ("item_id", 3) }) s.State["new_user"]["deck"][k] = v;
+				Owns(s, 0, 1);
+				foreach (var (k, v) in new[] { ("oyaji1", 0), ("oyaji2", 1), ("item_id", 3) }) s.State["new_user"]["deck"][k] = v;
 			});
 			Started();
 			const string slow = O + "/WeaponInventory/Item_1", wide = O + "/WeaponInventory/Item_2", lucky = O + "/WeaponInventory/Item_3";
@@ -435,7 +435,7 @@ namespace Tests
 		[Fact]
 		public void MapResultCountsGoldWithTheBonusExpAndTheDropThenShowsTheThirdAdBeforeGoingOn()
 		{
-			ToStage(0, s => { Owns(s, 3); s.State["new_user"]["deck"]["oyaji1"] = 3; }, map: true);
+			ToStage(0, s => { Owns(s, 2); s.State["new_user"]["deck"]["oyaji1"] = 2; }, map: true);
 			Started();
 			Aim(Spawned<ObjectManager>()[0].transform);
 			for (int i = 0; i < 12; i++) Game.Run($"tap {O}/Launcher/btnObjectBreak");
@@ -516,7 +516,7 @@ namespace Tests
 			Aim(Spawned<OyajiController>().OrderBy(o => (o.transform.position - cursor.position).magnitude).Last().transform);
 			Ok();
 			Ok();
-			var target = Spawned<OyajiController>().First(o => o._getOyajiData.id == 1).transform;
+			var target = Spawned<OyajiController>().First(o => o._getOyajiData.id == 0).transform;
 			Throw(Spawned<OyajiController>().Where(o => o.transform != target).OrderBy(o => (o.transform.position - target.position).magnitude).Last());
 			Ok();
 			Flagged("2", "3");

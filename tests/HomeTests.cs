@@ -13,8 +13,8 @@ namespace Tests
 	{
 		const string H = "UI/Parents/MotherObjct_Home", P = H + "/PopUpGroupObject", M = H + "/Mansion", Box = "UI/Parents/PresentBox", Etc = "UI/Parent";
 
-		/// <summary>A returning player (tutorial done, today's login bonus taken unless asked) with oyaji 1 on floor 1 and
-		/// 2 on floor 2, in scene; Home is waited for until its loading clears. Returns the user on the server.</summary>
+		/// <summary>A returning player (tutorial done, today's login bonus taken unless asked) with oyaji 0 on floor 1 and
+		/// 1 on floor 2, in scene; Home is waited for until its loading clears. Returns the user on the server.</summary>
 		static JsonObject Start(string scene, Action<JsonObject> user = null, bool loginBonus = false)
 		{
 			Game.StartAt(scene, s =>
@@ -23,7 +23,7 @@ namespace Tests
 				u["tutorial"] = 13;
 				u["user_data"]["name"] = "おやじ好き";
 				if (!loginBonus) u["last_login"] = s.Clock().ToString("yyyy-MM-dd");
-				u["oyaji_list_data"] = Json("[{'oyaji_id':1,'hierarchy':1},{'oyaji_id':2,'hierarchy':2}]");
+				u["oyaji_list_data"] = Json("[{'oyaji_id':0,'hierarchy':1},{'oyaji_id':1,'hierarchy':2}]");
 				user?.Invoke(u);
 			});
 			if (!loginBonus) PlayerPrefs.DeleteKey("login_count"); // left on the device by the login that downloaded the data
@@ -56,8 +56,8 @@ namespace Tests
 			Assert.Equal("interior_default", Find<Image>(M + "/1/RoomBG").sprite.name);
 			Assert.Equal("interior_japanese", Find<Image>(M + "/2/RoomBG").sprite.name);
 			Assert.Null(GameObject.Find(M + "/3"));
-			Assert.StartsWith("oyaji_1_", Find<Image>(M + "/1/OyajiSpawnPoint/1").sprite.name);
-			Assert.StartsWith("oyaji_2_", Find<Image>(M + "/2/OyajiSpawnPoint/2").sprite.name);
+			Assert.StartsWith("oyaji_0_", Find<Image>(M + "/1/OyajiSpawnPoint/0").sprite.name);
+			Assert.StartsWith("oyaji_1_", Find<Image>(M + "/2/OyajiSpawnPoint/1").sprite.name);
 			Assert.Null(GameObject.Find("Fade/AnimationObj"));
 			Assert.Empty(Host.Exceptions);
 		}
@@ -138,8 +138,8 @@ namespace Tests
 		[Fact]
 		public void TappingAnOyajiShowsOneOfItsUnlockedLines()
 		{
-			Start("Home", u => u["oyaji_list_data"] = Json("[{'oyaji_id':1,'hierarchy':1,'favorite1_flag':1,'favorite3_flag':1},{'oyaji_id':2,'hierarchy':2}]"));
-			const string oyaji = M + "/1/OyajiSpawnPoint/1";
+			Start("Home", u => u["oyaji_list_data"] = Json("[{'oyaji_id':0,'hierarchy':1,'favorite1_flag':1,'favorite3_flag':1},{'oyaji_id':1,'hierarchy':2}]"));
+			const string oyaji = M + "/1/OyajiSpawnPoint/0";
 			Game.Run("send " + oyaji + " OyajiPointerDown");
 			Game.Run("send " + oyaji + " OyajiPointerUp");
 			Assert.Contains(Text(oyaji + "/_balloon/_tweetText"), new[] { "おつかれさん", "ただいま" });
@@ -162,22 +162,22 @@ namespace Tests
 		[Fact]
 		public void GivingAnItemIsAcceptedHatedOrRefused()
 		{
-			var u = Start("Home", v => v["oyaji_list_data"] = Json("[{'oyaji_id':1,'hierarchy':1},{'oyaji_id':3,'hierarchy':1},{'oyaji_id':4,'hierarchy':2}]"));
-			Feed(M + "/1/OyajiSpawnPoint/1", "サラリーマンおやじ", "ビール");
-			Assert.True(Game.Until(() => GameObject.Find(M + "/1/OyajiSpawnPoint/1/_favoriteEffect") != null));
+			var u = Start("Home", v => v["oyaji_list_data"] = Json("[{'oyaji_id':0,'hierarchy':1},{'oyaji_id':2,'hierarchy':1},{'oyaji_id':3,'hierarchy':2}]"));
+			Feed(M + "/1/OyajiSpawnPoint/0", "サラリーマンおやじ", "ビール");
+			Assert.True(Game.Until(() => GameObject.Find(M + "/1/OyajiSpawnPoint/0/_favoriteEffect") != null));
 			Assert.True(Game.Until(() => GameObject.Find(P + "/Mask") == null && GameObject.Find(P + "/DetailPopUp") == null));
 			Assert.Equal("1", Sent("arrange_itemgrant", "item_id"));
-			Assert.Equal("1", Sent("arrange_itemgrant", "oyaji_id"));
+			Assert.Equal("0", Sent("arrange_itemgrant", "oyaji_id"));
 			Assert.Equal(1, (int)u["oyaji_list_data"][0]["favorite1_flag"]);
 
-			Feed(M + "/1/OyajiSpawnPoint/3", "社長おやじ", "ビール");
-			Assert.True(Game.Until(() => Text(M + "/1/OyajiSpawnPoint/3/_balloon/_tweetText") == "うむ"));
+			Feed(M + "/1/OyajiSpawnPoint/2", "社長おやじ", "ビール");
+			Assert.True(Game.Until(() => Text(M + "/1/OyajiSpawnPoint/2/_balloon/_tweetText") == "うむ"));
 			Ok("このアイテムは好物ではないようだ…");
 			Assert.True(Game.Until(() => GameObject.Find(P + "/Mask") == null));
 
-			Feed(M + "/2/OyajiSpawnPoint/4", "部長おやじ", "ビール");
+			Feed(M + "/2/OyajiSpawnPoint/3", "部長おやじ", "ビール");
 			Ok("このオヤジは既に進化しているようです。");
-			Assert.Equal(new[] { "1", "3", "4" }, Game.Sent("arrange_itemgrant").Select(r => r["oyaji_id"]));
+			Assert.Equal(new[] { "0", "2", "3" }, Game.Sent("arrange_itemgrant").Select(r => r["oyaji_id"]));
 			Assert.Equal(1, (int)u["evolve_list_data"][0]["item_num"]);
 			Assert.Empty(Host.Exceptions);
 		}
@@ -187,15 +187,15 @@ namespace Tests
 		{
 			Start("Home", u =>
 			{
-				u["oyaji_list_data"] = Json("[{'oyaji_id':1,'hierarchy':1,'favorite1_flag':1,'favorite2_flag':1,'favorite3_flag':1,'favorite4_flag':1}]");
+				u["oyaji_list_data"] = Json("[{'oyaji_id':0,'hierarchy':1,'favorite1_flag':1,'favorite2_flag':1,'favorite3_flag':1,'favorite4_flag':1}]");
 				u["evolve_list_data"] = Json("[{'item_id':2,'item_num':1}]");
 			});
-			Feed(M + "/1/OyajiSpawnPoint/1", "サラリーマンおやじ", "焼き鳥");
+			Feed(M + "/1/OyajiSpawnPoint/0", "サラリーマンおやじ", "焼き鳥");
 			Assert.True(Game.Until(() => Host.ActiveScene == "Transform"));
-			Assert.True(Game.Until(() => Find<Image>("UI/TransformScene/TransformManager/OyajiImg")?.sprite?.name == "oyaji_1_evolve"));
-			Assert.True(Game.Until(() => Find<Image>("UI/TransformScene/TransformManager/OyajiImg").sprite.name == "oyaji_4_evolve"));
+			Assert.True(Game.Until(() => Find<Image>("UI/TransformScene/TransformManager/OyajiImg")?.sprite?.name == "oyaji_0_evolve"));
+			Assert.True(Game.Until(() => Find<Image>("UI/TransformScene/TransformManager/OyajiImg").sprite.name == "oyaji_3_evolve"));
 			Ok("サラリーマンおやじが\n部長おやじに変身しました。");
-			Assert.True(Game.Until(() => Host.ActiveScene == "Home" && GameObject.Find(M + "/1/OyajiSpawnPoint/4") != null));
+			Assert.True(Game.Until(() => Host.ActiveScene == "Home" && GameObject.Find(M + "/1/OyajiSpawnPoint/3") != null));
 			Assert.Empty(Host.Exceptions);
 		}
 
@@ -218,8 +218,9 @@ namespace Tests
 			Assert.Equal("11", Sent("userdata_tutorialflag", "tutorial"));
 
 			Start("Home", u => u["tutorial"] = 12);
-			const string oyaji = M + "/1/OyajiSpawnPoint/1";
+			const string oyaji = M + "/1/OyajiSpawnPoint/0";
 			Ok(MsgConst.TUTORIAL_MSG_13[0]);
+			Assert.True(Game.Until(() => GameObject.Find(oyaji + "/Pointer")?.transform.parent.GetComponent<Image>().sprite?.name.StartsWith("oyaji_0_") == true, 2f));   // at oyaji 0 on floor 1
 			Game.Run("send " + oyaji + " OyajiPointerDown");
 			Assert.True(Game.Until(() => GameObject.Find(P + "/DetailPopUp") != null, 3f));
 			Game.Run("send " + oyaji + " OyajiPointerUp");

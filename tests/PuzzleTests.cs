@@ -230,7 +230,7 @@ namespace Tests
 		{
 			const string b = "UI/PictureBook", d = b + "/OyajiDetail";
 			Game.StartAt("PictureBook", s => s.State["new_user"]["oyaji_list_data"] = System.Text.Json.Nodes.JsonNode.Parse(
-				"[{\"oyaji_id\":1,\"hierarchy\":1},{\"oyaji_id\":2,\"hierarchy\":-1},{\"oyaji_id\":3,\"hierarchy\":1}]"));
+				"[{\"oyaji_id\":0,\"hierarchy\":1},{\"oyaji_id\":1,\"hierarchy\":-1},{\"oyaji_id\":2,\"hierarchy\":1}]"));
 			Func<GameObject[]> nodes = () => GameObject.Find(b + "/OyajiList/Content").transform.Cast<Transform>().Select(t => t.gameObject).ToArray();
 			Assert.True(Game.Until(() => nodes().Length == 5));
 			Assert.Equal("60%", Text(b + "/Perfection/Rate"));   // 3 of 5 owned
@@ -255,7 +255,21 @@ namespace Tests
 			Assert.True(Game.Until(() => Game.Sent("arrange_outoyaji").Length == 2 && Game.Sent("home_homedata").Length == 3));
 			Game.Run($"tap {d}/SubmitButton");   // back off the floors
 			Assert.True(Game.Until(() => Text(d + "/SubmitButton/Text") == "招 待"));
-			Assert.Equal(new[] { "2:2", "3:2", "3:-1" }, Game.Sent("arrange_outoyaji").Select(x => x["oyaji_id"] + ":" + x["hierarchy"]));
+			Assert.Equal(new[] { "1:2", "2:2", "2:-1" }, Game.Sent("arrange_outoyaji").Select(x => x["oyaji_id"] + ":" + x["hierarchy"]));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void PictureBookPagesReadOneToFiveAndPagingPastTheLastWrapsToTheFirst()
+		{
+			const string b = "UI/PictureBook", d = b + "/OyajiDetail";
+			Game.StartAt("PictureBook", s => s.State["new_user"]["oyaji_list_data"] = System.Text.Json.Nodes.JsonNode.Parse(
+				"[{\"oyaji_id\":0,\"hierarchy\":1},{\"oyaji_id\":1,\"hierarchy\":1},{\"oyaji_id\":3,\"hierarchy\":2}]"));
+			var list = GameObject.Find(b + "/OyajiList/Content").transform;
+			Assert.True(Game.Until(() => list.childCount == 5));
+			Click(list.GetChild(0).gameObject);
+			var pages = Enumerable.Range(0, 6).Select(_ => { var page = Text(d + "/Page") + " " + Text(d + "/Name"); Game.Run($"drag {b} -200 0"); return page; }).ToArray();
+			Assert.Equal(new[] { "1 / 5 サラリーマンおやじ", "2 / 5 ジョギングおやじ", "3 / 5 ???", "4 / 5 部長おやじ", "5 / 5 ???", "1 / 5 サラリーマンおやじ" }, pages);
 			Assert.Empty(Host.Exceptions);
 		}
 

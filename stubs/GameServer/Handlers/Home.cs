@@ -76,7 +76,7 @@ public partial class Server
         if (!fav.Contains(item)) return new { evol_result = false, evol_code = 101 };
         int slot = Enumerable.Range(1, 5).FirstOrDefault(i => fav[i - 1] == item && I(o[$"favorite{i}_flag"]) == 0);
         if (slot > 0) o[$"favorite{slot}_flag"] = 1;
-        bool evolve = int.Parse(m[22]) > 0 && Enumerable.Range(1, 5).All(i => I(o[$"favorite{i}_flag"]) == 1);
+        bool evolve = int.Parse(m[22]) >= 0 && Enumerable.Range(1, 5).All(i => I(o[$"favorite{i}_flag"]) == 1);
         if (evolve)
         {
             o["oyaji_id"] = int.Parse(m[22]); o["new_flag"] = 1;
