@@ -256,6 +256,14 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheFirstLoginOfTheDayPutsTheDaysRewardInThePresentBox()
+		{
+			Start("PresentBox", loginBonus: true);   // a new player's first day: loginbonus_master's day 1, 300 gold
+			Assert.True(Game.Until(() => Names().Contains("ゴールド ×300")));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
 		public void TheNoticesListTheServersArticlesAndMarkTheNewOnes()
 		{
 			Start("Home");

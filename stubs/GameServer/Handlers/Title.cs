@@ -23,7 +23,8 @@ public partial class Server
         return null;
     }
 
-    // {terminal, app_ver} -> {app_apdate_flag, user_id}; makes the user on first login, counts daily logins.
+    // {terminal, app_ver} -> {app_apdate_flag, user_id}; makes the user on first login, counts daily logins and puts
+    // the day's login bonus into the present box.
     object userdata_registuser(Request r)
     {
         var a = AccountBy("id", SessionAccount) ?? throw new ApiError(401);
@@ -43,6 +44,10 @@ public partial class Server
         {
             d["total_login"] = I(d["total_login"]) + 1;
             d["chain_login"] = last == Clock().AddDays(-1).ToString("yyyy-MM-dd") ? I(d["chain_login"]) + 1 : 1;
+            // The reward LoginBonusController shows for chain_login: day n's loginbonus_master row, past the table's end its tenth.
+            var bonus = Master("loginbonus_master"); int day = I(d["chain_login"]); var presents = Items(u, "presents");
+            if (bonus.ElementAtOrDefault(day > bonus.Length ? 9 : day - 1) is { } b)
+                presents.Add(new JsonObject { ["id"] = presents.Select(p => I(p["id"])).DefaultIfEmpty(0).Max() + 1, ["category"] = int.Parse(b[2]), ["item_id"] = int.Parse(b[3]), ["num"] = int.Parse(b[4]), ["text"] = "ログインボーナス" + b[1] + "の報酬です。", ["code"] = "" });
         }
         u["last_login"] = today;
         return new { app_apdate_flag = false, user_id = id };
