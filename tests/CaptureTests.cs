@@ -320,6 +320,14 @@ namespace Tests
 			Assert.Empty(Host.Exceptions);
 		}
 
+		[Fact]
+		public void AnOyajiInTheDeckShowsItsEvolvedSpriteOnItsSkillSlot()
+		{
+			ToStage(0, s => { Owns(s, 0); s.State["new_user"]["deck"]["oyaji1"] = 0; });
+			Assert.True(Game.Until(() => GameObject.Find(O + "/WeaponInventory/Item_1/Icon")?.GetComponent<Image>().sprite?.name == "oyaji_0_evolve", 2f));
+			Assert.Empty(Host.Exceptions);
+		}
+
 		/// <summary>A stage with only `item` in the deck (on the map stage if `map`), its slot selected into the centre.</summary>
 		static string Equip(int item, Action<GameServer.Server> setUp = null, bool map = false)
 		{

@@ -894,6 +894,12 @@ namespace Scene
                 items.Remove(items[slotCnt]);
             }
 
+            //	オヤジスロットのアイコン（進化後画像）読み込み
+            CommonUtil.Instance.GetAssetSprite(CommonConst.ASSET_BUNDLE_NAMES["OYAJI_EVOLVE"], new List<string>(_OyajiEvolveIds), sprites =>
+            {
+                foreach (Sprite sprite in sprites) if (sprite != null) _oyajiImgPool[sprite.name] = sprite;
+            });
+
             slot = null;
             keyList = null;
 
