@@ -30,6 +30,29 @@ namespace Tests
 		}
 
 		[Fact]
+		public void NoReplyInTenSecondsShowsTheTimeoutAndRetrySendsTheRequestAgain()
+		{
+			int calls = 0;
+			var answerLate = new System.Threading.ManualResetEventSlim();
+			Game.Start("Title", s =>
+			{
+				var answer = s.Handlers["userdata_userdata"];
+				s.Handlers["userdata_userdata"] = r => { if (++calls == 1) { Host.ReplyHeld(); answerLate.Wait(); } return answer(r); };
+			});
+			Assert.True(Game.Until(() => calls == 1));
+			float asked = Time.unscaledTime;
+			Assert.True(Game.Until(() => GameObject.Find(Pop + "ErrorCode") != null));
+			Assert.InRange(Time.unscaledTime - asked, 9.9f, 10.5f);   // frame time
+			var screen = Game.Run("look");
+			Assert.Contains("text " + Pop + "ErrorCode: Error Code : 998", screen);
+			Assert.Contains("text " + Pop + "Message: タイムアウトエラー", screen);
+			answerLate.Set();
+			Game.Run("tap " + Pop + "ButtonContainer/ButtonRetry");
+			Assert.True(Game.Until(() => Game.Sent("userdata_apologydistribution").Length > 0));
+			Assert.Equal(2, calls);
+		}
+
+		[Fact]
 		public void AnAppVersionErrorOffersOnlyTheWayBackToTitle()
 		{
 			Game.Start("Title", s => s.Handlers["userdata_userdata"] = r => throw new GameServer.ApiError(426));

@@ -45,6 +45,8 @@ namespace ApiAccess
 		private Queue<ApiRequest>		requests	= new Queue<ApiRequest>();
 		private bool					isAccess	= false;
 		private GameObject				errorPopUp;
+		// Seconds without progress (frame time, as ResourceDownloader counts it) before a request times out.
+		private const float				TIME_OUT	= 10f;
 
 		public static ApiModule ModuleInstance
 		{
@@ -95,14 +97,34 @@ namespace ApiAccess
 					}
 				}
 				WWW www				= new WWW(request.url, form);
-				yield return www;
-
-				if (null != www.error)
+				bool isTimeOut		= false;
+				float timer			= 0f;
+				float progress		= 0f;
+				while (!www.isDone)
 				{
-					// The error text begins with the status code ("404 Not Found"); text without
-					// one is a network failure.
-					int code;
-					if (!int.TryParse(www.error.Split(' ')[0].Replace(":", string.Empty), out code))
+					yield return null;
+					if (www.progress > progress)
+					{
+						progress	= www.progress;
+						timer		= 0f;
+					}
+					else
+					{
+						timer		+= Time.unscaledDeltaTime;
+					}
+					if (!www.isDone && TIME_OUT < timer)
+					{
+						isTimeOut	= true;
+						break;
+					}
+				}
+
+				if (isTimeOut || null != www.error)
+				{
+					// No reply in time is a timeout. Else the error text begins with the status code
+					// ("404 Not Found"); text without one is a network failure.
+					int code = (int)ApiConfig.ResponseCode.TIME_OUT;
+					if (!isTimeOut && !int.TryParse(www.error.Split(' ')[0].Replace(":", string.Empty), out code))
 					{
 						code = (int)ApiConfig.ResponseCode.NETWORK_ERROR;
 					}

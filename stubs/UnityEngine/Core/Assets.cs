@@ -126,18 +126,24 @@ namespace UnityEngine
 		internal static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		static readonly List<Func<Task>> pending = new List<Func<Task>>();
 		internal static void Add(Func<Task> fetch) { pending.Add(fetch); }
+		/// <summary>Set by Host.ReplyHeld: the server holds the reply being waited for.</summary>
+		internal static readonly System.Threading.ManualResetEvent held = new System.Threading.ManualResetEvent(false);
 		/// <summary>
 		/// Requests go out when the next frame starts, one at a time in the order they were made, and the frame
-		/// waits for each reply: the network looks instant in frame time, and between frames what the server got
-		/// does not depend on thread timing.
+		/// waits for each reply (but one the server holds): the network looks instant in frame time, and between
+		/// frames what the server got does not depend on thread timing.
 		/// </summary>
 		internal static void WaitPending()
 		{
 			var fetches = pending.ToArray();
 			pending.Clear();
-			foreach (var fetch in fetches) fetch().Wait(TimeSpan.FromSeconds(30));
+			foreach (var fetch in fetches)
+			{
+				System.Threading.WaitHandle.WaitAny(new[] { ((IAsyncResult)fetch()).AsyncWaitHandle, held }, TimeSpan.FromSeconds(30));
+				held.Reset();
+			}
 		}
-		internal static void Reset() { pending.Clear(); }
+		internal static void Reset() { pending.Clear(); held.Reset(); }
 	}
 
 	/// <summary>WWW over HttpClient (GET, or POST when there is a body) and file://.</summary>

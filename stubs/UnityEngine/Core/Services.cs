@@ -208,6 +208,8 @@ namespace UnityEngine
 		public static void LoadScene(string name) { Engine.LoadScene(name); }
 		public static string ActiveScene { get { return Engine.activeScene; } }
 		public static void Frame() { Engine.Frame(); }
+		/// <summary>Called by a test's server stand-in that holds the reply now awaited (a server that does not answer): the frame goes on without it.</summary>
+		public static void ReplyHeld() { Network.held.Set(); }
 		public static void RunSeconds(float seconds)
 		{
 			var end = Time.unscaledTime + seconds - FrameStep / 2;
