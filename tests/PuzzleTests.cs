@@ -123,6 +123,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void SkipOnTheResultShowsTheFinalValuesAndTheCountUpStops()
+		{
+			const string r = "UI/Parents/PuzzleResult";
+			Game.StartAt("PuzzleResult", s => { PuzzleResultManager._score = 25000; PuzzleResultManager._combo = 12; });
+			Func<string[]> shown = () => new[] { "_scoreTxt", "_maxCombo", "_eventPoint", "_monthHighScore", "_soFarHighScore" }.Select(f => GameObject.Find(r + "/" + f)?.GetComponent<Text>().text).ToArray();
+			Assert.True(Game.Until(() => shown()[0] == "0"));   // the count-up has begun
+			Game.Run($"tap {r}/SkipButton");
+			var final = new[] { "25,000", "12", "250pt", "25,000", "25,000" };
+			Assert.Equal(final, shown());
+			Assert.False(Game.Until(() => !shown().SequenceEqual(final), 2f));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
 		public void MiniGameTopPagesThePuzzleRankingAndGivesBorderRewards()
 		{
 			const string m = "UI/MiniGame";

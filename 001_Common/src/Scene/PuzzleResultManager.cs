@@ -235,8 +235,8 @@ namespace Scene
             }
 
             // The result animation only starts after the server response, because it reads
-            // _userData.
-            StartCoroutine(StartAnimation());
+            // _userData. It is started by name, as SkipButton stops it by name.
+            StartCoroutine("StartAnimation");
         }
         //リザルト処理
         private IEnumerator StartAnimation()
