@@ -9,6 +9,7 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
+using SCENES = Common.BaseBtnController.SCENES;
 
 namespace Player
 {
@@ -141,8 +142,8 @@ namespace Player
 				go.transform.localScale = new Vector3(100, 100, 1);
 			});
 			Host.RegisterPrefab("Prefab/UI/Main/GameClear", go => Animations(go, 4));
-			Host.RegisterPrefab("Prefab/UI/Main/MissionFailed", go => { Animations(go, 7); Goes(go.transform.FindChild("BtnBack").gameObject, Common.BaseBtnController.SCENES.MISSION); });
-			Host.RegisterPrefab("Prefab/UI/Main/GameOver", go => { Animations(go, 7); Goes(go.transform.FindChild("BtnBack").gameObject, Common.BaseBtnController.SCENES.MAPSELECT); });
+			Host.RegisterPrefab("Prefab/UI/Main/MissionFailed", go => { Animations(go, 7); Goes(go.transform.FindChild("BtnBack").gameObject, SCENES.MISSION); });
+			Host.RegisterPrefab("Prefab/UI/Main/GameOver", go => { Animations(go, 7); Goes(go.transform.FindChild("BtnBack").gameObject, SCENES.MAPSELECT); });
 		}
 
 		static void MainScene()

@@ -37,11 +37,11 @@ namespace Tests
 		static void Tap(string path) { Assert.Equal("", Game.Run("tap " + path)); }
 		static string Text(string path) { return GameObject.Find(path)?.GetComponent<Text>()?.text; }
 
-		/// <summary>Taps a launcher button (or a button of its shop/gacha select) and waits for the scene it goes to.</summary>
-		static void Launch(string button, string scene)
+		/// <summary>Waits for the button (and the fade) to let it be tapped, taps it and waits for the scene it goes to.</summary>
+		static void Go(string button, string scene)
 		{
-			Assert.True(Game.Until(() => GameObject.Find("Launcher/" + button)?.GetComponent<Button>().IsInteractable() == true, 5f), button);
-			Tap(Host.PathOf(GameObject.Find("Launcher/" + button)));
+			Assert.True(Game.Until(() => GameObject.Find(button)?.GetComponent<Button>().IsInteractable() == true && GameObject.Find("Fade/Panel") == null, 5f), button);
+			Tap(button);
 			Assert.True(Game.Until(() => Host.ActiveScene == scene && GameObject.Find("Fade/Panel") == null, 15f), "not reached: " + scene);
 		}
 
@@ -53,7 +53,7 @@ namespace Tests
 			foreach (var (button, scene) in new[] { ("_missionBtn", "Mission"), ("_rankingBtn", "Ranking"), ("_searchBtn", "WorldMap"),
 				("_minigameBtn", "MiniGameSelect"), ("_etcBtn", "EtcMenu"), ("_homeBtn", "Home") })
 			{
-				Launch(button, scene);
+				Go("Launcher/" + button, scene);
 				Assert.Same(manager, GameManager.Instance);
 			}
 			Assert.Empty(Host.Exceptions);
@@ -63,11 +63,11 @@ namespace Tests
 		public void TheLaunchersShopSelectLeadsToTheShopAndToTheGachaWhereADrawIsSent()
 		{
 			Home();
-			Tap(Host.PathOf(GameObject.Find("Launcher/_shopBtn")));
-			Launch("_shopGachaSelect/ShopButton", "Shop");
+			Tap("Launcher/_shopBtn");
+			Go("Launcher/_shopGachaSelect/ShopButton", "Shop");
 			Assert.True(Game.Until(() => Game.Run("look").Contains("/textItemName: ")));
-			Tap(Host.PathOf(GameObject.Find("Launcher/_shopBtn")));
-			Launch("_shopGachaSelect/GachaButton", "GachaList");
+			Tap("Launcher/_shopBtn");
+			Go("Launcher/_shopGachaSelect/GachaButton", "GachaList");
 			Assert.True(Game.Until(() => Game.Texts().Contains("3 枚")));
 			Tap("UI/Parent/GachaList/GachaButton2");
 			Tap("UI/Parent/GachaList/MsgPopup/PopUp/OKButton");
@@ -79,7 +79,7 @@ namespace Tests
 		public void ANameChangedInTheOtherMenuReloadsItsHeader()
 		{
 			Home();
-			Launch("_etcBtn", "EtcMenu");
+			Go("Launcher/_etcBtn", "EtcMenu");
 			const string c = "UI/Parent/ChangeNamePopUp";
 			Tap("UI/Parent/EtcMenu/ChangeName_Btn");
 			Assert.Equal("", Game.Run("send " + c + "/AfterName set_text 新しいおやじ"));
@@ -93,7 +93,7 @@ namespace Tests
 		public void TheJoystickAimsTheCursorAtAMobTheNetCatchesItAndAFailedMissionLeadsBack()
 		{
 			Home();
-			Launch("_missionBtn", "Mission");
+			Go("Launcher/_missionBtn", "Mission");
 			const string m = "UI/Parents/MotherObjct_Mission", o = "OverlayUI";
 			Assert.True(Game.Until(() => GameObject.Find(m + "/ScrollView/Content/Node0/Content/Receipt/Button") != null));
 			Tap(m + "/ScrollView/Content/Node0/Content/Receipt/Button");
@@ -128,9 +128,7 @@ namespace Tests
 				("PictureBook", "UI/PictureBook/HomeButton", "Home") })
 			{
 				if (Host.ActiveScene != scene) StartAt(scene);
-				Assert.True(Game.Until(() => GameObject.Find(button) != null && GameObject.Find("Fade/Panel") == null, 10f), button);
-				Tap(button);
-				Assert.True(Game.Until(() => Host.ActiveScene == next, 15f), "not reached: " + next);
+				Go(button, next);
 			}
 			Assert.Empty(Host.Exceptions);
 		}
@@ -139,19 +137,13 @@ namespace Tests
 		public void TheMiniGameAreaLeadsToTheOrbsThePuzzleItsResultAndTheShopAndBack()
 		{
 			Home();
-			Launch("_minigameBtn", "MiniGameSelect");
+			Go("Launcher/_minigameBtn", "MiniGameSelect");
 			const string start = "UI/Parents/PuzzleGameStart";
 			foreach (var (button, scene) in new[] { ("UI/MiniGame/PuzzleButton", "PuzzleGameStart"), (start + "/OrbSetButton", "OrbSet"),
 				("UI/OrbSet/SubmitButton", "PuzzleGameStart"), (start + "/ReturnButton", "MiniGameSelect"), ("UI/MiniGame/ShopButton", "MiniGameShop"),
 				("UI/SceneUI/MiniGameShop/ReturnButton", "PuzzleGameStart") })
-			{
-				Assert.True(Game.Until(() => GameObject.Find(button) != null && GameObject.Find("Fade/Panel") == null), button);
-				Tap(button);
-				Assert.True(Game.Until(() => Host.ActiveScene == scene, 15f), "not reached: " + scene);
-			}
-			Assert.True(Game.Until(() => GameObject.Find(start + "/StartPopUp/StaminaButton") != null && GameObject.Find("Fade/Panel") == null));
-			Tap(start + "/StartPopUp/StaminaButton");
-			Assert.True(Game.Until(() => Host.ActiveScene == "Puzzle", 15f));
+				Go(button, scene);
+			Go(start + "/StartPopUp/StaminaButton", "Puzzle");
 			Assert.True(Game.Until(() => Host.ActiveScene == "PuzzleResult", 90f));
 			Assert.True(Game.Until(() => Game.Sent("puzzle_results").Length == 1));
 			Assert.Empty(Host.Exceptions);
