@@ -62,12 +62,14 @@ public partial class Server
     }
 
     // {user_id, mission_id} -> {maingame_result:0, oyaji_data:[{oyaji_id, get_flag}], mob_data:[{mob_id}], obj_data:[{obj_id}]}:
-    // the mission's number of oyaji (its target first, then the oyaji that are not evolved forms), every mob and object.
+    // the mission's number of oyaji (its target first, as many times as the mission asks, then the oyaji that are not
+    // evolved forms), every mob and object.
     object MainGameData(Request r, bool isEvent)
     {
         var u = User(r); var m = MissionRow(r["mission_id"], isEvent);
-        int count = int.Parse(m[isEvent ? 12 : 10]), target = int.Parse(m[4]);
-        var ids = Master("oyaji_master").Where(o => o[4] != "-1").Select(o => int.Parse(o[0])).OrderBy(id => id != target).ToList();
+        int count = int.Parse(m[isEvent ? 12 : 10]), target = int.Parse(m[4]), value = int.Parse(m[5]);
+        var ids = Master("oyaji_master").Where(o => o[4] != "-1").Select(o => int.Parse(o[0])).OrderBy(id => id != target)
+            .SelectMany(id => Enumerable.Repeat(id, id == target ? value : 1)).ToList();
         var book = Items(u, "book").Select(I).ToList();
         return new
         {
