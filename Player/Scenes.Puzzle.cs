@@ -45,10 +45,13 @@ namespace Player
 				"_voiceList", B(b + "/OyajiDetail/VoiceList", false), "_oyajiListContents", B(b + "/OyajiList/Content"),
 				"_name", B(b + "/OyajiDetail/Name"), "_detail", B(b + "/OyajiDetail/Detail"), "_showPage", B(b + "/OyajiDetail/Page"),
 				"_submitBtn", B(b + "/OyajiDetail/SubmitButton"), "_submitBtnTxt", B(b + "/OyajiDetail/SubmitButton/Text"),
-				"_inputFloor", B(b + "/OyajiDetail/Floor"), "_perfectionRate", B(b + "/Perfection/Rate"));
+				"_inputFloor", B(b + "/OyajiDetail/Floor"), "_perfectionRate", B(b + "/Perfection/Rate"), "_sortBtn", B(b + "/SortButton"));
 			made[b + "/OyajiDetail/Floor"].GetComponent<Dropdown>().onValueChanged.AddListener(_ => book.ChangeFloor());
-			var tut = Set(Add<PictureBookTutorialManager>("UI/TutorialManager"), "_goToHomeBtn", Nav(b + "/HomeButton", SCENES.HOME));
-			tut.enabled = false;
+			// The tutorial puts its pop-ups two levels above _motherObjct, on the canvas.
+			Set(Add<PictureBookTutorialManager>("UI/TutorialManager"), "_motherObjct", B(b + "/OyajiList"), "_samneList", made[b + "/OyajiList/Content"],
+				"_samneScrollView", made[b + "/OyajiList"], "_floorBtn", made[b + "/OyajiDetail/Floor"], "_submitBtn", made[b + "/OyajiDetail/SubmitButton"],
+				"_mask", B(b + "/Mask", false), "_closeBtn", made[b + "/OyajiDetail/CloseButton"], "_goToHomeBtn", Nav(b + "/HomeButton", SCENES.HOME),
+				"_sortBtn", made[b + "/SortButton"]);
 		}
 
 		static void MiniGameSelect()

@@ -597,6 +597,9 @@ namespace Scene
                 _perfectionRate.text = Math.Round((double)(perfectionRate * 100)) + "%";
 
                 StartCoroutine("CreateOyajiList");
+
+                // チュートリアル処理: the list makes its first thumbnail before its first wait, so step 1 finds it.
+                PictureBookTutorialManager.Instance.TutorialSelecter(PlayerPrefs.GetInt("user_tutorial"));
             }
             else
             {

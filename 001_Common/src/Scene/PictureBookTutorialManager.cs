@@ -241,8 +241,9 @@ namespace Scene
                         PlayerPrefs.SetInt("user_tutorial_check", nowTutMidle + CommonConst._COMMON_INT._1);
                         PlayerPrefs.Save();
                                                
-                        // The listener on the first icon is not removed here; the icon is made
-                        // non-interactable instead, so it cannot fire twice during the tutorial.
+                        // The listener removes itself (the field still holds it), so a tap on the
+                        // first icon after a skip does not start the tutorial again.
+                        Instance._firstNode.onClick.RemoveListener(_callback);
                         Instance.Tutorial_12();
                     };
                     // Kept in the static _callback so a later case can reuse the field; case 4
