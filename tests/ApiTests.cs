@@ -1,5 +1,11 @@
 // The game's network layer (ApiAccess.ApiModule) as the jobs use it: errors and the retry.
+using System;
+using System.Collections.Concurrent;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -50,6 +56,27 @@ namespace Tests
 			Game.Run("tap " + Pop + "ButtonContainer/ButtonRetry");
 			Assert.True(Game.Until(() => Game.Sent("userdata_apologydistribution").Length > 0));
 			Assert.Equal(2, calls);
+		}
+
+		[Fact]
+		public void APortThatAcceptsAndNeverRepliesShowsTheTimeoutAfterTenSecondsAndRetrySendsTheRequestAgain()
+		{
+			var silent = new TcpListener(IPAddress.Loopback, 0);
+			silent.Start();
+			var asked = new ConcurrentQueue<string>();
+			// Each request's first line; the retry's reply is held as a test's server does (Host.ReplyHeld), the first is not.
+			Task.Run(() => { while (true) { asked.Enqueue(new StreamReader(silent.AcceptTcpClient().GetStream()).ReadLine()); if (asked.Count == 2) Host.ReplyHeld(); } });
+			Game.Start("Title");
+			Environment.SetEnvironmentVariable("OYAJI_API_DOMAIN", "http://" + silent.LocalEndpoint + "/game2/api/");
+			Assert.True(Game.Until(() => asked.Count == 1));
+			float sent = Time.unscaledTime;
+			Assert.True(Game.Until(() => GameObject.Find(Pop + "ErrorCode") != null));
+			Assert.InRange(Time.unscaledTime - sent, 9.9f, 10.5f);   // frame time
+			Assert.Contains("text " + Pop + "ErrorCode: Error Code : 998", Game.Run("look"));
+			Game.Run("tap " + Pop + "ButtonContainer/ButtonRetry");
+			Assert.True(Game.Until(() => asked.Count == 2));
+			Assert.Single(asked.Distinct());
+			silent.Stop();
 		}
 
 		[Fact]

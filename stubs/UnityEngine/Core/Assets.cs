@@ -130,8 +130,9 @@ namespace UnityEngine
 		internal static readonly System.Threading.ManualResetEvent held = new System.Threading.ManualResetEvent(false);
 		/// <summary>
 		/// Requests go out when the next frame starts, one at a time in the order they were made, and the frame
-		/// waits for each reply (but one the server holds): the network looks instant in frame time, and between
-		/// frames what the server got does not depend on thread timing.
+		/// waits for each reply (but one the server holds, and none longer than the game's 10 s timeout, which then
+		/// decides): the network looks instant in frame time, and between frames what the server got does not
+		/// depend on thread timing.
 		/// </summary>
 		internal static void WaitPending()
 		{
@@ -139,7 +140,7 @@ namespace UnityEngine
 			pending.Clear();
 			foreach (var fetch in fetches)
 			{
-				System.Threading.WaitHandle.WaitAny(new[] { ((IAsyncResult)fetch()).AsyncWaitHandle, held }, TimeSpan.FromSeconds(30));
+				System.Threading.WaitHandle.WaitAny(new[] { ((IAsyncResult)fetch()).AsyncWaitHandle, held }, TimeSpan.FromSeconds(10));
 				held.Reset();
 			}
 		}
