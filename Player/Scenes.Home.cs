@@ -31,12 +31,16 @@ namespace Player
 			var web = Add<GotoWebView>(p + "/InfomationPopUp", false);
 			var info = B(p + "/EtcMenu/Infomation_Btn").GetComponent<Button>();
 			UnityEventTools.AddStringPersistentListener(info.onClick, web.SetWebView, Environment.GetEnvironmentVariable("OYAJI_INFO_URL") ?? CommonConst.NEWS_URL);
+			// The rename result's OK and error buttons close the rename pop-up and the mask.
+			var rename = Add<ChangeNamePopUp>(p + "/ChangeNamePopUp", false);
+			foreach (var b in new[] { "MessageOKButton", "MessageErroreButton" })
+				Set(rename, b, Nav(p + "/ChangeNamePopUp/" + b, SCENES.NONE, hide: new object[] { rename.gameObject, ACTION.WINDOW, mask, ACTION.NONE }));
 			Set(etc, "Mask", mask,
 				"OptionPopUp_Go", Set(Add<OptionWindow>(p + "/OptionPopUp", false), "Mask", mask),
 				"CodePublicationPopUp_Go", Add<CodePublicationPopUp>(p + "/CodePublicationPopUp", false),
 				"PurchaseHistoryPopUp_Go", Add<PurchaseHistoryPopUp>(p + "/PurchaseHistoryPopUp", false),
 				"Infomation_Go", web.gameObject, "Infomation_Btn", info,
-				"ChangeName_Go", Add<ChangeNamePopUp>(p + "/ChangeNamePopUp", false),
+				"ChangeName_Go", rename,
 				"NoticePopup", Notice(p + "/NoticePopUp"));
 		}
 

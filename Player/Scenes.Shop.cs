@@ -78,6 +78,8 @@ namespace Player
 				UnityEventTools.AddPersistentListener(t.FindChild("LeftArrow").GetComponent<Button>().onClick, row.OnCountDown);
 				UnityEventTools.AddPersistentListener(t.FindChild("RightArrow").GetComponent<Button>().onClick, row.OnCountUp);
 			});
+			// The purchase result (ShopManager shows it again with SetActive(true)): its OK button closes it.
+			Host.RegisterPrefab("Prefab/UI/Shop/PopUpShopResult", go => Goes(go.transform.FindChild("OKButton").gameObject, SCENES.NONE, hide: new object[] { go, ACTION.WINDOW }));
 			// The stage's girly shop (Main): rows of the ShopElement prefab under PopUp/List, a close button.
 			Host.RegisterPrefab("Prefab/UI/Main/ProductPopUp", go =>
 			{

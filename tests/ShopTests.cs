@@ -36,7 +36,7 @@ namespace Tests
 		static System.Text.Json.Nodes.JsonNode User() { return Game.Server.State["users"]["1"]; }
 
 		[Fact]
-		public void ShopTabsPagesAndSortThenBuysWithGoldAndAnExchangeItem()
+		public void ShopTabsPagesAndSortThenBuysWithGoldAndAnExchangeItemClosingEachResult()
 		{
 			OpenShop();
 			Assert.Equal(new[] { "ネクタイ", "招き猫", "でか網" }, Rows());
@@ -56,12 +56,15 @@ namespace Tests
 			Assert.Equal("101", Game.Sent("shop_buydata").Single()["shop_id"]);
 			Assert.Contains("Header/MoneyTxt: 900", Look());
 			Assert.Equal(2, Game.Sent("shop_shopdata").Length);
+			Tap("UI/Parents/PopUpShopResult(Clone)/OKButton");
+			Assert.DoesNotContain("購入完了", Game.Texts());
 
 			Tap(S + "Tabs/Tab2/tab");
 			Assert.Equal(new[] { "焼き鳥", "招き猫" }, Rows());
 			Tap(Row + "Has/BuyButton");
 			Assert.Contains("焼き鳥を\n1個購入しますか？\n\n消費アイテム\nビール\n2個", Game.Texts());
 			Tap("UI/Parents/MsgPopUp/PopUp/OKButton", 2);
+			Assert.Contains("購入完了", Game.Texts());
 			Assert.Equal("301", Game.Sent("shop_buydata")[1]["shop_id"]);
 			Assert.Equal(2, (int)User()["evolve_list_data"].AsArray().First(i => (int)i["item_id"] == 1)["item_num"]);
 			NoExceptions();

@@ -76,7 +76,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ANameChangedInTheOtherMenuReloadsItsHeader()
+		public void ANameChangedInTheOtherMenuReloadsItsHeaderAndItsResultCloses()
 		{
 			Home();
 			Go("Launcher/_etcBtn", "EtcMenu");
@@ -86,6 +86,8 @@ namespace Tests
 			Tap(c + "/OK_button");
 			Assert.True(Game.Until(() => Text(c + "/MessageText") == "名前を変更しました。"));
 			Assert.True(Game.Until(() => Text("UI/Parent/Header/name") == "新しいおやじ"));
+			Tap(c + "/MessageOKButton");
+			Assert.True(Game.Until(() => GameObject.Find(c) == null && GameObject.Find("UI/Parent/Mask") == null, 1f));
 			Assert.Empty(Host.Exceptions);
 		}
 
