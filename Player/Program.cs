@@ -93,7 +93,11 @@ namespace Player
 					break;
 				case "look" when target != null:
 					foreach (var go in Tree(target).Where(g => g.activeInHierarchy))
-						output.Append("object ").Append(Host.PathOf(go)).Append(string.Format(CultureInfo.InvariantCulture, " ({0:0.#}, {1:0.#})\n", go.transform.position.x, go.transform.position.y));
+					{
+						var image = Host.ComponentsOf(go).OfType<Image>().FirstOrDefault(i => i.enabled && i.sprite != null);
+						output.Append("object ").Append(Host.PathOf(go)).Append(string.Format(CultureInfo.InvariantCulture, " ({0:0.#}, {1:0.#})", go.transform.position.x, go.transform.position.y))
+							.Append(image != null ? " sprite " + image.sprite.name : "").Append('\n');
+					}
 					break;
 				case "look":
 					output.Append("scene ").Append(Host.ActiveScene).Append('\n');

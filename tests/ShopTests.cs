@@ -166,7 +166,8 @@ namespace Tests
 
 			Host.RunSeconds(4);
 			Game.Run("drag UI/Gacha/Room/Door/DoorKnob 0 -40");
-			Assert.True(Game.Until(() => GameObject.Find("UI/Gacha/GachaObj")?.GetComponent<UnityEngine.UI.Image>().sprite?.name == GachaListManager._gachaResult[0].graphic, 10));
+			foreach (var drawn in GachaListManager._gachaResult)
+				Assert.True(Game.Until(() => Game.Run("look UI/Gacha/GachaObj").Contains(" sprite " + drawn.graphic + "\n"), 10), drawn.graphic);
 			Tap("UI/Gacha/_gachaSkipBtn", 0);
 			Assert.True(Game.Until(() => Host.ActiveScene == "GachaResult", 5));
 			Assert.Equal(0, (int)User()["tickets"].AsArray().First(t => (int)t["ticket_id"] == 11)["num"]);
