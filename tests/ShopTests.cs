@@ -36,7 +36,7 @@ namespace Tests
 		static System.Text.Json.Nodes.JsonNode User() { return Game.Server.State["users"]["1"]; }
 
 		[Fact]
-		public void ShopTabsPagesAndSortThenBuysWithGoldAndAnExchangeItem()
+		public void ShopTabsPagesAndSortThenBuysWithGoldAndAnExchangeItemClosingEachResult()
 		{
 			OpenShop();
 			Assert.Equal(new[] { "ネクタイ", "招き猫", "でか網" }, Rows());
@@ -56,12 +56,15 @@ namespace Tests
 			Assert.Equal("101", Game.Sent("shop_buydata").Single()["shop_id"]);
 			Assert.Contains("Header/MoneyTxt: 900", Look());
 			Assert.Equal(2, Game.Sent("shop_shopdata").Length);
+			Tap("UI/Parents/PopUpShopResult(Clone)/OKButton");
+			Assert.DoesNotContain("購入完了", Game.Texts());
 
 			Tap(S + "Tabs/Tab2/tab");
 			Assert.Equal(new[] { "焼き鳥", "招き猫" }, Rows());
 			Tap(Row + "Has/BuyButton");
 			Assert.Contains("焼き鳥を\n1個購入しますか？\n\n消費アイテム\nビール\n2個", Game.Texts());
 			Tap("UI/Parents/MsgPopUp/PopUp/OKButton", 2);
+			Assert.Contains("購入完了", Game.Texts());
 			Assert.Equal("301", Game.Sent("shop_buydata")[1]["shop_id"]);
 			Assert.Equal(2, (int)User()["evolve_list_data"].AsArray().First(i => (int)i["item_id"] == 1)["item_num"]);
 			NoExceptions();
@@ -163,7 +166,8 @@ namespace Tests
 
 			Host.RunSeconds(4);
 			Game.Run("drag UI/Gacha/Room/Door/DoorKnob 0 -40");
-			Assert.True(Game.Until(() => GameObject.Find("UI/Gacha/GachaObj")?.GetComponent<UnityEngine.UI.Image>().sprite?.name == GachaListManager._gachaResult[0].graphic, 10));
+			foreach (var drawn in GachaListManager._gachaResult)
+				Assert.True(Game.Until(() => Game.Run("look UI/Gacha/GachaObj").Contains(" sprite " + drawn.graphic + "\n"), 10), drawn.graphic);
 			Tap("UI/Gacha/_gachaSkipBtn", 0);
 			Assert.True(Game.Until(() => Host.ActiveScene == "GachaResult", 5));
 			Assert.Equal(0, (int)User()["tickets"].AsArray().First(t => (int)t["ticket_id"] == 11)["num"]);
