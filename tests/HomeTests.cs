@@ -244,7 +244,7 @@ namespace Tests
 			Tap(lb + "/todayBonusContainer/OKButton");
 			Assert.True(Game.Until(() => GameObject.Find(lb + "/BonusPopUp") != null));
 			var stamps = GameObject.Find(lb + "/BonusPopUp/bonusListObject").transform;
-			Assert.Equal(5, stamps.childCount);
+			Assert.Equal(10, stamps.childCount);
 			Assert.True(Game.Until(() => stamps.GetChild(2).Find("ImageReceived").gameObject.activeSelf));
 			Assert.Equal(new[] { true, true, true, false, false }, Enumerable.Range(0, 5).Select(i => stamps.GetChild(i).Find("ImageReceived").gameObject.activeSelf));
 			Assert.Equal("item_slow", stamps.GetChild(2).Find("ImageIcon").GetComponent<Image>().sprite.name);

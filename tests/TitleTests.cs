@@ -155,6 +155,30 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheSixthAndEleventhLoginInARowShowTheBoardAndPutTheDaysRewardInThePresentBox()
+		{
+			const string lb = "UI/Parents/LoginBonusPopUp(Clone)";
+			foreach (var (day, row, gold) in new[] { (6, "6日目", 500), (11, "10日目", 3000) })   // past the table's end, its tenth day
+			{
+				Game.StartAt("Home", s =>
+				{
+					s.State["new_user"]["tutorial"] = 13;
+					s.State["new_user"]["last_login"] = s.Clock().AddDays(-1).ToString("yyyy-MM-dd");
+					s.State["new_user"]["user_data"]["chain_login"] = day - 1;
+				});
+				Assert.True(Game.Until(() => GameObject.Find(lb + "/todayBonusContainer/OKButton") != null));
+				Game.Run("tap " + lb + "/todayBonusContainer/OKButton");
+				Assert.True(Game.Until(() => GameObject.Find(lb + "/BonusPopUp/OKButton") != null));
+				Assert.Equal(10, GameObject.Find(lb + "/BonusPopUp/bonusListObject").transform.childCount);
+				Game.Run("tap " + lb + "/BonusPopUp/OKButton");
+				Assert.True(Game.Until(() => Game.Texts().Any(t => t.StartsWith("ログインボーナスとして、\n" + row + "\n獲得しました！"))));
+				var present = Game.Server.State["users"][PlayerPrefs.GetString("user_id")]["presents"].AsArray().Last();
+				Assert.Equal(("ログインボーナス" + row + "の報酬です。", 0, gold), (present["text"].ToString(), (int)present["category"], (int)present["num"]));
+				Assert.Empty(Host.Exceptions);
+			}
+		}
+
+		[Fact]
 		public void DeletingTheDataRemovesTablesBundlesAndTheDownloadFlag()
 		{
 			Game.StartAt("Title");
