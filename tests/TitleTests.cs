@@ -179,6 +179,31 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AnIssuedCodeOutlivesARestartAndMovesTheAccountToAFreshDevice()
+		{
+			Game.StartAt("EtcMenu");
+			const string c = "UI/Parent/CodePublicationPopUp";
+			Game.Run("tap UI/Parent/EtcMenu/CodePublication_Btn");
+			Game.Run("tap " + c + "/_IssueButton");
+			var code = GameObject.Find(c + "/_CodeText").GetComponent<Text>();
+			Assert.True(Game.Until(() => code.text != ""));
+			string id = PlayerPrefs.GetString("allevan_id"), issued = code.text;
+			UnityEngine.SceneManagement.SceneManager.LoadScene("Title");   // the old device starts again
+			Assert.True(Game.Until(() => Game.Sent("userdata_apologydistribution").Length == 2));
+			PlayerPrefs.DeleteAll();   // a fresh device
+			UnityEngine.SceneManagement.SceneManager.LoadScene("Title");
+			Assert.True(Game.Until(() => Game.Sent("userdata_apologydistribution").Length == 3));
+			Host.RunSeconds(0.5f);
+			Game.Run("tap " + T + "optionBtn");
+			Type(T + "InheritingPopUp/InheritingBG/ID/InputField", id);
+			Type(T + "InheritingPopUp/InheritingBG/Path/InputField", issued);
+			Game.Run("tap " + T + "InheritingPopUp/InheritingBG/OKButton");
+			Host.RunSeconds(0.5f);
+			Assert.Contains("Msg: データ引き継ぎが完了しました。", Look());
+			Assert.Equal(id, PlayerPrefs.GetString("allevan_id"));
+		}
+
+		[Fact]
 		public void DeletingTheDataRemovesTablesBundlesAndTheDownloadFlag()
 		{
 			Game.StartAt("Title");

@@ -30,13 +30,13 @@ public partial class Server
         return new { allevan = new { id = a["id"], token = a["token"] } };
     }
 
-    // {user:{id, token}, api|API:{user_id}} -> {inheriting}: a new one-time transfer code for the account.
+    // {user:{id, token}, api|API:{user_id}} -> {inheriting}: the account's one-time transfer code, new once a transfer has used the last.
     object inheriting_code(Request r)
     {
         var user = r.Json("user");
         var a = AccountBy("id", user?["id"]?.ToString());
         if (a == null || a["token"]?.ToString() != user?["token"]?.ToString()) throw new ApiError(401);
-        a["inheriting_code"] = Rand(8);
+        a["inheriting_code"] ??= Rand(8);
         return new { inheriting = a["inheriting_code"] };
     }
 
