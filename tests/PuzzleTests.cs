@@ -137,6 +137,31 @@ namespace Tests
 		}
 
 		[Fact]
+		public void RetryOnTheResultPlaysAPaidRoundWithTheHeldItemsAndIsRefusedWithoutStamina()
+		{
+			const string r = "UI/Parents/PuzzleResult";
+			Game.StartAt("PuzzleResult", s =>
+			{
+				s.State["new_user"]["last_login"] = s.Clock().ToString("yyyy-MM-dd");   // a returning player: the result leads on, not to the first start's tutorial
+				s.State["new_user"]["user_data"]["now_stamina"] = 10;
+				s.State["new_user"]["puzzle_items"][3]["num"] = 0;
+				PuzzleManager._selectItem = new PuzzleManager.Items?[] { PuzzleManager.Items.Drink, PuzzleManager.Items.Timer };   // the last round's picks
+			});
+			var user = Game.Server.State["users"][PlayerPrefs.GetString("user_id")];
+			Game.Run($"tap {r}/RetryButton");
+			Assert.True(Game.Until(() => Host.ActiveScene == "Puzzle"));
+			WaitRound();
+			Assert.Equal((3, 0, 0), ((int)user["user_data"]["now_stamina"], (int)user["puzzle_items"][1]["num"], (int)user["puzzle_items"][3]["num"]));
+			Assert.Equal(new[] { "puzzle_item_drink", null }, Enumerable.Range(0, 2).Select(i => GameObject.Find($"UI/Game/Items/Item{i}/item").GetComponent<Image>().sprite?.name));
+			UnityEngine.SceneManagement.SceneManager.LoadScene("PuzzleResult");
+			Assert.True(Game.Until(() => Game.Sent("puzzle_results").Length == 2));
+			Game.Run($"tap {r}/RetryButton");
+			Assert.True(Game.Until(() => GameObject.Find("UI/ApiErrorPopUp(Clone)/ErrorCode") != null));
+			Assert.Equal("Error Code : 400", Text("UI/ApiErrorPopUp(Clone)/ErrorCode"));
+			Assert.Equal(3, (int)user["user_data"]["now_stamina"]);
+		}
+
+		[Fact]
 		public void MiniGameTopPagesThePuzzleRankingAndGivesBorderRewards()
 		{
 			const string m = "UI/MiniGame";

@@ -61,17 +61,19 @@ public partial class Server
     }
 
     // {user_id, item_id1, item_id2 (-1 = none), type 0 stamina|1 gold} -> {items:[5 x {orb_id (colour), score}],
-    // orb_files:[5 x {file_name}], item_files:[{file_name}: the mop, then the picked items]}; spends the play cost and the items.
+    // orb_files:[5 x {file_name}], item_files:[{file_name}: the mop, then the picked items held]}; spends the play cost
+    // (a round the user can't pay for is refused, 400) and the held items.
     object puzzle_maingame(Request r)
     {
         var u = User(r); UserRow(r["user_id"], u);
         var d = u["user_data"];
+        if (r["type"] == "1" ? I(d["money"]) < 5000 : I(d["now_stamina"]) < 7) throw new ApiError(400);
         if (r["type"] == "1") d["money"] = I(d["money"]) - 5000; else d["now_stamina"] = I(d["now_stamina"]) - 7;
         var files = new List<object> { new { file_name = "puzzle_item_mop" } };
-        foreach (var id in new[] { FormInt(r, "item_id1"), FormInt(r, "item_id2") }.Where(id => id >= 0))
+        foreach (var held in new[] { FormInt(r, "item_id1"), FormInt(r, "item_id2") }.Select(id => Held(u, "puzzle_items", "item_id", id)).Where(h => I(h?["num"]) > 0))
         {
-            if (Held(u, "puzzle_items", "item_id", id) is { } held) held["num"] = Math.Max(0, I(held["num"]) - 1);
-            files.Add(new { file_name = Master("Puzzle_ItemMaster").First(m => m[0] == id.ToString())[4] });
+            held["num"] = I(held["num"]) - 1;
+            files.Add(new { file_name = Master("Puzzle_ItemMaster").First(m => m[0] == held["item_id"].ToString())[4] });
         }
         var orbs = Slate(u).Select(id => id < 0 ? null : Held(u, "orbs", "orb_id", id)).ToArray();
         return new
