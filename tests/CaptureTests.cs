@@ -155,6 +155,12 @@ namespace Tests
 			s.State["new_user"]["oyaji_list_data"] = new JsonArray(oyaji.Select(id =>
 				(JsonNode)new JsonObject { ["oyaji_id"] = id, ["new_flag"] = id == oyaji[0] ? 1 : 0 }).ToArray());
 		}
+		/// <summary>The new user's deck holds `item`, one of which the user has.</summary>
+		static void DeckItem(GameServer.Server s, int item)
+		{
+			s.State["new_user"]["deck"]["item_id"] = item;
+			s.State["new_user"]["item_list_data"].AsArray().Add(new JsonObject { ["item_id"] = item, ["item_num"] = 1 });
+		}
 
 		[Fact]
 		public void DeckKeepsWithinTheCostAndDepartsToTheStage()
@@ -295,7 +301,8 @@ namespace Tests
 			ToStage(0, s =>
 			{
 				Owns(s, 0, 1);
-				foreach (var (k, v) in new[] { ("oyaji1", 0), ("oyaji2", 1), ("item_id", 3) }) s.State["new_user"]["deck"][k] = v;
+				DeckItem(s, 3);
+				foreach (var (k, v) in new[] { ("oyaji1", 0), ("oyaji2", 1) }) s.State["new_user"]["deck"][k] = v;
 			});
 			Started();
 			const string slow = O + "/WeaponInventory/Item_1", wide = O + "/WeaponInventory/Item_2", lucky = O + "/WeaponInventory/Item_3";
@@ -332,7 +339,7 @@ namespace Tests
 		static string Equip(int item, Action<GameServer.Server> setUp = null, bool map = false)
 		{
 			Assert.Empty(Host.Exceptions);   // none on the stage before
-			ToStage(0, s => { s.State["new_user"]["deck"]["item_id"] = item; setUp?.Invoke(s); }, map);
+			ToStage(0, s => { DeckItem(s, item); setUp?.Invoke(s); }, map);
 			Started();
 			Game.Run("tap " + O + "/WeaponInventory/Item_1");
 			return O + "/WeaponInventory/Item_1";
@@ -469,6 +476,31 @@ namespace Tests
 			Assert.True(Active(r + "/FiveAdMask"));
 			Assert.True(Game.Until(() => Host.ActiveScene == "Download", 5f));
 			Assert.True(Game.Until(() => Host.ActiveScene == "WorldMap", 10f));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
+		public void TheDecksLastItemUsedUpIsInNeitherTheNextDeckNorTheNextStage()
+		{
+			const string map = "UI/Parents/MotherObject_Map";
+			ToStage(0, s => s.State["new_user"]["deck"]["item_id"] = 2, map: true);   // the seed's one wide net
+			Started();
+			Game.Run($"tap {O}/WeaponInventory/Item_1");
+			Game.Run($"tap {O}/WeaponInventory/Item_1");
+			Game.Run($"tap {O}/GameEnd/Button");
+			Ok();
+			Assert.True(Game.Until(() => Host.ActiveScene == "Result") && Game.Until(() => !Active("UI/Result/Skip"), 20f));
+			Assert.Equal("2", Game.Sent("result_results")[0]["item_id"]);
+			Game.Run("tap UI/Result/BtnTransMission");
+			Assert.True(Game.Until(() => Text(map + "/ScrollView/Content/Node0/MapName") == "駅前探索", 15f));
+			Game.Run($"tap {map}/ScrollView/Content/Node0");
+			Host.RunSeconds(1f);
+			Assert.Equal("UIMask", GameObject.Find(map + "/DeckEditPopUp/Slots/3/Image").GetComponent<Image>().sprite.name);
+			Game.Run($"tap {map}/DeckEditPopUp/OKButton");
+			Game.Run($"tap {map}/DeckEditPopUp/GoToMapPopup/OKButton");
+			Assert.True(Game.Until(() => Host.ActiveScene == "Main"));
+			Started();
+			Assert.False(Active(O + "/WeaponInventory/Item_1"));
 			Assert.Empty(Host.Exceptions);
 		}
 

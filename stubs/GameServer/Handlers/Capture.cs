@@ -33,11 +33,12 @@ public partial class Server
         missiondata = Missions(User(r), true).Select(m => new { mission_id = int.Parse(m.Key), new_flag = I(m.Value["new_flag"]), clear_flag = I(m.Value["clear_flag"]) }),
     };
 
-    // {user_id, mission_id, deck_flag} -> {deck_data:[{oyaji1..3, item_id, net_skin, cost (limit of the rank), net_num}]}
+    // {user_id, mission_id, deck_flag} -> {deck_data:[{oyaji1..3, item_id (-1 when none is held), net_skin, cost (limit of the rank), net_num}]}
     object deck_deckdata(Request r)
     {
         var u = User(r); var g = Growth(u);
         var deck = u["deck"].DeepClone().AsObject();
+        if (Owned(u, 2, I(deck["item_id"])) <= 0) deck["item_id"] = -1;
         deck["cost"] = int.Parse(g[2]); deck["net_num"] = int.Parse(g[4]);
         return new { deck_data = new[] { deck } };
     }
