@@ -34,9 +34,10 @@ namespace Player
 			var categories = N(d + "/SortPopup/Category", 4);
 			for (int i = 0; i < categories.Length; i++) { int c = i; categories[i].GetComponent<Button>().onClick.AddListener(() => deck.SortCategorySelect(c)); }
 			var go = B(d + "/GoToMapPopup", false);
+			B(d + "/ItemList", false); B(d + "/SkinList", false);
 			Set(deck, "_oyajiListNodes", N(d + "/OyajiList/Node", 4), "_itemListNodes", N(d + "/ItemList/Node", 4),
 				"_skinListNodes", N(d + "/SkinList/Node", 4), "_arrowBtns", new[] { B(d + "/OyajiList/Arrows"), B(d + "/ItemList/Arrows"), B(d + "/SkinList/Arrows") },
-				"_oyajiList", made[d + "/OyajiList"], "_itemList", B(d + "/ItemList", false), "_skinList", B(d + "/SkinList", false),
+				"_oyajiList", made[d + "/OyajiList"], "_itemList", made[d + "/ItemList"], "_skinList", made[d + "/SkinList"],
 				"_oyajiListTab", B(d + "/OyajiTab"), "_itemListTab", B(d + "/ItemTab"), "_skinListTab", B(d + "/SkinTab"), "_deckSlot", slots,
 				"_GoToMapPopup", go, "_sortPopup", sort, "_sortCategoryBtn", categories, "_nullImg", Spr("UIMask"),
 				"_showPopupBtn", Tap(d + "/SortButton", deck.ShowSortPopup), "_okBtn", Tap(d + "/OKButton", deck.UpDateDeckData),

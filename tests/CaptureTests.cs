@@ -546,6 +546,7 @@ namespace Tests
 			Game.Run($"tap {Card(0)}/Header/OpenBtn");
 			Game.Run($"tap {Card(0)}/Content/Receipt/Button");
 			Ok();
+			Assert.DoesNotContain(Look().Split('\n'), l => l.Contains("/ItemList/") || l.Contains("/SkinList/"));   // nor can the locked item tab be got round
 			Game.Run($"tap {D}/OKButton");
 			Game.Run($"tap {D}/GoToMapPopup/OKButton");
 			Flagged("2");
