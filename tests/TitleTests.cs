@@ -155,6 +155,55 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheSixthAndEleventhLoginInARowShowTheBoardAndPutTheDaysRewardInThePresentBox()
+		{
+			const string lb = "UI/Parents/LoginBonusPopUp(Clone)";
+			foreach (var (day, row, gold) in new[] { (6, "6日目", 500), (11, "10日目", 3000) })   // past the table's end, its tenth day
+			{
+				Game.StartAt("Home", s =>
+				{
+					s.State["new_user"]["tutorial"] = 13;
+					s.State["new_user"]["last_login"] = s.Clock().AddDays(-1).ToString("yyyy-MM-dd");
+					s.State["new_user"]["user_data"]["chain_login"] = day - 1;
+				});
+				Assert.True(Game.Until(() => GameObject.Find(lb + "/todayBonusContainer/OKButton") != null));
+				Game.Run("tap " + lb + "/todayBonusContainer/OKButton");
+				Assert.True(Game.Until(() => GameObject.Find(lb + "/BonusPopUp/OKButton") != null));
+				Assert.Equal(10, GameObject.Find(lb + "/BonusPopUp/bonusListObject").transform.childCount);
+				Game.Run("tap " + lb + "/BonusPopUp/OKButton");
+				Assert.True(Game.Until(() => Game.Texts().Any(t => t.StartsWith("ログインボーナスとして、\n" + row + "\n獲得しました！"))));
+				var present = Game.Server.State["users"][PlayerPrefs.GetString("user_id")]["presents"].AsArray().Last();
+				Assert.Equal(("ログインボーナス" + row + "の報酬です。", 0, gold), (present["text"].ToString(), (int)present["category"], (int)present["num"]));
+				Assert.Empty(Host.Exceptions);
+			}
+		}
+
+		[Fact]
+		public void AnIssuedCodeOutlivesARestartAndMovesTheAccountToAFreshDevice()
+		{
+			Game.StartAt("EtcMenu");
+			const string c = "UI/Parent/CodePublicationPopUp";
+			Game.Run("tap UI/Parent/EtcMenu/CodePublication_Btn");
+			Game.Run("tap " + c + "/_IssueButton");
+			var code = GameObject.Find(c + "/_CodeText").GetComponent<Text>();
+			Assert.True(Game.Until(() => code.text != ""));
+			string id = PlayerPrefs.GetString("allevan_id"), issued = code.text;
+			UnityEngine.SceneManagement.SceneManager.LoadScene("Title");   // the old device starts again
+			Assert.True(Game.Until(() => Game.Sent("userdata_apologydistribution").Length == 2));
+			PlayerPrefs.DeleteAll();   // a fresh device
+			UnityEngine.SceneManagement.SceneManager.LoadScene("Title");
+			Assert.True(Game.Until(() => Game.Sent("userdata_apologydistribution").Length == 3));
+			Host.RunSeconds(0.5f);
+			Game.Run("tap " + T + "optionBtn");
+			Type(T + "InheritingPopUp/InheritingBG/ID/InputField", id);
+			Type(T + "InheritingPopUp/InheritingBG/Path/InputField", issued);
+			Game.Run("tap " + T + "InheritingPopUp/InheritingBG/OKButton");
+			Host.RunSeconds(0.5f);
+			Assert.Contains("Msg: データ引き継ぎが完了しました。", Look());
+			Assert.Equal(id, PlayerPrefs.GetString("allevan_id"));
+		}
+
+		[Fact]
 		public void DeletingTheDataRemovesTablesBundlesAndTheDownloadFlag()
 		{
 			Game.StartAt("Title");
