@@ -167,6 +167,13 @@ namespace Tests
 			Assert.True(Game.Until(() => Game.Sent("userdata_tutorialflag").Length == 13, 5f));
 			Assert.Equal(Enumerable.Range(1, 13).Select(i => i.ToString()), Game.Sent("userdata_tutorialflag").Select(r => r["tutorial"]));
 			Assert.Equal(13, (int)Game.Server.State["users"][PlayerPrefs.GetString("user_id")]["tutorial"]);
+			// Back in the picture book, swiping pages again (chapter 12 banned it for its last step).
+			Tap(H + "/MiddleHeader");
+			Press(H + "/PictureBookBtn");
+			Reached("PictureBook");
+			Press(B + "/OyajiList/Content/_oyajiListNode(Clone)");
+			Game.Run("drag " + B + " -200 0");
+			Assert.Equal("2 / 5", GameObject.Find(B + "/OyajiDetail/Page").GetComponent<Text>().text);
 			Assert.Empty(Host.Exceptions);
 		}
 

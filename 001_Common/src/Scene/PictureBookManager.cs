@@ -599,6 +599,8 @@ namespace Scene
                 StartCoroutine("CreateOyajiList");
 
                 // チュートリアル処理: the list makes its first thumbnail before its first wait, so step 1 finds it.
+                // A ban a finished chapter left on swipes (chapter 12's last step) ends with the scene it was set in.
+                _dragBan = false;
                 PictureBookTutorialManager.Instance.TutorialSelecter(PlayerPrefs.GetInt("user_tutorial"));
             }
             else
