@@ -95,6 +95,15 @@ namespace Tests
 
 		public static bool Until(Func<bool> condition, float seconds = 30f) { return Host.RunUntil(condition, seconds); }
 
+		/// <summary>Drags the stage's stick until its cursor is on target (within 15 units).</summary>
+		public static void Aim(Component target)
+		{
+			var cursor = GameObject.Find("scrMapBG/Map/Corsor").transform;
+			Func<Vector2> off = () => target.transform.position - cursor.position;
+			for (int i = 0; i < 60 && off().magnitude > 15; i++) Run(FormattableString.Invariant($"drag OverlayUI/JoyStick {off().x:0} {off().y:0}"));
+			Assert.True(off().magnitude <= 15, "the stick did not reach " + target.name);
+		}
+
 		public static string[] Texts()
 		{
 			return Host.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => Host.ComponentsOf(g).OfType<UnityEngine.UI.Text>()).Select(t => t.text).ToArray();

@@ -107,10 +107,7 @@ namespace Tests
 			Assert.Contains("object scrMapBG/Map/Corsor (", stage);
 			var mob = GameObject.Find("scrMapBG/Map/Storage").GetComponentInChildren<MobController>();
 			Assert.Contains("object " + Host.PathOf(mob.gameObject) + " (", stage);
-			var cursor = GameObject.Find("scrMapBG/Map/Corsor").transform;
-			Func<Vector2> off = () => mob.transform.position - cursor.position;
-			for (int i = 0; i < 60 && off().magnitude > 15; i++) Game.Run(FormattableString.Invariant($"drag {o}/JoyStick {off().x:0} {off().y:0}"));
-			Assert.True(off().magnitude <= 15, "the stick did not reach the mob");
+			Game.Aim(mob);
 			Tap(o + "/WeaponInventory/CaptureItem");
 			Assert.True(Game.Until(() => Text(o + "/Score") == "1", 3f));
 			Tap(o + "/GameEnd/Button");

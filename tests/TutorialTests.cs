@@ -39,13 +39,6 @@ namespace Tests
 		}
 		static void Reached(string scene) { Assert.True(Game.Until(() => Host.ActiveScene == scene && !Shown("Fade/Panel"), 60f), "not reached: " + scene); }
 
-		/// <summary>Drags the stick until the cursor is on target.</summary>
-		static void Aim(Component target)
-		{
-			var cursor = GameObject.Find("scrMapBG/Map/Corsor").transform;
-			Func<Vector2> off = () => target.transform.position - cursor.position;
-			for (int i = 0; i < 60 && off().magnitude > 15; i++) Game.Run(FormattableString.Invariant($"drag OverlayUI/JoyStick {off().x:0} {off().y:0}"));
-		}
 		static OyajiController[] Oyaji(Func<int, bool> id)
 		{
 			return UnityEngine.Object.FindObjectsOfType<OyajiController>().Where(o => id(o._getOyajiData.id) && o.GetComponent<Collider2D>().enabled).ToArray();
@@ -57,7 +50,7 @@ namespace Tests
 			{
 				Assert.True(Game.Until(() => !Shown(Net + "/CoolTime"), 11f));
 				if (Shown("OverlayUI/Shield")) Tap(Shield);
-				Aim(Oyaji(x => x == id)[0]);
+				Game.Aim(Oyaji(x => x == id)[0]);
 				Press(Net);
 				Host.RunSeconds(1f);
 				if (i < n - 1) Tap(Shield);
@@ -99,7 +92,7 @@ namespace Tests
 			Press(D + "/GoToMapPopup/OKButton");
 			Reached("Main");
 			Ok(2);
-			Aim(Oyaji(id => id != 0)[0]);
+			Game.Aim(Oyaji(id => id != 0)[0]);
 			Ok(2);
 			Press(Net);
 			Ok();
@@ -138,7 +131,7 @@ namespace Tests
 			Press(D + "/GoToMapPopup/OKButton");
 			Reached("Main");
 			Ok();
-			Aim(UnityEngine.Object.FindObjectOfType<ObjectManager>());
+			Game.Aim(UnityEngine.Object.FindObjectOfType<ObjectManager>());
 			Ok(2);
 			Catch(1, 2);
 			Reached("Result");
