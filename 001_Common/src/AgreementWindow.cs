@@ -25,26 +25,23 @@ public class AgreementWindow : MonoBehaviour
 
 	private void PressConsent()
 	{
-		// Runs as a coroutine so the notice popup can wait on this window's scale across frames.
+		// Runs as a coroutine; the notice popup opens from the close animation's callback, as the
+		// animation deactivates this window (and stops its coroutines) in the frame it ends.
 		StartCoroutine(NextPopUp());
 	}
 
 	IEnumerator NextPopUp()
 	{
-		WindowBase.WindowDeleteAnim(gameObject);
-
-		while (gameObject.transform.localScale.x <= 0f)
+		WindowBase.WindowDeleteAnim(gameObject, () =>
 		{
-			yield return null;
-		}
-
-		if(NoticePopUp != null)
-		{
-			// Activated before its appearance animation starts; a null NoticePopUp leaves only
-			// this window's close animation.
-			NoticePopUp.SetActive(true);
-			WindowBase.WindowAppearanceAnim(NoticePopUp);
-		}
+			if(NoticePopUp != null)
+			{
+				// Activated before its appearance animation starts; a null NoticePopUp leaves only
+				// this window's close animation.
+				NoticePopUp.SetActive(true);
+				WindowBase.WindowAppearanceAnim(NoticePopUp);
+			}
+		});
 
 		yield return null;
 	}
