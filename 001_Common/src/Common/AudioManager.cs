@@ -247,6 +247,7 @@ namespace Common
 
 			while (data == null) {
 				yield return null;
+				data = _voicePool.Find (localData => localData.key == keyName);
 			}
 				
 			// Waits until VoiceCallBack assigns the clip.
@@ -292,7 +293,9 @@ namespace Common
 
 				VoiceData audioData = _voicePool.Find (localData => localData.key == keyNames[i]);
 				// Assumes clips and keyNames are parallel arrays of equal length.
-				audioData.clip = clips [i];
+				if (audioData != null) {
+					audioData.clip = clips [i];
+				}
 			}
 		}
 
@@ -435,7 +438,7 @@ namespace Common
 											data.key == CommonUtil.Instance.accessPreViewBGM);
 									}
 
-									if(_audioPool[findNo].key != CommonConst.BGM_NAMES["MISSION"])
+									if(findNo >= 0 && _audioPool[findNo].key != CommonConst.BGM_NAMES["MISSION"])
 									{
 										if(_audioPool[findNo].key != CommonConst.BGM_NAMES["PUZZLE"])
 										{
@@ -468,12 +471,15 @@ namespace Common
 					audioData.endTime = endTime;
 
 					if (startTime != 0 || endTime != 0) {
-						audioData.source.SetScheduledStartTime (startTime);
-						audioData.source.SetScheduledEndTime (endTime);
+						audioData.source.time = startTime;
 					} 
 
 					audioData.source.loop = isLoop;
 					audioData.source.Play();
+
+					if (endTime > startTime) {
+						audioData.source.SetScheduledEndTime (AudioSettings.dspTime + (endTime - startTime));
+					}
 				}));
 			}
 		}

@@ -30,10 +30,10 @@ namespace UnityEngine
 		public void Stop() { startedAt = -1f; paused = false; }
 		public void Pause() { if (!paused) { paused = true; pausedAt = Time.realtimeSinceStartup; } }
 		public void UnPause() { if (paused) { startedAt += Time.realtimeSinceStartup - pausedAt; paused = false; } }
-		public void SetScheduledStartTime(double t) { }
 		public void SetScheduledEndTime(double t) { }
 	}
 	public class AudioListener : Behaviour { public static float volume = 1f; }
+	public static class AudioSettings { public static double dspTime { get { return Time.realtimeSinceStartup; } } }
 
 	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 	public class Camera : Behaviour
