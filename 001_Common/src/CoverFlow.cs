@@ -54,23 +54,23 @@ public class CoverFlow : UIBehaviour,  IDragHandler, IBeginDragHandler, IEndDrag
 		if (!_isCreate) {
 			int childLngth = transform.childCount;
 			// Integer division happens before the multiply: with 5 children and _offset 500, 5/2 =
-			// 2, so the first child sits at x = 1000 and the middle one at 0.
+			// 2, so the first child sits at x = -1000 and the middle one at 0.
 			float movedPosision = childLngth / 2 * _offset;
 
 			for (int i = 0; i < childLngth ; i++) {
-				// Index 0 lands on the right and later children move left, the reverse of the
-				// order Create uses.
-				float calcPosition = movedPosision - i * _offset;
+				// Index 0 lands on the left and later children move right, the same order
+				// Create uses.
+				float calcPosition = i * _offset - movedPosision;
 				Transform pnl = transform.GetChild (i);
 				// Z is set to |x| so panels further from the centre sit further back, which Order
 				// turns into draw order.
 				pnl.localPosition = new Vector3 (calcPosition, pnl.localPosition.y, calcPosition < 0 ? -calcPosition : calcPosition);
-				// The panel at x = 0 is greyed and any other panel becomes the selection, the
-				// opposite of Create, so the index left here is the last off-centre child.
+				// The panel at x = 0 becomes the selection and any other panel is greyed, as in
+				// Create.
 				if (Mathf.Approximately (calcPosition, 0)) {
-					pnl.GetComponent<Image> ().color = Color.gray;
-				} else {
 					_selectPanelIdx = i;
+				} else {
+					pnl.GetComponent<Image> ().color = Color.gray;
 				}
 				_pool.Add (pnl);
 				pnl = null;
@@ -334,8 +334,8 @@ public class CoverFlow : UIBehaviour,  IDragHandler, IBeginDragHandler, IEndDrag
 		Order ();
 
 		// Only the coroutine for the selected panel restores its colour, calls the scroll callback
-		// with a null transform, and re-enables input. _scrollEndFnc runs once for every panel
-		// that arrives.
+		// with a null transform, and re-enables input. _scrollEndFnc runs once, when the
+		// selected panel arrives.
 		if (Mathf.Approximately (g.transform.localPosition.x, EndPos.x)) {
 			if (_selectPanelIdx == idx) {
 				g.GetComponent<Image> ().color = Color.white;
@@ -344,9 +344,9 @@ public class CoverFlow : UIBehaviour,  IDragHandler, IBeginDragHandler, IEndDrag
 				_rightBtn.interactable = true;
 				_leftBtn.interactable = true;
 				_moveFlg = false;
+				if (_scrollEndFnc != null)
+					_scrollEndFnc ();
 			}
-			if (_scrollEndFnc != null)
-				_scrollEndFnc ();
 			yield break;
 		} else {
 			yield return new WaitForEndOfFrame ();
