@@ -82,6 +82,7 @@ public class FiveCTR : MonoBehaviour {
 
         interstitial = new FiveAdInterstitial(SLOT_ID);
         interstitial.SetListener(new Listener());
+        _interstitial = interstitial;
 
         // 動画広告がキャッシュされるまで待機してから再生
         interstitial.LoadAd();
