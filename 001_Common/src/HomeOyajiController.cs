@@ -245,9 +245,10 @@ public class HomeOyajiController : Common.BaseCharaManager
         }
 
         // With nothing unlocked a normal tap shows no balloon and never calls the callback; the
-        // state set by CharaTouchAction is not reset here.
+        // character is returned to walking here.
         if (tweetLst.Count == 0 && !isHate)
         {
+            _nowState = Common.CHARA_STATE.WARK;
             yield break;
         }
 
