@@ -280,7 +280,7 @@ public class LoadAssetBundle
 			if (Bundle [i].name == prefabName) 
 			{
 				// Every GameObject with a matching name is instantiated, not only the first.
-				UnityEngine.Object.Instantiate (Bundle [i]); 
+				UnityEngine.Object.Instantiate (Bundle [i], pos, rotation);
 			}
 		}
 		AssetBundleUnLoad (www, bundles);
@@ -405,8 +405,11 @@ public class LoadAssetBundle
             catch (Exception error)
             {
                 Debug.Log("WWW download had an error" + error.Message + "resourcesName:" + resourcesName);
-                // This exit leaves both the loadingList entry and the loadingFiles entry in place,
-                // and the WWW is not disposed.
+                // This exit releases both the loadingList entry and the loadingFiles entry, and
+                // the WWW is disposed.
+                AssetBundleUnLoad(www, Bundle);
+                _accessLoadingFiles.Remove(bundleName + ":" + resourcesName);
+                loadingList.Remove(bundleName);
                 yield break;
             }
             // Yielding a non-null plain object only delays one frame. Here it does not wait for
@@ -475,6 +478,9 @@ public class LoadAssetBundle
             catch (Exception error)
             {
                 Debug.Log("WWW download had an error" + error.Message + "resourcesName:" + resourcesName);
+                AssetBundleUnLoad(www, Bundle);
+                _accessLoadingFiles.Remove(bundleName + ":" + resourcesName);
+                loadingList.Remove(bundleName);
                 yield break;
             }
             yield return texture;
@@ -547,6 +553,9 @@ public class LoadAssetBundle
             catch (Exception error)
             {
                 Debug.Log("WWW download had an error" + error.Message + "resourcesName:" + resourcesName);
+                AssetBundleUnLoad(www, Bundle);
+                _accessLoadingFiles.Remove(bundleName + ":" + resourcesName);
+                loadingList.Remove (bundleName);
                 yield break;
             }
             yield return texture;
@@ -607,6 +616,8 @@ public class LoadAssetBundle
             catch (Exception error)
             {
                 Debug.Log("WWW download had an error" + error.Message + "resourceName:" + resourceName);
+                _accessLoadingFiles.Remove(bundleName + ":" + resourceName);
+                AssetBundleUnLoad (www, bundle);
                 yield break;
             }
             yield return sprites;
@@ -682,8 +693,11 @@ public class LoadAssetBundle
 			{
 
 				Debug.Log("WWW download had an error" + error.Message+ "spriteName:" + spriteName);
-				// This exit keeps the loadingList and loadingFiles entries and never unloads the
+				// This exit releases the loadingList and loadingFiles entries and unloads the
 				// bundle.
+				_accessLoadingFiles.Remove(bundleName + ":" + spriteName);
+				loadingList.Remove (bundleName);
+				AssetBundleUnLoad (www);
 				yield break;
 			}
 			yield return sprite;
@@ -758,6 +772,7 @@ public class LoadAssetBundle
 				{
 
 					Debug.Log("WWW download had an error" + error.Message+ "spriteName:" + spriteName);
+					AssetBundleUnLoad (www);
 					yield break;
 				}
 				yield return sprites;
@@ -773,8 +788,12 @@ public class LoadAssetBundle
 	{
 		bundleName = CheckPlatForm (bundleName);
 
-		// Add with no prior wait throws ArgumentException when another call already holds this
-		// bundle. Early exits below leave the key set.
+		// Waits while another call holds this bundle, so the Add does not throw. Early exits
+		// below remove the key.
+		while (!CommonUtil.IsEmpty (loadingList, bundleName))
+		{
+			yield return null;
+		}
 		loadingList.Add (bundleName, true);
 
 		while (!Caching.ready)
@@ -790,6 +809,7 @@ public class LoadAssetBundle
 		catch (Exception error)
 		{
 			Debug .Log("---------PrefabERROR" + error.Message);
+			loadingList.Remove (bundleName);
 			yield break;
 			
 		}
@@ -804,6 +824,7 @@ public class LoadAssetBundle
 		catch (Exception error)
 		{
 			Debug.Log("---------Prefab_error" + error.Message);
+			loadingList.Remove (bundleName);
 			yield break;
 			
 		}
@@ -820,6 +841,8 @@ public class LoadAssetBundle
 			{
 
 				Debug.Log("WWW download had an error" + error.Message+ "spriteName:" + spriteName);
+				AssetBundleUnLoad (www);
+				loadingList.Remove (bundleName);
 				yield break;
 			}
 			yield return sprites;
@@ -900,6 +923,8 @@ public class LoadAssetBundle
 		{
 
 			Debug.Log("WWW download had an error" + error.Message+ "spriteName:" + spriteName);
+			_accessLoadingFiles.Remove(bundleName + ":" + spriteName);
+			AssetBundleUnLoad (www);
 			yield break;
 		}
 		// A missing asset gives a null from LoadAsset, so the callback is skipped rather than
@@ -966,6 +991,7 @@ public class LoadAssetBundle
 			catch (Exception error)
 			{
 				Debug.Log("WWW download had an error" + error.Message+ "spriteNames:" + spriteNames);
+				AssetBundleUnLoad (www);
 				yield break;
 			}
 			sprites.AddRange (sprite);
@@ -981,6 +1007,7 @@ public class LoadAssetBundle
 				catch (Exception error)
 				{
 					Debug.Log("WWW download had an error" + error.Message+ "spriteNames:" + spriteNames);
+					AssetBundleUnLoad (www);
 					yield break;
 				}
 				sprites.Add (sprite);
@@ -1052,6 +1079,8 @@ public class LoadAssetBundle
 			catch (Exception error)
 			{
 				Debug.Log("WWW download had an error" + error.Message + "name:" + name);
+				_accessLoadingFiles.Remove(assetName);
+				AssetBundleUnLoad (www);
 				yield break;
 			}
 			yield return _clip;
@@ -1131,6 +1160,8 @@ public class LoadAssetBundle
 			catch (Exception error)
 			{
 				Debug.Log("WWW download had an error" + error.Message + "name:" + name);
+				_accessLoadingFiles.Remove(assetName);
+				AssetBundleUnLoad (www);
 				yield break;
 			}
 			yield return _clip;
@@ -1257,6 +1288,8 @@ public class LoadAssetBundle
 		catch (Exception error)
 		{
 			Debug.Log("WWW download had an error" + error.Message);
+			_accessLoadingFiles.Remove(Callbundle);
+			AssetBundleUnLoad (www);
 			yield break;
 		}
 		List<string> AudioName = new List<string> ();
@@ -1325,6 +1358,7 @@ public class LoadAssetBundle
 			catch (Exception error)
 			{
 				Debug.Log("WWW download had an error" + error.Message);
+				AssetBundleUnLoad (www);
 				break;
 			}
 			List<string> AudioName = new List<string> ();
@@ -1385,6 +1419,7 @@ public class LoadAssetBundle
 		catch (Exception error)
 		{
 			Debug.Log("WWW download had an error" + error.Message);
+			AssetBundleUnLoad (www);
 			yield break;
 		}
 		// The caller's name list is replaced by the names of the clips in bundle order. The vollum
@@ -1453,6 +1488,8 @@ public class LoadAssetBundle
 		catch (Exception error)
 		{
 			Debug.Log("WWW download had an error" + error.Message);
+			_accessLoadingFiles.Remove (bundleName);
+			AssetBundleUnLoad (www);
 			yield break;
 		}
 		foreach(Sprite sprite in _clip)
@@ -1520,6 +1557,8 @@ public class LoadAssetBundle
                 catch (Exception error)
                 {
                     Debug.Log("WWW download had an error" + error.Message);
+                    _accessLoadingFiles.Remove (bundleName);
+                    AssetBundleUnLoad (www);
                     yield break;
                 }
                 yield return sprites;
