@@ -14,13 +14,13 @@ public class PopUpWindowBase : MonoBehaviour
     protected void BackKey(System.Action _action)
     {
         //escapeキー
-        if (Input.GetKey(KeyCode.Escape))
+        if (Input.GetKeyDown(KeyCode.Escape))
         {
             //SE再生 キャンセル
             AudioManager.Instance.Play("cansel", false, 0, 0);
 
-            // Input.GetKey holds true every frame the key stays down, so a caller polling each
-            // frame may run the action and cancel sound repeatedly.
+            // Input.GetKeyDown is true only in the frame the key goes down, so a caller polling each
+            // frame runs the action and cancel sound once per press.
             _action();
 
             return;

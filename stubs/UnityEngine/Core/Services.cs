@@ -268,10 +268,11 @@ namespace UnityEngine
 	/// <summary>Input stand-in: no device; the start and tests hold keys down through Host-side setters.</summary>
 	public static class Input
 	{
-		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
-		public static bool GetKey(KeyCode key) { return held.Contains(key); }
-		public static void SetKey(KeyCode key, bool down) { if (down) held.Add(key); else held.Remove(key); }
-		internal static void Reset() { held.Clear(); }
+		static readonly Dictionary<KeyCode, int> downFrame = new Dictionary<KeyCode, int>();
+		/// <summary>True only in the frame the key went down.</summary>
+		public static bool GetKeyDown(KeyCode key) { int frame; return downFrame.TryGetValue(key, out frame) && frame == Time.frameCount; }
+		public static void SetKey(KeyCode key, bool down) { if (!down) downFrame.Remove(key); else if (!downFrame.ContainsKey(key)) downFrame[key] = Time.frameCount; }
+		internal static void Reset() { downFrame.Clear(); }
 	}
 }
 
