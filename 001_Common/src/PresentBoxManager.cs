@@ -563,9 +563,9 @@ public class PresentBoxManager : MonoBehaviour
 		List<RecievePresentData> receiveDataList	= new List<RecievePresentData>();
 
 		// Starts at the first row of the page, e.g. page 3 starts at index 20. The loop visits
-		// every remaining row, but the display loop below stops after DISPLAY_LIMIT rows are
-		// built.
-		for (int i = firstIndex; i < presentList.Count; i++)
+		// at most DISPLAY_LIMIT rows of this page, and the display loop below also stops after
+		// DISPLAY_LIMIT rows are built.
+		for (int i = firstIndex; i < presentList.Count && i < firstIndex + DISPLAY_LIMIT; i++)
 		{
 			tmpData = presentList[i] as IDictionary;
 
@@ -775,6 +775,7 @@ public class PresentBoxManager : MonoBehaviour
 		if(!string.IsNullOrEmpty(spriteName) && !Common.CommonUtil.IsEmpty(SpriteList, spriteName))
 		{
 			//スプライトの設定
+			target.gameObject.SetActive(true);
 			target.sprite = SpriteList[spriteName] as Sprite;
 			
 			//大きさ調整
@@ -785,9 +786,8 @@ public class PresentBoxManager : MonoBehaviour
 		}
 		else
 		{
-			// A missing sprite hides the icon object. This path never turns it back on, so later
-			// rows cloned from the template stay without an icon until some other code re-enables
-			// it.
+			// A missing sprite hides the icon object; the branch above shows it again for the next
+			// row whose sprite is cached.
 			target.sprite = null;
 			target.gameObject.SetActive(false);
 		}
