@@ -135,6 +135,7 @@ namespace Scene
 
         public static void Reset() {
             _isPrefabMake = false;
+            _skillWaitTime.Clear();
             _net = null;
             _centerObj = null;
             _netData = default(netMaster);
@@ -290,7 +291,8 @@ namespace Scene
                             // ChargeGaugeMax does not bump this itself, unlike AllStop. The count
                             // is raised before SetSkillTime so that overlapping uses extend one
                             // shared timer instead of each resetting the gauge.
-                            _skillWaitTime[_typeData.type] = _skillWaitTime.ContainsKey(_typeData.type) ? _skillWaitTime[_typeData.type] + 1 : 1;
+                            if (fnc == null)
+                                _skillWaitTime[_typeData.type] = _skillWaitTime.ContainsKey(_typeData.type) ? _skillWaitTime[_typeData.type] + 1 : 1;
                             StartCoroutine(ChargeGaugeMax());
                         };
 
@@ -665,12 +667,13 @@ namespace Scene
             particle.Play();
             AudioManager.Instance.Play(audioName);
 
+            bool isRunning = fnc != null;
             SetSkillTime(Convert.ToInt32(time));
 
-            // The speed change is applied on every use, but the reset runs only when the last
-            // timer ends (or, with no count entry, at the single end). Overlapping uses can
-            // therefore apply more edits than resets.
-            CharaManager.CharaSpeedEditPercent(percent);
+            // The speed change is applied only when this slot's timer is not already running,
+            // so each edit is paired with the single reset when that timer ends.
+            if (!isRunning)
+                CharaManager.CharaSpeedEditPercent(percent);
             _skillcallback = () =>
             {
                 CharaManager.CharaSpeedResetPercent(percent);
