@@ -784,6 +784,7 @@ namespace Scene {
 		private void SetItemList(int showPage) {
 
 			// ページ数設定
+			if (this._userItemDataList == null) return;
 			int allShowPage = ((this._userItemDataList.Count % 4) != 0) ? (this._userItemDataList.Count / 4) + 1 : (this._userItemDataList.Count / 4);
 			if (allShowPage == 0) allShowPage = 1;
 			if (showPage < 1) showPage = allShowPage;
@@ -946,7 +947,7 @@ namespace Scene {
 		private void MissionSet_Tutorial() {
 
 			// マイデッキ編集のみ設定
-			if (this._userItemDataList.Count <= 0) return;
+			if (this._userItemDataList == null || this._userItemDataList.Count <= 0) return;
 
 			int tutorialSetNum = PlayerPrefs.GetInt("user_item_tutorial");
 			switch (tutorialSetNum) {
