@@ -170,6 +170,8 @@ namespace Scene
 			{
 				_itemLabel.text = null;
 				_itemImg.sprite = null;
+				_userItemList.Clear();
+				CreateItemPopup();
 			}
 
 			DetailPopSetting();
