@@ -306,7 +306,7 @@ public class PurchasePopUpController : MonoBehaviour
             foreach (Sprite sprite in setSpriteList)
             {
                 // 読み込まれてなければ辞書に格納
-                if (!cacheSprite.ContainsKey(sprite.name))
+                if (sprite != null && !cacheSprite.ContainsKey(sprite.name))
                 {
                     cacheSprite [sprite.name] = sprite;
                 }

@@ -560,7 +560,10 @@ namespace Scene
 							{
 								// Item sprites are fetched only after the orb sprites arrive, so
 								// both dictionaries are filled before the result scene loads.
-								_itemImageList[ item.name ] = item;
+								if( item != null )
+								{
+									_itemImageList[ item.name ] = item;
+								}
 							}
 							//	発行したAPIの遷移先シーンを記述
 							PlayerPrefs.SetInt( "next_scene", 24 );
@@ -642,7 +645,7 @@ namespace Scene
 		public void MultiGacha()
 		{
 			_totalGachaCnt += Convert.ToInt32( GameObject.Find ("InputField/Text").GetComponent<Text>().text )*11;
-			StartCoroutine (GachaAPI (1));
+			StartCoroutine (GachaAPI (11));
 		}
 
 		/// <summary>
