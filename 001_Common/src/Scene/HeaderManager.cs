@@ -192,11 +192,12 @@ public class HeaderManager : MonoBehaviour
       //スタミナ
       _nowStamina = Convert.ToInt32(userData["now_stamina"]);
       // Max stamina comes from the growth row for the current level; a level missing from the list
-      // makes Find return null and this throws.
+      // makes Find return a default row, so the max stamina is 0.
       _totalStamina = _growthLst.Find(lstData => lstData.level == Convert.ToInt32(userData["rank"])).max_stamina;
       _stamina.text = _nowStamina + " / " + _totalStamina;
       //次のレベルまでの経験値
-      _toNextLvExp = _growthLst.Find(lstData => lstData.level == Convert.ToInt32(userData["rank"]) + 1).exp - 
+      growthMaster nextLvData = _growthLst.Find(lstData => lstData.level == Convert.ToInt32(userData["rank"]) + 1);
+      _toNextLvExp = (nextLvData.level == 0) ? 0 : nextLvData.exp - 
                      _growthLst.Find(lstData => lstData.level == Convert.ToInt32(userData["rank"])).exp;
       //経験値
 	    _totalExp = (_rank.text == "1") ? Convert.ToInt32(userData["total_exp"]) : Convert.ToInt32(userData["total_exp"]) -
@@ -215,7 +216,7 @@ public class HeaderManager : MonoBehaviour
       PlayerPrefs.SetInt("user_girly", Convert.ToInt32(userData["toll_girly"]) + Convert.ToInt32(userData["free_girly"]));
 
       //経験値バーのスケール
-      float expScale = (float)_totalExp / (float)_toNextLvExp;
+      float expScale = (_toNextLvExp > 0) ? (float)_totalExp / (float)_toNextLvExp : 1f;
       // Fill amounts are ratios; at 80/150 the experience bar is about 0.53.
       float staminaScale = (float)Convert.ToInt32(userData["now_stamina"]) / (float)_totalStamina;
 
