@@ -280,8 +280,8 @@ namespace Scene
         // oyajiData Call Back
         public IEnumerator LoadUserOyajiCallBack(IDictionary receiveData)
         {
-            // An empty response stops here and never starts OyajiSet, so the tutorial request and
-            // the fade-out never run.
+            // An empty response places no oyaji but still starts OyajiSet, so the tutorial request
+            // and the fade-out run.
             if (!CommonUtil.IsEmpty(receiveData, API_PUT_OYAJI_DATA))
             {
                 IList userOyajiDataLst = receiveData[API_PUT_OYAJI_DATA] as IList;
@@ -314,13 +314,17 @@ namespace Scene
 
                 // Oyaji Texture Load
                 HomeOyajiController.OyajiImgLoad(idArry.ToArray());
+            }
+            else if (_userOyajiDataList == null)
+            {
+                _userOyajiDataList = new List<UserOyajiData>();
+            }
 
-                // coroutine start
-                if (_oyajiPutFlg)
-                {
-                    _oyajiPutFlg = false;
-                    StartCoroutine(OyajiSet());
-                }
+            // coroutine start
+            if (_oyajiPutFlg)
+            {
+                _oyajiPutFlg = false;
+                StartCoroutine(OyajiSet());
             }
             yield break;
         }
