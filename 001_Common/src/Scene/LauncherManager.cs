@@ -392,7 +392,7 @@ namespace Scene
         {
             // Clearing the statics lets later callers meet null rather than destroyed buttons;
             // ActiveInactiveSetting will throw until another instance runs Awake.
-            // _isLauncherCreate is not reset here.
+            // _isLauncherCreate is reset here as well.
             _advMask = null;
             _closeBtn = null;
             _homeBtn = null;
@@ -414,6 +414,7 @@ namespace Scene
             _staticAdvMask = null;
             _etcBtn=null;
             _staticEtcBtn=null;
+            _isLauncherCreate = false;
         }
     }
 }
