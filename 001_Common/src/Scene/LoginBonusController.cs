@@ -239,18 +239,18 @@ namespace Scene
 			LoginBonus bonusData = this.loginBonusMasterList [(boadIndex * MAX_BONUS) + GetTodayBonusIndex ()];
 			var bonusItemMasterData = GetMasterData (bonusData.category, bonusData.itemId);
 
-			//grphicsが空の場合はgrphicだけにする
-			if (!CommonUtil.IsEmpty (bonusItemMasterData, KEY_GRAPHICS)) 
+			//進化形態のグラフィックを優先し、次にgraphics、graphicの順
+			if (!CommonUtil.IsEmpty (bonusItemMasterData, KEY_OYAJI_EVOLVE)) 
+			{
+				todayBonusIcon.sprite = cacheSprite [Convert.ToString (bonusItemMasterData [KEY_OYAJI_EVOLVE])];
+			} 
+			else if (!CommonUtil.IsEmpty (bonusItemMasterData, KEY_GRAPHICS)) 
 			{
 				todayBonusIcon.sprite = cacheSprite [Convert.ToString (bonusItemMasterData [KEY_GRAPHICS])];
 			} 
-			else if (!CommonUtil.IsEmpty (bonusItemMasterData, KEY_GRAPHIC)) 
-			{
-				todayBonusIcon.sprite = cacheSprite [Convert.ToString (bonusItemMasterData [KEY_GRAPHIC])];
-			} 
 			else 
 			{
-				todayBonusIcon.sprite = cacheSprite [Convert.ToString (bonusItemMasterData [KEY_OYAJI_EVOLVE])];
+				todayBonusIcon.sprite = cacheSprite [Convert.ToString (bonusItemMasterData [KEY_GRAPHIC])];
 			}
 			rightImage.moveUpdate = EffectUpdate;
 			leftOyaji.moveUpdate = OyajiUpdate;
