@@ -196,8 +196,8 @@ namespace Scene
 				this._stainahalfTxt.transform.parent.gameObject.SetActive (this._halfFlg);
 				this._stainahalfTxt.text = "スタミナ半減期間:" + receiveData ["half_date"] + "まで";
 
-				// The page buttons stay in their scene state unless there are more than four maps.
-				if (this._mapMasterDataLst.Count > SHOW_NODE_LIMIT)
+				// The page buttons stay in their scene state unless there are more than four missions.
+				if (this._missionDataLst.Count > SHOW_NODE_LIMIT)
 				{
 					//ページ送りボタンの表示
 					this._leftBtn.SetActive (true);
@@ -228,7 +228,7 @@ namespace Scene
 		private void SetMapList (int showPage)
 		{
 			//表示可能なページだった場合は、指定ページの表示を行う。
-			int maxPage = (int) Math.Ceiling(this._mapMasterDataLst.Count / 4.0f);
+			int maxPage = (int) Math.Ceiling(this._missionDataLst.Count / 4.0f);
 			if(maxPage < showPage)
 			{
 				showPage = 1;
