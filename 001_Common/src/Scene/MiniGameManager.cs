@@ -155,9 +155,9 @@ namespace Scene
 				FadeBase.Instance.LoadingOn = false;
 			}
 
-			// Convert.ToInt16 throws for ranks above 32767, and -1 means the player has no rank
+			// A rank of -1 means the player has no rank
 			// this month. A rank of 1234 shows as "1,234位" through the "#,0" format.
-			_rankTxt.text		= System.Convert.ToInt16(receiveData[API_KEY_USER_RANK]) != -1 ? "自分の順位：" + string.Format("{0:#,0}",receiveData[API_KEY_USER_RANK]) + "位" : "自分の順位：-位";
+			_rankTxt.text		= System.Convert.ToInt32(receiveData[API_KEY_USER_RANK]) != -1 ? "自分の順位：" + string.Format("{0:#,0}",receiveData[API_KEY_USER_RANK]) + "位" : "自分の順位：-位";
 			_highScoreTxt.text	= "今月のハイスコア："	+ string.Format("{0:#,0}",receiveData[API_KEY_USER_SCORE]);
 
 			// The points are kept so the reward popup can show them later without another request.

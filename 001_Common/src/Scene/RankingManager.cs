@@ -401,16 +401,15 @@ namespace Scene
                     rank.text = System.Convert.ToString(rankData[KEY_RANK]);
 
                     // Only ranks 1 to 3 get a crown prefab; other ranks show just the number.
-                    // Convert.ToInt16 throws if the rank does not fit in a short.
-                    if (System.Convert.ToInt16(rankData[KEY_RANK]) == 1)
+                    if (System.Convert.ToInt32(rankData[KEY_RANK]) == 1)
                     {
                         ContentRank(rank.transform, ranking1st);
                     }
-                    else if (System.Convert.ToInt16(rankData[KEY_RANK]) == 2)
+                    else if (System.Convert.ToInt32(rankData[KEY_RANK]) == 2)
                     {
                         ContentRank(rank.transform, ranking2nd);
                     }
-                    else if (System.Convert.ToInt16(rankData[KEY_RANK]) == 3)
+                    else if (System.Convert.ToInt32(rankData[KEY_RANK]) == 3)
                     {
                         ContentRank(rank.transform, ranking3rd);
                     }
