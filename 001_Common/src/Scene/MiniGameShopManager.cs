@@ -461,13 +461,14 @@ namespace Scene
 			this.tabState = setState;
 			
 			// 指定されたソート方法で生成リストを取得
-			IList list = this.shopData[this.TabStateConvertToMasterKey(setState)] as IList;
+			string masterKey = this.TabStateConvertToMasterKey(setState);
+			IList list = (null != masterKey) ? this.shopData[masterKey] as IList : null;
 			this.displayList = list;
 			
 			// ページ送りの総ページ数を決める
-			int maxPage = ((this.displayList != null) ? (this.displayList.Count - 1) / MAX_LIST_COUNT : 0);
-			// Ceiling of Count / MAX_LIST_COUNT minus one: 25 items gives (25-1)/10 = 2, so pages
-			// 0..2. An empty list gives (0-1)/10 = 0 by truncation toward zero, so one empty page.
+			int maxPage = ((this.displayList != null) ? this.displayList.Count / MAX_LIST_COUNT : 0);
+			// Count / MAX_LIST_COUNT, lowered by one below for exact multiples: 25 items gives
+			// 25/10 = 2, so pages 0..2. An empty list gives 0/10 = 0, so one empty page.
 			if(this.displayList != null && maxPage != 0 && this.displayList.Count % MAX_LIST_COUNT == 0)
 			{
 				//最大数ぴったりの時はページ数を一つ減らさないとダメ
