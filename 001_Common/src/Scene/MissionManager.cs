@@ -409,7 +409,7 @@ namespace Scene
             _eventEndTxt = null;
 
             // These lists are filled by Start or OnEnable, and _dataList only by a mission-data
-            // response. Destroying the object before that point would reach Clear on a null list.
+            // response, so _dataList may still be null here.
             _mapMasterDataLst.Clear();
             _missionDataLst.Clear();
             _itemDataLst.Clear();
@@ -417,7 +417,7 @@ namespace Scene
             _oyajiImgPool.Clear();
             _missionData.Clear();
             _netImgPool.Clear();
-            _dataList.Clear();
+            if (_dataList != null) _dataList.Clear();
         }
 
         /// <summary>
@@ -618,7 +618,7 @@ namespace Scene
 
                 // Linear search per master entry, so the cost is masters times server entries. The
                 // first entry with a matching mission_id wins.
-                for (int n = 0; n < _dataList.Count; n++)
+                for (int n = 0; _dataList != null && n < _dataList.Count; n++)
                 {
                     if (Convert.ToInt32((_dataList[n] as IDictionary)["mission_id"]) == missionMaster.id)
                     {
@@ -677,7 +677,7 @@ namespace Scene
                 else if (needMissionId == userMissionData.id)
                 {
                     userMissionData.isNew = true;
-                    userMissionData.isClear = Convert.ToBoolean(missionData["clear_flag"]);
+                    userMissionData.isClear = missionData != null && Convert.ToBoolean(missionData["clear_flag"]);
                     newList.Add(userMissionData);
 
                     break;
@@ -763,7 +763,7 @@ namespace Scene
                 // ユーザーのミッションデータがあれば検索
                 IDictionary missionData = null;
 
-                for (int n = 0; n < _eventDataList.Count; n++)
+                for (int n = 0; _eventDataList != null && n < _eventDataList.Count; n++)
                 {
                     if (Convert.ToInt32((_eventDataList[n] as IDictionary)["mission_id"]) == missionMaster.id)
                     {
@@ -818,7 +818,7 @@ namespace Scene
                 else if (needMissionId == userMissionData.id)
                 {
                     userMissionData.isNew = true;
-                    userMissionData.isClear = Convert.ToBoolean(missionData["clear_flag"]);
+                    userMissionData.isClear = missionData != null && Convert.ToBoolean(missionData["clear_flag"]);
                     newList.Add(userMissionData);
 
                     break;
