@@ -289,6 +289,7 @@ namespace Scene
                     _listNode_1.onClick.RemoveListener(_callback);
                     _callback = delegate
                     {
+                        _listNodeSubmit_1.onClick.RemoveListener(_callback);
                         PlayerPrefs.SetInt("user_tutorial_check", 3);
                         PlayerPrefs.Save();
                         pointerOpt_2_2.run = false;
@@ -449,6 +450,7 @@ namespace Scene
                     _listNode_1.onClick.RemoveListener(_callback);
                     _callback = delegate
                     {
+                        _listNodeSubmit_1.onClick.RemoveListener(_callback);
                         PlayerPrefs.SetInt("user_tutorial_check", 2);
                         PlayerPrefs.Save();
                         pointerOpt_5_1.run = false;
@@ -476,8 +478,8 @@ namespace Scene
                         Instance._backBtn.interactable = true;
                         LauncherManager.ActiveInactiveSetting(true, LauncherManager.BTN_CATEGPRY.ADV_BTN);
                         // Skipping here detaches the submit handler from step 1 so it cannot
-                        // advance the chapter after a skip. This is the only place that still
-                        // holds that delegate.
+                        // advance the chapter after a skip. The handler also removes itself when
+                        // clicked, so removing it again here does nothing.
                         Instance._listNodeSubmit_1.onClick.RemoveListener(_callback);
                        Instance._msgPop.SetActive(false);
                     },0);
