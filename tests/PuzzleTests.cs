@@ -273,8 +273,8 @@ namespace Tests
 			Func<GameObject[]> nodes = () => GameObject.Find(b + "/OyajiList/Content").transform.Cast<Transform>().Select(t => t.gameObject).ToArray();
 			Assert.True(Game.Until(() => nodes().Length == 5));
 			Assert.Equal("60%", Text(b + "/Perfection/Rate"));   // 3 of 5 owned
-			// The list names the placed ones; one off the floors or not owned is "???".
-			Assert.Equal(new[] { "サラリーマンおやじ", "???", "社長おやじ", "???", "???" }, nodes().Select(n => n.transform.Find("OyajiDetail/Name").GetComponent<Text>().text));
+			// The list names the owned ones, on the floors or off them; one not owned is "???".
+			Assert.Equal(new[] { "サラリーマンおやじ", "ジョギングおやじ", "社長おやじ", "???", "???" }, nodes().Select(n => n.transform.Find("OyajiDetail/Name").GetComponent<Text>().text));
 			Click(nodes()[1]);
 			Assert.Equal(("ジョギングおやじ", "招 待"), (Text(d + "/Name"), Text(d + "/SubmitButton/Text")));
 			var floor = GameObject.Find(d + "/Floor").GetComponent<Dropdown>();

@@ -490,7 +490,12 @@ namespace Scene
             _sortSubmitBtn.onClick.AddListener(() =>
             {
                 // The list is rebuilt from the current sort, and new nodes are added under the
-                // same parent as the old ones; no existing nodes are removed first.
+                // same parent as the old ones; existing nodes are removed first.
+                StopCoroutine("CreateOyajiList");
+                foreach (Transform child in _oyajiListContents.transform)
+                {
+                    if (child != _oyajiListNode.transform) Destroy(child.gameObject);
+                }
                 StartCoroutine("CreateOyajiList");
                 WindowBase.WindowDeleteAnim(_sortPopUp, () =>
                 {
@@ -640,10 +645,9 @@ namespace Scene
                 // Find on a struct list returns a default struct (all zero) when the id is absent,
                 // so an unowned character reads as hierarchy 0 and is treated as not owned.
                 UserOyajiData oyajiLocalData = this._userOyajiDataLst.Find(localData => localData.oyajiId == oyajiData.id);
-                // Both 0 and -1 count as not owned here, so a character removed from the building
-                // (sent with hierarchy -1) shows as "???" in the list, while the detail page
-                // treats only 0 as not owned.
-                bool isHave = oyajiLocalData.hierarchy == 0 || oyajiLocalData.hierarchy == -1 ? false : true;
+                // Only 0 counts as not owned here, matching the detail page; a character removed
+                // from the building (sent with hierarchy -1) is still shown as owned.
+                bool isHave = oyajiLocalData.hierarchy == 0 ? false : true;
 
                 GameObject oyajiNode = Instantiate(_oyajiListNode, _oyajiListNode.transform.localPosition, Quaternion.identity) as GameObject;
                 oyajiNode.transform.SetParent(_oyajiListContents.transform);
