@@ -121,8 +121,8 @@ namespace Scene
                 // that enum's values.
                 _items[i].id                = (PuzzleManager.Items)Enum.ToObject(typeof(PuzzleManager.Items), _puzzleItemLst[i].id);
                 _items[i].explain   = _puzzleItemLst[i].detail;
-                // orbImgList gets one image per non-skipped row, yet the callback indexes sprites
-                // by master row. The two only line up when no row has type 1.
+                // orbImgList gets one image per non-skipped row, and the callback takes the sprites
+                // in that same order.
                 orbImgList.Add(_puzzleItemLst[i].graphic);
 
             }
@@ -136,10 +136,11 @@ namespace Scene
                         _itemImgPool.Add(s.name, s);
                     }
                 }
+                int spriteNo = 0;
                 for(int i = 0; i < _puzzleItemLst.Count;i++){
                     if(_puzzleItemLst[i].type == 1) continue;
 
-                    _items[i].item.sprite = sprites[i];
+                    _items[i].item.sprite = sprites[spriteNo++];
                 }
             });
             yield break;
