@@ -1104,10 +1104,17 @@ namespace Scene
 
 			}while(!isReset);
 		
-			// Recurses until the board has a move; a board with no moves is rolled again from its
-			// current state.
+			// Recurses until the board has a move; a board with no moves has every cell rolled
+			// again.
 			if(!IsConnect())
 			{
+				for(int x = 0;x < 6;x++)
+				{
+					for(int y = 0;y < 6;y++)
+					{
+						RandOrb(x,y);
+					}
+				}
 				LoopToInitialStatus();
 			}
 		}
