@@ -611,9 +611,9 @@ namespace Scene
                 // rank must be a valid index into _growthListData.
                 int levelupExp = this._growthListData[this.preData.rank].exp - this._growthListData[this.BeforeRank(this.preData.rank)].exp;
                 int nowExp = this.preData.total_exp - this._growthListData[this.BeforeRank(this.preData.rank)].exp;
-                // With a band of less than 100 exp, incrementNum is 0, so preData.total_exp never
-                // moves and the stage never ends.
-                int incrementNum = levelupExp / 100;
+                // With a band of less than 100 exp, the step is 1 so preData.total_exp keeps
+                // moving and the stage ends.
+                int incrementNum = (levelupExp / 100 <= 0) ? 1 : (levelupExp / 100);
                 float upFillAmount = (float)(nowExp + incrementNum) / (float)levelupExp;
                 // A fill of zero or less is shown as 0.1 so the gauge never looks empty while it
                 // is counting.
@@ -641,8 +641,10 @@ namespace Scene
         {
             while (AudioManager.Instance.EndCheck("SE_rankup"))
             {
+                this.resultAction = null;
                 yield return null;
             }
+            this.resultAction = new ResultManager.ResultDelegate(this.IncrementBonusExp);
             if (this.preData.bonusExp == _resultData.bonusExp)
             {
                 this.resultAction = null;
