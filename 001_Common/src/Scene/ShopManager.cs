@@ -531,9 +531,9 @@ namespace Scene {
 			}
 			else
 			{
-				// This throws KeyNotFoundException if the shop-data response did not include this
-				// tab's key, because CallBackShopDataAPI only stores keys that were present.
-				dataList = shopData[GetKey(setTabState)];
+				// CallBackShopDataAPI only stores keys that were present, so a missing tab key
+				// leaves dataList null and an empty list is shown.
+				shopData.TryGetValue(GetKey(setTabState), out dataList);
 			}
 
 			// A sort is applied only once displayDataList has been set by an earlier call. On the
