@@ -88,10 +88,10 @@ namespace Scene
 
             FadeBase.Instance.LoadingOn = false;                        
             
-            // Throws KeyNotFoundException if either sprite failed to load, since null sprites are
+            // A sprite that failed to load is left null, since null sprites are
             // skipped when filling the pool.
-            _oyajiBeforeImg = _oyajiImgPool[_beforeOyajiPath];
-            _oyajiAfterImg = _oyajiImgPool[_afterOyajiPath];
+            _oyajiImgPool.TryGetValue(_beforeOyajiPath, out _oyajiBeforeImg);
+            _oyajiImgPool.TryGetValue(_afterOyajiPath, out _oyajiAfterImg);
             _oyajiImgPool.Clear();
             _oyajiImage.sprite = _oyajiBeforeImg;
             
