@@ -30,6 +30,7 @@ public class SimpleAnimation : MonoBehaviour
     public int _moveSpeed,_moveTime;
     private float _updatetime;
     private bool flg,flg2;
+    private int texStep;
     public float _flashingTime,_value,_value_2,_maxValue,_minValue;
     public float _loopWaitTime;
     public bool loop,isAll,isRotate,isMove,isBound;
@@ -241,9 +242,22 @@ public class SimpleAnimation : MonoBehaviour
                 {
                     if (isAll)
                     {
+                        alpha -= _value;
                         for (int i = 0; i < objects.Count; i++)
                         {
-                            objects[i].GetComponent<RectTransform>().rotation = new Quaternion(0, objects[i].GetComponent<RectTransform>().localRotation.y+1, 0, 0);
+                            Image img = objects[i].GetComponent<Image>();
+                            img.color = new Color(img.color.r, img.color.g, img.color.b, alpha);
+                        }
+                        if (alpha <= _minValue)
+                        {
+                            ExeNextAnimation();
+                            if (loop)
+                            {
+                                yield return new WaitForSeconds(2);
+                                _objDirection = DIRECTION.UP;
+                                StartCoroutine(TransMissive(alpha));
+                            }
+                            yield break;
                         }
                     }
                     else
@@ -262,7 +276,7 @@ public class SimpleAnimation : MonoBehaviour
                                 objects[i].GetComponent<Transform>().localPosition = new Vector2(objects[i].GetComponent<Transform>().localPosition.x, Mathf.Lerp(60, 120, 1 - img.color.a));
                             }
                             /** Alpha最小値に達した場合次のアニメーション **/
-                            if (alpha == _minValue && i == objects.Count - 1)
+                            if (alpha <= _minValue && i == objects.Count - 1)
                             {
                                 ExeNextAnimation();
 
@@ -484,7 +498,7 @@ public class SimpleAnimation : MonoBehaviour
                             // _minValue..._maxValue.
                             if (addValue - i * 20 < _maxValue)
                             {
-                                objects[i].GetComponent<Transform>().eulerAngles = new Vector2(0,Mathf.Clamp(addValue - i * 20, _minValue, _maxValue));
+                                objects[i].GetComponent<Transform>().eulerAngles = new Vector3(0, 0, Mathf.Clamp(addValue - i * 20, _minValue, _maxValue));
                             }
                             else
                             {
@@ -648,7 +662,8 @@ public class SimpleAnimation : MonoBehaviour
         obj.GetComponent<Image>().sprite = textures[idx];
         // Steps the index back and forth across the sprites. With 3 textures the shown order is 0,
         // 1, 2, 1, 0, 1 and so on, because PingPong bounces between 0 and Count - 1.
-        idx = System.Convert.ToInt32(Mathf.PingPong(idx + 1, textures.Count-1));
+        texStep++;
+        idx = System.Convert.ToInt32(Mathf.PingPong(texStep, textures.Count-1));
         yield return new WaitForSeconds(_flashingTime);
         if (loop)
         {
