@@ -170,15 +170,22 @@ public class SortController : MonoBehaviour
             }
         }
 
-        // The All button is only set here when nothing is selected; otherwise its color and state
-        // are left as they were.
+        // The All button shows on and disabled when nothing is selected; otherwise it shows off
+        // and can be pressed.
         if (null != allButton
-            && null != allButton.button
-            && 0 == flagSelect)
+            && null != allButton.button)
         {
-            allButton.button.GetComponent<Image>().color = onColor;
             allButton.button.Set(this.gameObject, "OnAllTypeButton", new Dictionary<string, object> { { KEY_FLAG_NUMBER, (int)0 } });
-            allButton.button.GetComponent<Button>().enabled = false;
+            if (0 == flagSelect)
+            {
+                allButton.button.GetComponent<Image>().color = onColor;
+                allButton.button.GetComponent<Button>().enabled = false;
+            }
+            else
+            {
+                allButton.button.GetComponent<Image>().color = COLOR_DEFAULT;
+                allButton.button.GetComponent<Button>().enabled = true;
+            }
         }
     }
 
