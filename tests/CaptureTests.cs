@@ -480,6 +480,23 @@ namespace Tests
 		}
 
 		[Fact]
+		public void MapResultAtTheTopRankShowsNoExpToGoAndAFullBar()
+		{
+			ToStage(0, s => { var u = s.State["new_user"]["user_data"]; u["rank"] = 10; u["total_exp"] = 3200; }, map: true);   // the master's last growth row
+			Started();
+			Aim(Spawned<ObjectManager>()[0].transform);
+			for (int i = 0; i < 12; i++) Game.Run($"tap {O}/Launcher/btnObjectBreak");
+			Game.Run($"tap {O}/GameEnd/Button");
+			Ok();
+			Assert.True(Game.Until(() => Host.ActiveScene == "Result") && Game.Until(() => !Active("UI/Result/Skip"), 20f));
+			Assert.Equal(("10", "0"), (Text("UI/Result/Rank"), Text("UI/Result/NextExp")));
+			Assert.Equal(1f, GameObject.Find("UI/Result/ExpBar").GetComponent<Image>().fillAmount);
+			Game.Run("tap UI/Result/BtnTransMission");
+			Assert.True(Game.Until(() => Host.ActiveScene == "WorldMap", 15f));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
 		public void TheDecksLastItemUsedUpIsInNeitherTheNextDeckNorTheNextStage()
 		{
 			const string map = "UI/Parents/MotherObject_Map";

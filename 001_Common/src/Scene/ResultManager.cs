@@ -445,11 +445,12 @@ namespace Scene
             _resultData.rank = this.preData.rank;
             this._growthListData = GameDataModule.GetData<growthMaster>(CommonConst.MASTER_RES_DATA[1]);
             // The row at _growthListData[rank] is read as the total exp needed to leave that rank,
-            // and the row at [rank - 1] as the total where the rank begins.
-            this._nextExp.text = string.Format("{0:#,0}", this._growthListData[this.preData.rank].exp - this.preData.total_exp);
+            // and the row at [rank - 1] as the total where the rank begins. At the top rank there is
+            // no row [rank]: the next exp shows 0 and the bar is full, as in the header.
+            this._nextExp.text = string.Format("{0:#,0}", (this.preData.rank < this._growthListData.Count) ? this._growthListData[this.preData.rank].exp - this.preData.total_exp : 0);
             // The starting fill is the progress within the band. For example, a band from 900 to
             // 1400 with a total of 1000 gives 100 / 500 = 0.2.
-            this._userExp.fillAmount = (float)(this.preData.total_exp - this._growthListData[this.preData.rank - 1].exp) / (float)(this._growthListData[this.preData.rank].exp - this._growthListData[this.preData.rank - 1].exp);
+            this._userExp.fillAmount = (this.preData.rank < this._growthListData.Count) ? (float)(this.preData.total_exp - this._growthListData[this.preData.rank - 1].exp) / (float)(this._growthListData[this.preData.rank].exp - this._growthListData[this.preData.rank - 1].exp) : 1f;
             CommonUtil.Instance.GetAssetSprite(CommonConst.ASSET_BUNDLE_NAMES["OYAJI_EVOLVE"], this._oyajiImgPool);
             this._skip.onClick.AddListener(delegate ()
             {
@@ -582,7 +583,8 @@ namespace Scene
 
         /// <summary>
         /// This fills the experience gauge one rank at a time. The step is 1/100 of the current
-        /// rank's band, and the rank goes up each time the gauge reaches 1.
+        /// rank's band, and the rank goes up each time the gauge reaches 1. At the top rank the
+        /// count ends with the next exp at 0 and a full gauge.
         /// </summary>
         private IEnumerator IncrementExp()
         {
@@ -603,6 +605,13 @@ namespace Scene
             }
             else
             {
+                if (this.preData.rank >= this._growthListData.Count)
+                {
+                    this.preData.total_exp = _resultData.total_exp;
+                    this._nextExp.text = "0";
+                    this._userExp.fillAmount = 1f;
+                    yield break;
+                }
                 if (!AudioManager.Instance.EndCheck("SE_gauseup"))
                 {
                     AudioManager.Instance.Play("SE_gauseup", true, 0f, 0f);
@@ -622,15 +631,15 @@ namespace Scene
                 this.preData.total_exp = ((this.preData.total_exp + incrementNum <= _resultData.total_exp) ? (this.preData.total_exp + incrementNum) : _resultData.total_exp);
                 this._nextExp.text = string.Format("{0:#,0}", this._growthListData[this.preData.rank].exp - this.preData.total_exp);
                 this._userExp.fillAmount = upFillAmount;
-                // On rank-up the gauge restarts at 0. The next frame measures progress against the
-                // band of the new rank.
+                // On rank-up the gauge restarts at 0 (it stays full on reaching the top rank). The next
+                // frame measures progress against the band of the new rank.
                 if (this._userExp.fillAmount >= 1f)
                 {
                     this._rankUp.enabled = true;
                     this._rankUp.Rebind();
                     AudioManager.Instance.Play("SE_rankup", false, 0f, 0f);
                     this._userRank.text = string.Format("{0:#,0}", ++this.preData.rank);
-                    this._userExp.fillAmount = 0f;
+                    this._userExp.fillAmount = (this.preData.rank < this._growthListData.Count) ? 0f : 1f;
                     LocalNotificationController.cancelLocalPush(0);
                 }
             }
@@ -832,14 +841,14 @@ namespace Scene
             }
             this._userRankingPt.text = string.Format("{0:#,0}", _resultData.rankingPt);
             this._userEventPt.text = string.Format("{0:#,0}", _resultData.eventPt);
-            this._userExp.fillAmount = (float)(_resultData.total_exp - this._growthListData[this.BeforeRank(_resultData.new_rank)].exp) / (float)(this._growthListData[_resultData.new_rank].exp - this._growthListData[this.BeforeRank(_resultData.new_rank)].exp);
+            this._userExp.fillAmount = (_resultData.new_rank < this._growthListData.Count) ? (float)(_resultData.total_exp - this._growthListData[this.BeforeRank(_resultData.new_rank)].exp) / (float)(this._growthListData[_resultData.new_rank].exp - this._growthListData[this.BeforeRank(_resultData.new_rank)].exp) : 1f;
             this._userGold.text = string.Format("{0:#,0}", _resultData.gold);
             this._userRank.text = string.Format("{0:#,0}", _resultData.new_rank);
             this._userBonusExp.SetActive(_resultData.bonusExp > 0);
             this._userBonusExpText.text = string.Format("+({0})", string.Format("{0:#,0}", _resultData.bonusExp));
             this._userBonusGold.SetActive(_resultData.bonusGold > 0);
             this._userBonusGoldText.text = string.Format("+({0})", string.Format("{0:#,0}", _resultData.bonusGold));
-            this._nextExp.text = string.Format("{0:#,0}", this._growthListData[_resultData.new_rank].exp - _resultData.total_exp);
+            this._nextExp.text = string.Format("{0:#,0}", (_resultData.new_rank < this._growthListData.Count) ? this._growthListData[_resultData.new_rank].exp - _resultData.total_exp : 0);
             int count = _resultData.items.Count;
             for (int i = this.dropItemIndex; i < count; i++)
             {
