@@ -565,6 +565,9 @@ namespace Tests
 			Game.Run($"tap {Card(0)}/Header/OpenBtn");
 			Game.Run($"tap {Card(0)}/Content/Receipt/Button");
 			Ok();
+			Game.Run($"tap {Card(0)}/Content/Receipt/Button");   // the mission chosen again with the deck open: the tutorial does not go back to its pop-up
+			Host.RunSeconds(0.5f);
+			Assert.False(Active("MsgPopUp/PopUp/OKButton"));
 			Assert.DoesNotContain(Look().Split('\n'), l => l.Contains("/ItemList/") || l.Contains("/SkinList/"));   // nor can the locked item tab be got round
 			Game.Run($"tap {D}/OKButton");
 			Game.Run($"tap {D}/GoToMapPopup/OKButton");
