@@ -295,6 +295,10 @@ namespace Tests
 			Game.Run($"tap {d}/SubmitButton");   // back off the floors
 			Assert.True(Game.Until(() => Text(d + "/SubmitButton/Text") == "招 待"));
 			Assert.Equal(new[] { "1:2", "2:2", "2:-1" }, Game.Sent("arrange_outoyaji").Select(x => x["oyaji_id"] + ":" + x["hierarchy"]));
+			Game.Run($"tap {d}/CloseButton");
+			foreach (var tap in new[] { "SortButton", "SortPopUp/Category2", "SortPopUp/SubmitButton", "SortButton", "SortPopUp/SubmitButton" }) { Game.Run($"tap {b}/{tap}"); Game.Run("wait 0.5"); }
+			// Sorted rarest first, twice: the same five, reordered.
+			Assert.Equal(new[] { "社長おやじ", "???", "ジョギングおやじ", "???", "サラリーマンおやじ" }, nodes().Select(n => n.transform.Find("OyajiDetail/Name").GetComponent<Text>().text));
 			Assert.Empty(Host.Exceptions);
 		}
 
