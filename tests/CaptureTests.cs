@@ -312,8 +312,10 @@ namespace Tests
 			Assert.True(Game.Until(() => Spawned<MobController>().Any(m => Mathf.Abs(m.GetComponent<Rigidbody2D>().velocity.x) == 6.5f), 10f));
 			Assert.True(Game.Until(() => Btn(slow).interactable, 11f));
 			Assert.True(Active(slow + "/SkillActivate"));
-			Assert.True(Game.Until(() => !Active(slow + "/SkillActivate"), 12f));
+			Game.Run("tap " + slow);   // again within its 20 s: the timer runs on, the stage is not slowed twice
+			Assert.True(Game.Until(() => !Active(slow + "/SkillActivate"), 35f));
 			Assert.True(Game.Until(() => Spawned<MobController>().All(m => Mathf.Abs(m.GetComponent<Rigidbody2D>().velocity.x) != 6.5f), 10f));
+			Assert.True(Game.Until(() => Spawned<MobController>().Any(m => Mathf.Abs(m.GetComponent<Rigidbody2D>().velocity.x) == 13f), 10f));   // back to a mob's own speed
 			var cursor = (RectTransform)GameObject.Find("scrMapBG/Map/Corsor").transform;
 			Game.Run("tap " + wide);
 			Assert.Equal(300, cursor.sizeDelta.x);
@@ -480,6 +482,23 @@ namespace Tests
 		}
 
 		[Fact]
+		public void MapResultAtTheTopRankShowsNoExpToGoAndAFullBar()
+		{
+			ToStage(0, s => { var u = s.State["new_user"]["user_data"]; u["rank"] = 10; u["total_exp"] = 3200; }, map: true);   // the master's last growth row
+			Started();
+			Aim(Spawned<ObjectManager>()[0].transform);
+			for (int i = 0; i < 12; i++) Game.Run($"tap {O}/Launcher/btnObjectBreak");
+			Game.Run($"tap {O}/GameEnd/Button");
+			Ok();
+			Assert.True(Game.Until(() => Host.ActiveScene == "Result") && Game.Until(() => !Active("UI/Result/Skip"), 20f));
+			Assert.Equal(("10", "0"), (Text("UI/Result/Rank"), Text("UI/Result/NextExp")));
+			Assert.Equal(1f, GameObject.Find("UI/Result/ExpBar").GetComponent<Image>().fillAmount);
+			Game.Run("tap UI/Result/BtnTransMission");
+			Assert.True(Game.Until(() => Host.ActiveScene == "WorldMap", 15f));
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
 		public void TheDecksLastItemUsedUpIsInNeitherTheNextDeckNorTheNextStage()
 		{
 			const string map = "UI/Parents/MotherObject_Map";
@@ -546,6 +565,9 @@ namespace Tests
 			Game.Run($"tap {Card(0)}/Header/OpenBtn");
 			Game.Run($"tap {Card(0)}/Content/Receipt/Button");
 			Ok();
+			Game.Run($"tap {Card(0)}/Content/Receipt/Button");   // the mission chosen again with the deck open: the tutorial does not go back to its pop-up
+			Host.RunSeconds(0.5f);
+			Assert.False(Active("MsgPopUp/PopUp/OKButton"));
 			Assert.DoesNotContain(Look().Split('\n'), l => l.Contains("/ItemList/") || l.Contains("/SkinList/"));   // nor can the locked item tab be got round
 			Game.Run($"tap {D}/OKButton");
 			Game.Run($"tap {D}/GoToMapPopup/OKButton");

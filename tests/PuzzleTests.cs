@@ -273,8 +273,8 @@ namespace Tests
 			Func<GameObject[]> nodes = () => GameObject.Find(b + "/OyajiList/Content").transform.Cast<Transform>().Select(t => t.gameObject).ToArray();
 			Assert.True(Game.Until(() => nodes().Length == 5));
 			Assert.Equal("60%", Text(b + "/Perfection/Rate"));   // 3 of 5 owned
-			// The list names the placed ones; one off the floors or not owned is "???".
-			Assert.Equal(new[] { "サラリーマンおやじ", "???", "社長おやじ", "???", "???" }, nodes().Select(n => n.transform.Find("OyajiDetail/Name").GetComponent<Text>().text));
+			// The list names the owned ones, on the floors or off them; one not owned is "???".
+			Assert.Equal(new[] { "サラリーマンおやじ", "ジョギングおやじ", "社長おやじ", "???", "???" }, nodes().Select(n => n.transform.Find("OyajiDetail/Name").GetComponent<Text>().text));
 			Click(nodes()[1]);
 			Assert.Equal(("ジョギングおやじ", "招 待"), (Text(d + "/Name"), Text(d + "/SubmitButton/Text")));
 			var floor = GameObject.Find(d + "/Floor").GetComponent<Dropdown>();
@@ -295,6 +295,10 @@ namespace Tests
 			Game.Run($"tap {d}/SubmitButton");   // back off the floors
 			Assert.True(Game.Until(() => Text(d + "/SubmitButton/Text") == "招 待"));
 			Assert.Equal(new[] { "1:2", "2:2", "2:-1" }, Game.Sent("arrange_outoyaji").Select(x => x["oyaji_id"] + ":" + x["hierarchy"]));
+			Game.Run($"tap {d}/CloseButton");
+			foreach (var tap in new[] { "SortButton", "SortPopUp/Category2", "SortPopUp/SubmitButton", "SortButton", "SortPopUp/SubmitButton" }) { Game.Run($"tap {b}/{tap}"); Game.Run("wait 0.5"); }
+			// Sorted rarest first, twice: the same five, reordered.
+			Assert.Equal(new[] { "社長おやじ", "???", "ジョギングおやじ", "???", "サラリーマンおやじ" }, nodes().Select(n => n.transform.Find("OyajiDetail/Name").GetComponent<Text>().text));
 			Assert.Empty(Host.Exceptions);
 		}
 
