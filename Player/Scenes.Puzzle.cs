@@ -149,7 +149,7 @@ namespace Player
 				if (i < 3) made[s + "/SortPopup/Sort" + i].GetComponent<Button>().onClick.AddListener(() => orb.SortCategorySelect(no));
 			}
 			Tap(s + "/SortPopup/SubmitButton", orb.SortOrbList);
-			Tap(s + "/SubmitButton", () => orb.SubmitOrbOrganization(18));
+			Tap(s + "/SubmitButton", () => orb.SubmitOrbOrganization((int)SCENES.PUZZLE_START));
 			Tap(s + "/SortButton", orb.ShowSortPopup);
 			Tap(s + "/HelpButton", orb.HelpBtn);
 		}
@@ -198,7 +198,6 @@ namespace Player
 				go.transform.FindChild("ScrollView/Viewport/Content");
 				go.transform.FindChild("RewardContainer/Content/ItemContainer/Icon/Image");
 			});
-			Host.RegisterPrefab("Prefab/UI/Common/FiveAdObject", go => go.AddComponent<FiveCTR>());
 		}
 
 		/// <summary>The download screen's falling hearts: a heart template with a trigger, and the oyaji they fall on.</summary>
