@@ -73,7 +73,6 @@ public partial class Server
         if (held == null || I(held["num"]) <= 0) return new { code = 100 };
         if (I(held["num"]) < cost) return new { code = 101 };
         held["num"] = I(held["num"]) - cost;
-        string[] rares = ["N", "R", "SR", "UR"];
         string[][] orbs = Master("Puzzle_OrbMaster"), items = Master("Puzzle_ItemMaster");
         var got = Enumerable.Range(0, kind == 11 ? 11 : 1).Select(_ =>
         {
@@ -85,7 +84,7 @@ public partial class Server
             if (!orb && have != null) have["num"] = I(have["num"]) + 1;
             else if (have != null) have["plus"] = I(have["plus"]) + 1;
             else list.Add(orb ? new JsonObject { ["orb_id"] = int.Parse(m[0]), ["exp"] = 0, ["level"] = 1, ["plus"] = 0 } : new JsonObject { ["item_id"] = int.Parse(m[0]), ["num"] = 1 });
-            return new { category = orb ? 1 : 0, id = int.Parse(m[0]), num = 1, plus = orb ? I(have?["plus"]) : 0, rare = orb ? Array.IndexOf(rares, m[3]) : 0, element = orb ? int.Parse(m[4]) : 0 };
+            return new { category = orb ? 1 : 0, id = int.Parse(m[0]), num = 1, plus = orb ? I(have?["plus"]) : 0, rare = orb ? Array.IndexOf(Rares, m[3]) : 0, element = orb ? int.Parse(m[4]) : 0 };
         }).ToArray();
         return new { top_rare = got.Max(g => g.rare), GachaArray = got };
     }
