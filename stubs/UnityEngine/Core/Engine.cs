@@ -239,7 +239,7 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Blank placeholders for what scenes, prefabs and art held (DESIGN.md).</summary>
+	/// <summary>Blank placeholders for what scenes, prefabs and art held.</summary>
 	internal static class Placeholders
 	{
 		internal static bool IsGameType(Type t) { return t.Assembly != typeof(Object).Assembly; }

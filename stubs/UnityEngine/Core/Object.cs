@@ -15,7 +15,7 @@ namespace UnityEngine
 		readonly int id = ++nextId;
 		string objName = "";
 		internal bool destroyed;
-		/// <summary>A blank placeholder for what a scene, prefab or art file held (DESIGN.md).</summary>
+		/// <summary>A blank placeholder for what a scene, prefab or art file held.</summary>
 		internal bool isBlank;
 		public HideFlags hideFlags;
 
