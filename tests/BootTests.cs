@@ -1,4 +1,4 @@
-// Issue 2: the boot and the start.
+// The boot and the start.
 using System.Linq;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Issue 5: the capture game: mission and map select, deck, stage, result, each job from its scene's start
+// The capture game: mission and map select, deck, stage, result, each job from its scene's start
 // (Home -> Mission/WorldMap -> deck -> Main -> Result, as the player goes).
 using System;
 using System.Linq;

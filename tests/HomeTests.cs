@@ -1,4 +1,4 @@
-// Issue 4: the Home, mansion, present box, login bonus and menu jobs, each from its scene's start.
+// The Home, mansion, present box, login bonus and menu jobs, each from its scene's start.
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;

@@ -1,4 +1,4 @@
-// Issue 7: the puzzle mini-game (start, orbs, round, result, top, shop), the game ranking, the picture book
+// The puzzle mini-game (start, orbs, round, result, top, shop), the game ranking, the picture book
 // and the download screen's falling hearts.
 using System;
 using System.Linq;

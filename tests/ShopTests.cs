@@ -1,4 +1,4 @@
-// Issue 6: the shop (gold, girly and exchange purchases, real-money girly that ends unpaid), the stage's girly
+// The shop (gold, girly and exchange purchases, real-money girly that ends unpaid), the stage's girly
 // pop-up, the gacha, sharing to Twitter/LINE and the in-app web view.
 using System;
 using System.IO;

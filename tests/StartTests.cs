@@ -1,4 +1,4 @@
-// Issue 10: every job reached by the start's commands alone, as a player goes: the launcher, an oyaji's tap and
+// Every job reached by the start's commands alone, as a player goes: the launcher, an oyaji's tap and
 // hold, the stage's joystick, rows by index, the end of the start.
 using System;
 using System.IO;

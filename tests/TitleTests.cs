@@ -1,4 +1,4 @@
-// Issue 3: the Title, Download and Tutorial jobs, each from its scene's start through the server stand-in.
+// The Title, Download and Tutorial jobs, each from its scene's start through the server stand-in.
 using System;
 using System.IO;
 using System.Linq;

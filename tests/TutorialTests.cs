@@ -1,4 +1,4 @@
-// Issue 14: the tutorial chapters 1-13 played by a new player, and the picture book's chapter 12 (its skip, and none past it).
+// The tutorial chapters 1-13 played by a new player, and the picture book's chapter 12 (its skip, and none past it).
 using System;
 using System.Linq;
 using Common;
