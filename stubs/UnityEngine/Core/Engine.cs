@@ -69,7 +69,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Awake and OnEnable of a new component, now or once its object is first active.</summary>
-		internal static void Started(Component c)
+		internal static void Added(Component c)
 		{
 			if (c.gameObject.isAsset) return;
 			if (building != null) { building.Add(c); return; }
@@ -287,7 +287,7 @@ namespace UnityEngine
 				if (typeof(Transform).IsAssignableFrom(t)) return go.transform;
 				var c = Engine.Attach(go, t);
 				Fill(c, depth + 1);
-				Engine.Started(c);
+				Engine.Added(c);
 				return c;
 			}
 			return Blank(t, name);

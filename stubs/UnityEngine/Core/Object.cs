@@ -113,7 +113,7 @@ namespace UnityEngine
 		{
 			var c = Engine.Attach(this, type);
 			if (isBlank) Placeholders.Fill(c, 0);
-			Engine.Started(c);
+			Engine.Added(c);
 			return c;
 		}
 
