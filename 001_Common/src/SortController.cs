@@ -175,7 +175,7 @@ public class SortController : MonoBehaviour
         if (null != allButton
             && null != allButton.button)
         {
-            allButton.button.Set(this.gameObject, "OnAllTypeButton", new Dictionary<string, object> { { KEY_FLAG_NUMBER, (int)0 } });
+            allButton.button.Set(this.gameObject, "OnAllTypeButton", new Dictionary<string, object> { { KEY_FLAG_NUMBER, 0 } });
             if (0 == flagSelect)
             {
                 allButton.button.GetComponent<Image>().color = onColor;

@@ -158,7 +158,7 @@ namespace Scene {
 		static UnityAction _callback = null;
 
 		void Start () {
-			CommonUtil.Instance.GetAssetSprite((string)CommonConst.ASSET_BUNDLE_NAMES["SUPPORT_ITEM_SINGLE"], _itemImgPool);  // アイテム画像データ
+			CommonUtil.Instance.GetAssetSprite(CommonConst.ASSET_BUNDLE_NAMES["SUPPORT_ITEM_SINGLE"], _itemImgPool);  // アイテム画像データ
 			_isMission = SceneManager.GetActiveScene().name == "Mission";
 			// マスターデータ呼び出し
 			this._oyajiMstLst = GameDataModule.GetData<OyajiParam>(CommonConst.MASTER_RES_DATA[6]);         // オヤジパラメータマスターデータ

@@ -522,7 +522,7 @@ namespace Scene
             CommonUtil.Instance.GetAssetSprite(CommonConst.ASSET_BUNDLE_NAMES["EVOLVE_ITEM"], new List<string>(graphicNames), delegate (List<Sprite> sprites) {
                 foreach (var sprite in sprites)
                 {
-                    if (sprite != null) this.dropItemInfo[0][(string)sprite.name] = sprite;
+                    if (sprite != null) this.dropItemInfo[0][sprite.name] = sprite;
                 }
             });
             #endregion     
