@@ -40,7 +40,7 @@ public class DownloadManager : MonoBehaviour {
 
 	private int						maxUpdateFileCount;
 	private int						completeUpdateFileCount;
-	private int						nextScene	= 7;
+	private int						nextScene	= (int)BaseBtnController.SCENES.TITLE;
 
 	private Dictionary<ResourceInfomation.ResourceType, List<ResourceInfomation>> downloadData
 		= new Dictionary<ResourceInfomation.ResourceType, List<ResourceInfomation>>();
@@ -159,7 +159,7 @@ public class DownloadManager : MonoBehaviour {
 		// With nothing to update it goes straight on, and a negative scene index falls back to 7.
 		if( maxUpdateFileCount == 0 ) {
 			if( nextScene < 0 ) {
-				nextScene	= 7;
+				nextScene	= (int)BaseBtnController.SCENES.TITLE;
 			}
 			SceneManager.LoadScene( CommonConst.SCENE_MST[nextScene] );
 		}
@@ -247,7 +247,7 @@ public class DownloadManager : MonoBehaviour {
 	/// Cancel always goes to scene 7 regardless of nextScene.
 	/// </summary>
 	public void OnDownloadCancelButton() {
-		SceneManager.LoadScene( CommonConst.SCENE_MST[7]);
+		SceneManager.LoadScene( CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.TITLE]);
 	}
 	private void OnDestroy()
 	{

@@ -57,7 +57,7 @@ public class FadeBase : MonoBehaviour
 	void OnLevelWasLoaded(){
 		// For SCENE_MST[11] the screen stays fully black with no fade; elsewhere every scene load
 		// starts a FadeOut with the last fadeTime.
-		if(SceneManager.GetActiveScene().name.Equals(Common.CommonConst.SCENE_MST[11])){
+		if(SceneManager.GetActiveScene().name.Equals(Common.CommonConst.SCENE_MST[(int)Common.BaseBtnController.SCENES.DOWNLOAD])){
 			StopAllCoroutines();
 			FadeMake();
 			Fade.color = new Color(0f, 0f, 0f, 1.0f);

@@ -357,11 +357,11 @@ public class HomeOyajiController : Common.BaseCharaManager
         Common.AudioManager.Instance.Pouse(Common.CommonConst.BGM_NAMES["HOME"]);
         // The scene index is saved before the fade starts loading it; 16 is used both for this key
         // and for SCENE_MST.
-        PlayerPrefs.SetInt("next_scene", 16);
+        PlayerPrefs.SetInt("next_scene", (int)Common.BaseBtnController.SCENES.TRANSFORM);
         // Save writes the value to disk at once, so it holds even if the app stops while the scene
         // loads.
         PlayerPrefs.Save();
-        FadeBase.Instance.FadeInLoadLevel(Common.CommonConst.SCENE_MST[16], 1.0f);
+        FadeBase.Instance.FadeInLoadLevel(Common.CommonConst.SCENE_MST[(int)Common.BaseBtnController.SCENES.TRANSFORM], 1.0f);
         FadeBase.Instance.FadeMake();
         FadeBase.Instance.LoadingOn = true;
     }

@@ -70,7 +70,7 @@ public class TutorialManager : MonoBehaviour, IDragHandler, IBeginDragHandler, I
         {
             // Skip appears only when the tutorial was opened from SCENE_MST[1] on a start that is
             // not the first.
-            if (CommonUtil.Instance.accessPreViewName == CommonConst.SCENE_MST[1] && !Scene.GameManager.Instance._isFirstTimeStart)
+            if (CommonUtil.Instance.accessPreViewName == CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.ETCMENU] && !Scene.GameManager.Instance._isFirstTimeStart)
             {
                 this.SkipBtn.SetActive(true);
             }
@@ -211,13 +211,13 @@ public class TutorialManager : MonoBehaviour, IDragHandler, IBeginDragHandler, I
             TutorialDestroy();
             // The next scene depends on where the tutorial was opened from: SCENE_MST[7] leads to
             // SCENE_MST[2], and SCENE_MST[1] reloads itself. Any other origin loads nothing.
-            if (CommonUtil.Instance.accessPreViewName == CommonConst.SCENE_MST[7])
+            if (CommonUtil.Instance.accessPreViewName == CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.TITLE])
             {
-                UnityEngine.SceneManagement.SceneManager.LoadScene(CommonConst.SCENE_MST[2]);
+                UnityEngine.SceneManagement.SceneManager.LoadScene(CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.HOME]);
             }
-            else if (CommonUtil.Instance.accessPreViewName == CommonConst.SCENE_MST[1])
+            else if (CommonUtil.Instance.accessPreViewName == CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.ETCMENU])
             {
-                UnityEngine.SceneManagement.SceneManager.LoadScene(CommonConst.SCENE_MST[1]);
+                UnityEngine.SceneManagement.SceneManager.LoadScene(CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.ETCMENU]);
             }          
         }
         yield return null;

@@ -204,7 +204,7 @@ namespace ApiAccess
 		private void OnLoadTitle()
 		{
 			requests.Clear();
-			SceneManager.LoadScene(CommonConst.SCENE_MST[7]);
+			SceneManager.LoadScene(CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.TITLE]);
 		}
 
 		/// <summary>

@@ -124,7 +124,7 @@ namespace Common {
 		/// </summary>
 		/// <param name="setProductId">Set product identifier.</param>
 		public void PurchaseRequest( string setProductId ) {
-			if( !Application.loadedLevelName.Equals(CommonConst.SCENE_MST[7]) ) {
+			if( !Application.loadedLevelName.Equals(CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.TITLE]) ) {
 				CreateIndicator();		
 			}
 			productId = setProductId;
@@ -281,7 +281,7 @@ namespace Common {
 		private void OnLoadTitle() {
 			WindowBase.WindowDeleteAnim( shopBuyGirlyErrorPopUp );
 			
-			Application.LoadLevel( CommonConst.SCENE_MST[ 7 ] );
+			Application.LoadLevel( CommonConst.SCENE_MST[ (int)BaseBtnController.SCENES.TITLE ] );
 		}
 
 		/// <summary>

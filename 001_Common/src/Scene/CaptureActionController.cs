@@ -385,7 +385,7 @@ namespace Scene
                         btn.interactable = false;
                         _skillActivate.SetActive(true);
 
-                        if (CommonUtil.Instance.accessPreViewName == CommonConst.SCENE_MST[8])
+                        if (CommonUtil.Instance.accessPreViewName == CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.MAPSELECT])
                         {
                             MainManager._setBounusGoldPercent = (_typeData.power - 1);
                         }
@@ -397,7 +397,7 @@ namespace Scene
                         btn.interactable = false;
                         _skillActivate.SetActive(true);
 
-                        if (CommonUtil.Instance.accessPreViewName == CommonConst.SCENE_MST[8])
+                        if (CommonUtil.Instance.accessPreViewName == CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.MAPSELECT])
                         {
                             MainManager._setBounusExpPercent = (_typeData.power - 1);
                         }
@@ -409,7 +409,7 @@ namespace Scene
                         btn.interactable = false;
                         _skillActivate.SetActive(true);
 
-                        if (CommonUtil.Instance.accessPreViewName == CommonConst.SCENE_MST[8])
+                        if (CommonUtil.Instance.accessPreViewName == CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.MAPSELECT])
                         {
                             MainManager._setBounusGoldPercent = (_typeData.power - 1);
                             MainManager._setBounusExpPercent = (_typeData.power - 1);

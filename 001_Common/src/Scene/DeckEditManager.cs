@@ -638,9 +638,9 @@ namespace Scene {
 
             // The next scene is saved before the fade so that the loading step reads the same
             // index that is passed to the fade load.
-            PlayerPrefs.SetInt("next_scene", 3);
+            PlayerPrefs.SetInt("next_scene", (int)BaseBtnController.SCENES.MAIN);
 			PlayerPrefs.Save();
-			FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[3], 1f);
+			FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.MAIN], 1f);
 			FadeBase.Instance.FadeMake();
 			FadeBase.Instance.LoadingOn = true;
 

@@ -143,9 +143,9 @@ namespace Scene
 								_isSkip = true;
 								_gachaSkipBtn.gameObject.SetActive(false);
 								_maskImage.gameObject.SetActive(true);
-								PlayerPrefs.SetInt("next_scene", 25);
+								PlayerPrefs.SetInt("next_scene", (int)BaseBtnController.SCENES.GACHA_RESULT);
 								PlayerPrefs.Save();
-								FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[25], 1f);
+								FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.GACHA_RESULT], 1f);
 								FadeBase.Instance.FadeMake();
 
 							});
@@ -416,9 +416,9 @@ namespace Scene
 
 							StartCoroutine(IncrementAlpha(_maskImage, 0.02f, 2f, () => {
 								StopAllCoroutines();
-								PlayerPrefs.SetInt("next_scene", 25);
+								PlayerPrefs.SetInt("next_scene", (int)BaseBtnController.SCENES.GACHA_RESULT);
 								PlayerPrefs.Save();
-								FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[25], 1f);
+								FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.GACHA_RESULT], 1f);
 								FadeBase.Instance.FadeMake();
 							}));
 						}

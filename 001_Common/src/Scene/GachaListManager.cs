@@ -566,11 +566,11 @@ namespace Scene
 								}
 							}
 							//	発行したAPIの遷移先シーンを記述
-							PlayerPrefs.SetInt( "next_scene", 24 );
+							PlayerPrefs.SetInt( "next_scene", (int)BaseBtnController.SCENES.GACHA );
 							// The next scene index is saved before the fade starts, so it is
 							// already stored when the transition runs.
 							PlayerPrefs.Save();
-							FadeBase.Instance.FadeInLoadLevel( CommonConst.SCENE_MST[24], 1.0f );
+							FadeBase.Instance.FadeInLoadLevel( CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.GACHA], 1.0f );
 							FadeBase.Instance.FadeMake();
 						}
 					);

@@ -78,14 +78,14 @@ public class GameManager : MonoBehaviour
 		RefreshMemory();
 
 		//背景セット
-		if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != CommonConst.SCENE_MST[3]) {
+		if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.MAIN]) {
 			SetBackGround();
 		}
 
 		// The previous view is always taken from the current one, but the current one is not
 		// updated for SCENE_MST[11], so that scene never becomes the "now" view.
 		CommonUtil.Instance.accessPreViewName = CommonUtil.Instance.accessNowViewName;
-		if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != CommonConst.SCENE_MST[11]) {
+		if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.DOWNLOAD]) {
 			CommonUtil.Instance.accessNowViewName = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 		}
 

@@ -683,9 +683,9 @@ namespace Scene
                         this.PlasmaListInit(false);
                     }
                     
-                    PlayerPrefs.SetInt("next_scene", 18);
+                    PlayerPrefs.SetInt("next_scene", (int)BaseBtnController.SCENES.PUZZLE_START);
                     PlayerPrefs.Save();
-                    FadeBase.Instance.FadeInLoadLevel(Common.CommonConst.SCENE_MST[18], 1f);
+                    FadeBase.Instance.FadeInLoadLevel(Common.CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.PUZZLE_START], 1f);
                     FadeBase.Instance.FadeMake();
                     break;
                 case 100:   // 穴セット不備

@@ -54,12 +54,12 @@ namespace Scene
             FadeBase.Instance.IsFadeOut = true;
 
             // 勝利結果に移動
-            PlayerPrefs.SetInt("next_scene", 2);
+            PlayerPrefs.SetInt("next_scene", (int)BaseBtnController.SCENES.HOME);
             // The next-scene index is saved before the fade starts, so a scene that reads it after
             // loading sees 2.
             PlayerPrefs.Save();
             // Index 2 of the scene table is the same value stored as next_scene above.
-            FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[2], 1.0f);
+            FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.HOME], 1.0f);
             FadeBase.Instance.FadeMake();
             FadeBase.Instance.LoadingOn = true;
         }

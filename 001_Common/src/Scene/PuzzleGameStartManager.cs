@@ -170,10 +170,10 @@ namespace Scene
                     35,
                     true,
                     () => {
-                        PlayerPrefs.SetInt("next_scene", 22);
+                        PlayerPrefs.SetInt("next_scene", (int)BaseBtnController.SCENES.MINI_GAME_SHOP);
                         PlayerPrefs.Save();
 
-                        FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[22], 1.0f);
+                        FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.MINI_GAME_SHOP], 1.0f);
                         FadeBase.Instance.FadeMake();
                     },
                     null,
@@ -264,10 +264,10 @@ namespace Scene
                 }
                 _puzzleItemLst.Clear();
 
-                PlayerPrefs.SetInt("next_scene", 19);
+                PlayerPrefs.SetInt("next_scene", (int)BaseBtnController.SCENES.PUZZLE);
                 PlayerPrefs.Save();
 
-                FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[19], 1.0f);
+                FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.PUZZLE], 1.0f);
                 FadeBase.Instance.FadeMake();
                 FadeBase.Instance.LoadingOn = true; //ログウインドの表示
             }else{

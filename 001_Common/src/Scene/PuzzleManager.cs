@@ -301,10 +301,10 @@ namespace Scene
 
                 CommonUtil.Instance.ShowMinigamePop(MsgConst.CAUTION_MSG[401], "オーブセットエラー",35,false,()=>
                 {
-                    PlayerPrefs.SetInt("next_scene",20);
+                    PlayerPrefs.SetInt("next_scene",(int)BaseBtnController.SCENES.ORB_SET);
 					PlayerPrefs.Save();
 
-					FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[20], 1.0f);
+					FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.ORB_SET], 1.0f);
 					FadeBase.Instance.FadeMake();
 				},null, null, null);
 				yield break;
@@ -936,9 +936,9 @@ namespace Scene
 			PuzzleResultManager._combo = _maxCombo;
 			_resultBtn.SetActive(true);
 			yield return new WaitForSeconds(2f);
-			PlayerPrefs.SetInt("next_scene",21);     //次の遷移先を保存
+			PlayerPrefs.SetInt("next_scene",(int)BaseBtnController.SCENES.PUZZLE_RESULT);     //次の遷移先を保存
 			PlayerPrefs.Save();
-			FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[21], 1.0f);
+			FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.PUZZLE_RESULT], 1.0f);
 			FadeBase.Instance.FadeMake();
 			FadeBase.Instance.LoadingOn = true;	//ローディング画面
 		}
@@ -2102,10 +2102,10 @@ namespace Scene
 			CommonUtil.Instance.ShowMinigamePop("パズルをリタイアしますか？","リタイア",45,true,() =>
 			{
 				Time.timeScale = 1f;
-				PlayerPrefs.SetInt("next_scene",18);     //次の遷移先を保存
+				PlayerPrefs.SetInt("next_scene",(int)BaseBtnController.SCENES.PUZZLE_START);     //次の遷移先を保存
 				PlayerPrefs.Save();
 
-				FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[18], 1.0f);
+				FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.PUZZLE_START], 1.0f);
 				FadeBase.Instance.FadeMake();
 			},
 			() =>

@@ -814,17 +814,17 @@ namespace Scene
                 AudioManager.Instance.Stop(CommonConst.BGM_NAMES["PUZZLE_RESULT"]);
                 this._fiveAd.GetComponent<FiveCTR>().LoadStart(() =>
                 {
-                    PlayerPrefs.SetInt("next_scene", 18);
+                    PlayerPrefs.SetInt("next_scene", (int)BaseBtnController.SCENES.PUZZLE_START);
                     PlayerPrefs.Save();
-                    FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[11], 1f);
+                    FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.DOWNLOAD], 1f);
                     FadeBase.Instance.FadeMake();
                 });
             }
             else
             {
-                PlayerPrefs.SetInt("next_scene", 18);
+                PlayerPrefs.SetInt("next_scene", (int)BaseBtnController.SCENES.PUZZLE_START);
                 PlayerPrefs.Save();
-                FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[11], 1f);
+                FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.DOWNLOAD], 1f);
                 FadeBase.Instance.FadeMake();
             }
             yield break;

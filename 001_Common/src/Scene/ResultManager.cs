@@ -377,7 +377,7 @@ namespace Scene
                 {
                     PlayerPrefs.SetInt("next_scene", (int)sceneName);
                     PlayerPrefs.Save();
-                    FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[11], 1f);
+                    FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.DOWNLOAD], 1f);
                     FadeBase.Instance.FadeMake();
                 });
             }
@@ -385,7 +385,7 @@ namespace Scene
             {
                 PlayerPrefs.SetInt("next_scene", (int)sceneName);
                 PlayerPrefs.Save();
-                FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[11], 1f);
+                FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.DOWNLOAD], 1f);
                 FadeBase.Instance.FadeMake();
             }
             yield break;

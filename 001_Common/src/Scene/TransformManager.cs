@@ -177,9 +177,9 @@ namespace Scene
                 Destroy(_brightEffect);
                 FadeBase.Instance.IsFadeOut = true;
                 // next_scene 2 must match the index passed to SCENE_MST below.
-                PlayerPrefs.SetInt("next_scene", 2);
+                PlayerPrefs.SetInt("next_scene", (int)BaseBtnController.SCENES.HOME);
                 PlayerPrefs.Save();
-                FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[2], 1);
+                FadeBase.Instance.FadeInLoadLevel(CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.HOME], 1);
                 FadeBase.Instance.FadeMake();
                 FadeBase.Instance.LoadingOn = true;
             }, null, TextAnchor.MiddleCenter, null, true, string.Empty);

@@ -88,7 +88,7 @@ namespace Common.DataAccess
 		{
 			// Leaving the update scene discards the downloader and any queued work. The static
 			// reference is cleared first so the next Instance access builds a fresh object.
-			if (SceneManager.GetActiveScene().name != CommonConst.SCENE_MST[11])	//update scene
+			if (SceneManager.GetActiveScene().name != CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.DOWNLOAD])	//update scene
 			{
 				instance = null;
 				Destroy(this.gameObject);
@@ -216,7 +216,7 @@ namespace Common.DataAccess
 							// entry with a clean status.
 							resourceInfo.errorCode = ResourceDownloader.ResourceError.Code.NORMAL;
 
-							if (SceneManager.GetActiveScene().name != CommonConst.SCENE_MST[11])
+							if (SceneManager.GetActiveScene().name != CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.DOWNLOAD])
 							{
 								FadeBase.Instance.StopLoadLevel();
 							}
@@ -702,7 +702,7 @@ namespace Common.DataAccess
 
 		public void OnLoadTitle()
 		{
-			SceneManager.LoadScene(CommonConst.SCENE_MST[7]);
+			SceneManager.LoadScene(CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.TITLE]);
 		}
 
 		public void OnRetry()
@@ -711,10 +711,10 @@ namespace Common.DataAccess
 
 			// When an error came from outside the update scene with the screen almost fully faded,
 			// the update scene is reloaded before restarting.
-			if (SceneManager.GetActiveScene().name != CommonConst.SCENE_MST[11] &&
+			if (SceneManager.GetActiveScene().name != CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.DOWNLOAD] &&
 				FadeBase.Instance.GetFadeAlpha() > 0.95f)
 			{
-				SceneManager.LoadScene(CommonConst.SCENE_MST[11]);
+				SceneManager.LoadScene(CommonConst.SCENE_MST[(int)BaseBtnController.SCENES.DOWNLOAD]);
 			}
 
 			DownloadStart();
