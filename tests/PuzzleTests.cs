@@ -476,7 +476,6 @@ namespace Tests
 			Game.Run("tap UI/Game/Items/Item0/itemParent");   // candy: a new board, no score
 			Host.RunSeconds(2);
 			Assert.Equal(score, Score());
-			Assert.Equal(score, Score());
 			Assert.NotEqual(names, Names(Board()));
 			Assert.Empty(Host.Exceptions);
 		}
