@@ -120,7 +120,7 @@ namespace Tests
 		{
 			ToMission(s => { s.State["new_user"]["user_data"]["now_stamina"] = 2; Missions(s, 0, 1, 3); });
 			Game.Run($"tap {Card(1)}/Content/Receipt/Button");
-			Assert.Contains(MsgConst.CAUTION_MSG[11] + "30", Game.Texts());
+			Assert.Contains(MsgConst.CAUTION_MSG[(int)CommonConst.CAUTION_MSG_TYPE.STAMINA_MSG] + "30", Game.Texts());
 			Ok();
 			Assert.True(Game.Until(() => Game.Texts().Contains("20 / 20")));
 			Assert.Equal("300", Game.Sent("shop_buydata")[0]["shop_id"]);
@@ -140,7 +140,7 @@ namespace Tests
 			FromHome("WorldMap", s => s.State["new_user"]["user_data"]["now_stamina"] = 2);
 			Assert.True(Game.Until(() => Game.Texts().Contains("駅前探索")));
 			Game.Run("tap " + node);
-			Assert.Contains(MsgConst.CAUTION_MSG[11] + "30", Game.Texts());
+			Assert.Contains(MsgConst.CAUTION_MSG[(int)CommonConst.CAUTION_MSG_TYPE.STAMINA_MSG] + "30", Game.Texts());
 			Ok();
 			Assert.True(Game.Until(() => Game.Texts().Contains("20 / 20")));
 			Game.Run("tap " + node);
