@@ -219,9 +219,9 @@ public class PresentBoxManager : MonoBehaviour
 				!Common.CommonUtil.IsEmpty(PresentDictionary, KEY_ITEM_ID	))
 			{
 				//プレゼントのカテゴリーが、MASTER定数よりCategory数字を取得しそれを比較する
-				int					category		= (int)System.Convert.ToInt32(PresentDictionary[KEY_CATEGORY]);
+				int					category		= System.Convert.ToInt32(PresentDictionary[KEY_CATEGORY]);
 				//アイテムのマスターデータを取得
-				IDictionary			masterData		= GetMasterData(category, (int)System.Convert.ToInt32(PresentDictionary[KEY_ITEM_ID]));
+				IDictionary			masterData		= GetMasterData(category, System.Convert.ToInt32(PresentDictionary[KEY_ITEM_ID]));
 
 				//Dictionary runtime検査
 				if(!tmpDictionary.ContainsKey(category.ToString()))
@@ -310,7 +310,7 @@ public class PresentBoxManager : MonoBehaviour
 	/// </summary>
 	public IEnumerator CallBackAllReceiveAPI(IDictionary receiveData)
 	{
-		int receiveCount = (!Common.CommonUtil.IsEmpty(receiveData, "get")) ? (int)System.Convert.ToInt32(receiveData["get"]) : 0;
+		int receiveCount = (!Common.CommonUtil.IsEmpty(receiveData, "get")) ? System.Convert.ToInt32(receiveData["get"]) : 0;
 
 		///データ全飛ばし
 		userPresentList = null;
@@ -571,10 +571,10 @@ public class PresentBoxManager : MonoBehaviour
 
 			RecievePresentData recievePresentData;
 			recievePresentData = new RecievePresentData();
-			recievePresentData.id			= (int)System.Convert.ToInt32(tmpData[KEY_ID]);
-			recievePresentData.category		= (int)System.Convert.ToInt32(tmpData[KEY_CATEGORY]);
-			recievePresentData.item_id		= (int)System.Convert.ToInt32(tmpData[KEY_ITEM_ID]);
-			recievePresentData.num			= (int)System.Convert.ToInt32(tmpData[KEY_NUM]);
+			recievePresentData.id			= System.Convert.ToInt32(tmpData[KEY_ID]);
+			recievePresentData.category		= System.Convert.ToInt32(tmpData[KEY_CATEGORY]);
+			recievePresentData.item_id		= System.Convert.ToInt32(tmpData[KEY_ITEM_ID]);
+			recievePresentData.num			= System.Convert.ToInt32(tmpData[KEY_NUM]);
 			recievePresentData.text			= tmpData[KEY_TEXT].ToString();
 			recievePresentData.code			= tmpData[KEY_CODE];
 
@@ -615,8 +615,8 @@ public class PresentBoxManager : MonoBehaviour
 			if (!Common.CommonUtil.IsEmpty(tmpData, KEY_CATEGORY) && !Common.CommonUtil.IsEmpty(tmpData, KEY_ITEM_ID))
 			{
 				// カテゴリによってアイコンの大きさを取る
-				tmpCategory			= (int)System.Convert.ToInt32(tmpData[KEY_CATEGORY]);
-				masterData			= this.GetMasterData(tmpCategory, (int)System.Convert.ToInt32(tmpData[KEY_ITEM_ID]));
+				tmpCategory			= System.Convert.ToInt32(tmpData[KEY_CATEGORY]);
+				masterData			= this.GetMasterData(tmpCategory, System.Convert.ToInt32(tmpData[KEY_ITEM_ID]));
 				tmpData[KEY_MASTER]	= masterData;
 				
 				itemName = System.Convert.ToString(masterData[KEY_NAME]);
