@@ -361,6 +361,11 @@ namespace Tests
 			Assert.True(Game.Until(() => Names().Length == 2 && Text(Box + "/PageCount") == "1/1"));
 			Assert.Equal(2000, (int)u["user_data"]["money"]);
 
+			// A message past the first page is shown on its own page, not pulled onto the first.
+			Start("PresentBox", v => v["presents"] = Json("[" + string.Concat(Enumerable.Range(3, 10).Select(i => "{'id':" + i + ",'category':0,'item_id':0,'num':100,'text':'','code':''},")) + Presents("").Substring(1)));
+			Assert.True(Game.Until(() => Text(Box + "/PageCount") == "1/2" && Names().Length == 10));
+			Assert.Equal(Enumerable.Repeat("ゴールド ×100", 10), Names());
+
 			Start("PresentBox", v => v["presents"] = Json(Presents("")));
 			Assert.True(Game.Until(() => Names().Length == 1));
 			Assert.False(Find<Button>(Box + "/AllReceiveButton").interactable);
