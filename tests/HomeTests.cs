@@ -59,6 +59,8 @@ namespace Tests
 			Assert.StartsWith("oyaji_0_", Find<Image>(M + "/1/OyajiSpawnPoint/0").sprite.name);
 			Assert.StartsWith("oyaji_1_", Find<Image>(M + "/2/OyajiSpawnPoint/1").sprite.name);
 			Assert.Null(GameObject.Find("Fade/AnimationObj"));
+			Start("Home", u => { u["user_data"]["rank"] = 10; u["user_data"]["total_exp"] = 3700; });   // the top rank: nothing to the next
+			Assert.True(Game.Until(() => Text(H + "/Header/Exp") == "500 / 0"));
 			Assert.Empty(Host.Exceptions);
 		}
 
