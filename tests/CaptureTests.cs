@@ -312,9 +312,12 @@ namespace Tests
 			Assert.True(Game.Until(() => Spawned<MobController>().Any(m => Mathf.Abs(m.GetComponent<Rigidbody2D>().velocity.x) == 6.5f), 10f));
 			Assert.True(Game.Until(() => Btn(slow).interactable, 11f));
 			Assert.True(Active(slow + "/SkillActivate"));
-			Game.Run("tap " + slow);   // again within its 20 s: the timer runs on, the stage is not slowed twice
-			Assert.True(Game.Until(() => !Active(slow + "/SkillActivate"), 35f));
+			Assert.True(Game.Until(() => !Active(slow + "/SkillActivate"), 12f));
 			Assert.True(Game.Until(() => Spawned<MobController>().All(m => Mathf.Abs(m.GetComponent<Rigidbody2D>().velocity.x) != 6.5f), 10f));
+			Game.Run("tap " + slow);
+			Assert.True(Game.Until(() => Btn(slow).interactable, 11f));
+			Game.Run("tap " + slow);   // again within its 20 s: the timer runs on, the stage is not slowed twice
+			Assert.True(Game.Until(() => !Active(slow + "/SkillActivate"), 32f));
 			Assert.True(Game.Until(() => Spawned<MobController>().Any(m => Mathf.Abs(m.GetComponent<Rigidbody2D>().velocity.x) == 13f), 10f));   // back to a mob's own speed
 			var cursor = (RectTransform)GameObject.Find("scrMapBG/Map/Corsor").transform;
 			Game.Run("tap " + wide);
