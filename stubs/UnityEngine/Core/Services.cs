@@ -271,7 +271,8 @@ namespace UnityEngine
 		static readonly Dictionary<KeyCode, int> downFrame = new Dictionary<KeyCode, int>();
 		/// <summary>True only in the frame the key went down.</summary>
 		public static bool GetKeyDown(KeyCode key) { int frame; return downFrame.TryGetValue(key, out frame) && frame == Time.frameCount; }
-		public static void SetKey(KeyCode key, bool down) { if (!down) downFrame.Remove(key); else if (!downFrame.ContainsKey(key)) downFrame[key] = Time.frameCount; }
+		/// <summary>Host side, between frames: a key pressed now is down in the next frame.</summary>
+		public static void SetKey(KeyCode key, bool down) { if (!down) downFrame.Remove(key); else if (!downFrame.ContainsKey(key)) downFrame[key] = Time.frameCount + 1; }
 		internal static void Reset() { downFrame.Clear(); }
 	}
 }
