@@ -176,16 +176,7 @@ public class SortController : MonoBehaviour
             && null != allButton.button)
         {
             allButton.button.Set(this.gameObject, "OnAllTypeButton", new Dictionary<string, object> { { KEY_FLAG_NUMBER, 0 } });
-            if (0 == flagSelect)
-            {
-                allButton.button.GetComponent<Image>().color = onColor;
-                allButton.button.GetComponent<Button>().enabled = false;
-            }
-            else
-            {
-                allButton.button.GetComponent<Image>().color = COLOR_DEFAULT;
-                allButton.button.GetComponent<Button>().enabled = true;
-            }
+            ShowAllButton();
         }
     }
 
@@ -248,18 +239,25 @@ public class SortController : MonoBehaviour
             //ALLボタンがonかoffして処理
             if (null != allButton && null != allButton.button)
             {
-                // The All button shows on and cannot be pressed while no filter is selected.
-                if (0 == flagSelect)
-                {
-                    allButton.button.GetComponent<Image>().color = onColor;
-                    allButton.button.GetComponent<Button>().enabled = false;
-                }
-                else
-                {
-                    allButton.button.GetComponent<Image>().color = COLOR_DEFAULT;
-                    allButton.button.GetComponent<Button>().enabled = true;
-                }
+                ShowAllButton();
             }
+        }
+    }
+
+    /// <summary>
+    /// The All button shows on and cannot be pressed while no filter is selected.
+    /// </summary>
+    private void ShowAllButton()
+    {
+        if (0 == flagSelect)
+        {
+            allButton.button.GetComponent<Image>().color = onColor;
+            allButton.button.GetComponent<Button>().enabled = false;
+        }
+        else
+        {
+            allButton.button.GetComponent<Image>().color = COLOR_DEFAULT;
+            allButton.button.GetComponent<Button>().enabled = true;
         }
     }
 
