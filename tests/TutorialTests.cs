@@ -3,6 +3,7 @@ using System;
 using System.Linq;
 using Common;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -150,6 +151,9 @@ namespace Tests
 			Ok();
 			Press(B + "/OyajiDetail/SubmitButton");
 			Press(B + "/OyajiDetail/CloseButton");
+			// Another oyaji's page opened and closed before going home: chapter 12 does not run again.
+			ExecuteEvents.Execute(GameObject.Find(B + "/OyajiList/Content").transform.GetChild(1).gameObject, new PointerEventData(), ExecuteEvents.pointerClickHandler);
+			Press(B + "/OyajiDetail/CloseButton");
 			Press(B + "/HomeButton");
 			Reached("Home");
 			Ok();
@@ -171,7 +175,7 @@ namespace Tests
 		}
 
 		/// <summary>A player at `tutorial` who owns oyaji 0 (on no floor) goes from Home to the picture book and waits for its list.</summary>
-		static void ToPictureBook(int tutorial)
+		static void ToPictureBook(int tutorial, int step = 0)
 		{
 			Game.StartAt("Home", s =>
 			{
@@ -181,6 +185,7 @@ namespace Tests
 				u["oyaji_list_data"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"oyaji_id\":0,\"hierarchy\":-1}]");
 			});
 			PlayerPrefs.DeleteKey("login_count"); // left on the device by the login that downloaded the data: no bonus today
+			PlayerPrefs.SetInt("user_tutorial_check", step);   // the chapter's step saved on the device
 			Assert.True(Game.Until(() => !Shown("Fade/Panel") && Game.Sent("userdata_tutorial").Length > 0));
 			Press(H + "/PictureBookBtn");
 			Reached("PictureBook");
@@ -232,6 +237,14 @@ namespace Tests
 			Assert.True(Game.Until(() => !Shown(B + "/OyajiDetail")));
 			EveryControlWorks();
 			Assert.Single(Game.Sent("userdata_tutorialflag"));
+			Assert.Empty(Host.Exceptions);
+			// The game restarted at the floor's pop-up: its skip frees the controls just the same.
+			ToPictureBook(11, 3);
+			Assert.True(Game.Until(() => Shown("UI/SkipBtn")));
+			Tap("UI/SkipBtn");
+			Assert.True(Game.Until(() => Game.Sent("userdata_tutorialflag").Length == 1));
+			Assert.False(Shown("MsgPopUp/PopUp") || Shown(B + "/Mask"));
+			EveryControlWorks();
 			Assert.Empty(Host.Exceptions);
 		}
 	}

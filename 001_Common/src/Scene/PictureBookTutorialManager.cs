@@ -322,7 +322,9 @@ namespace Scene
                             // Skipping from this step must also undo cases 1 and 2: scroll view,
                             // first icon, mask and drag ban.
                             _samneScrollView.enabled = true;
-                            _firstNode.interactable = true;
+                            // Unset when the game restarted at this step, as case 1 did not run.
+                            if (_firstNode != null)
+                                _firstNode.interactable = true;
                             // 背景操作無効を解除
                             _mask.SetActive(false);
                             PictureBookManager._dragBan = false;
@@ -412,6 +414,7 @@ namespace Scene
 
                     _callback = () =>
                     {
+                        _closeBtn.onClick.RemoveListener(_callback);
                         PictureBookManager._dragBan = false;
                         // --- user_tutorial_check --- //
                         PlayerPrefs.SetInt("user_tutorial_check", 6);
@@ -420,8 +423,8 @@ namespace Scene
                         Instance.Tutorial_12();
                     };
 
-                    // This listener is never removed, so each later tap of the close button runs
-                    // case 6 again, which repeats the save and server report.
+                    // The listener removes itself, so a later tap of the close button does not run
+                    // case 6 again.
                     _closeBtn.onClick.AddListener(_callback);
 
                     // --- 全ボタン無効 --- //
