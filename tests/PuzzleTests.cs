@@ -128,6 +128,9 @@ namespace Tests
 			const string r = "UI/Parents/PuzzleResult";
 			Game.StartAt("PuzzleResult", s => { PuzzleResultManager._score = 25000; PuzzleResultManager._combo = 12; });
 			Func<string[]> shown = () => new[] { "_scoreTxt", "_maxCombo", "_eventPoint", "_monthHighScore", "_soFarHighScore" }.Select(f => GameObject.Find(r + "/" + f)?.GetComponent<Text>().text).ToArray();
+			Assert.Equal(new[] { "", "", "", "", "" }, shown());   // the results have not come back yet: Skip waits for them
+			Game.Run($"tap {r}/SkipButton");
+			Assert.Empty(Host.Exceptions);
 			Assert.True(Game.Until(() => shown()[0] == "0"));   // the count-up has begun
 			Game.Run($"tap {r}/SkipButton");
 			var final = new[] { "25,000", "12", "250pt", "25,000", "25,000" };

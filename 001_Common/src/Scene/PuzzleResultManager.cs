@@ -514,7 +514,8 @@ namespace Scene
         //途中スキップ処理
         public void SkipButton()
         {
-            if(_endFlg)
+            // Before the results arrive there is nothing to show yet, so the button stays.
+            if(_endFlg || _userData == null)
             {
                 return;
             }
