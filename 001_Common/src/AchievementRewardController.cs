@@ -568,12 +568,10 @@ public class AchievementRewardController : MonoBehaviour
                 }
             }
 
-            // Inside the outer loop, so when rewards were earned the notice can be shown once
-            // after the special list and again after the normal list.
-            if (false != isGetReward)
+            // Inside the outer loop but only for the normal list, so when rewards were earned the
+            // notice is shown once, with lastGetRewardPoint from both lists.
+            if ((false != isGetReward) && (rewardList == achievementRewardList))
             {   // 報酬ポップアップ作成
-                // The first notice uses lastGetRewardPoint from the special list only; the second
-                // uses the value after the normal list.
                 CommonUtil.Instance.ShowMsgPop(
                     string.Format("{0:#,0}", lastGetRewardPoint) + "pt取得達成！\n報酬はプレゼントボックスに\n送られています。",
                     35, false,
