@@ -99,9 +99,6 @@ namespace Common
         /// <summary>初期化</summary>
         protected virtual void Awake()
         {
-            // 速度パーセントを0にする
-            speedPercent = 0.0f;
-
             // RigidBodyコンポーネントを取得する
             _rigidBody2d = GetComponent<Rigidbody2D>();
 
@@ -292,6 +289,8 @@ namespace Common
         public static void Reset()
         {
             _isAllStop = false;
+            // 速度パーセントを0にする
+            speedPercent = 0.0f;
             _spritesArry.Clear();
         }
         #endregion
