@@ -143,9 +143,9 @@ public class CoverFlow : UIBehaviour,  IDragHandler, IBeginDragHandler, IEndDrag
 		for (int i = 0; i < cnt; i++) {
 			float calcPosition = i * _offset - movedPosision;
 			// The scale falls by _offsetScale for each step from the centre: with 0.3, the
-			// neighbours get 0.7 and two steps away 0.4. It is clamped to -1..1 and the sign is
-			// dropped when applied.
-			float calcScale = Mathf.Clamp(1 - Mathf.Abs((i * _offsetScale) - movedScale),-1,1);
+			// neighbours get 0.7 and two steps away 0.4. It is clamped to 0..1, so panels further
+			// out stay at 0.
+			float calcScale = Mathf.Clamp(1 - Mathf.Abs((i * _offsetScale) - movedScale),0,1);
 
 			// Depth and scale are alternatives: with _useZPosition only z shows distance and scale
 			// is left as it is; otherwise z is 0 and only scale shows distance.
