@@ -534,8 +534,8 @@ public class SimpleAnimation : MonoBehaviour
                         {
                             if (addScale <= _maxValue)
                             {
-                                // The axis that is not animated is set to 0.
-                                objects[i].GetComponent<Transform>().localScale = new Vector2(addScale, 0);
+                                // The axis that is not animated keeps its scale.
+                                objects[i].GetComponent<Transform>().localScale = new Vector2(addScale, objects[i].GetComponent<Transform>().localScale.y);
                             }
                             else
                             {
@@ -561,7 +561,7 @@ public class SimpleAnimation : MonoBehaviour
                         {
                             if (addScale <= _maxValue)
                             {
-                                objects[i].GetComponent<Transform>().localScale = new Vector2(0, addScale);
+                                objects[i].GetComponent<Transform>().localScale = new Vector2(objects[i].GetComponent<Transform>().localScale.x, addScale);
                             }
                             else
                             {
