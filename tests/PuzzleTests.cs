@@ -116,6 +116,11 @@ namespace Tests
 					UnityEngine.SceneManagement.SceneManager.LoadScene("PuzzleResult");
 					Assert.True(Game.Until(() => Game.Sent("puzzle_results").Length == visit));
 				}
+				if (visit == 2)
+				{   // the red orb passes 600, its top level's start: MAX, and the count-up ends
+					Assert.True(Game.Until(() => GameObject.Find(r + "/SkipButton") == null, 30));
+					Assert.NotNull(GameObject.Find(r + "/Orbs/Orb0/levelMax"));
+				}
 				Game.Run($"tap {r}/ReturnButton");
 				Assert.True(Game.Until(() => Host.ActiveScene == "PuzzleGameStart", 10));
 				Assert.Equal(visit == 3, Host.Logs.Contains("広告の表示に成功しました"));

@@ -330,7 +330,8 @@ namespace Scene
 
                     fillNum = 0;
 
-                    if (_orbItem[cnt].newExp > _orbItem[cnt].oldExp)
+                    // An orb at the top level (a level equal to the row count) counts up no more.
+                    if (_orbItem[cnt].newExp > _orbItem[cnt].oldExp && _orbItem[cnt].orbLevel < _puzzleOrbGrowthMastLst.Count)
                     {
                         exitFlg = true;
 
