@@ -195,6 +195,11 @@ namespace Tests
 			Assert.Equal(new[] { "ガーリー × 10", "ゴールド × 500", "ビール × 2" }, GameObject.Find(list).transform.Cast<Transform>().Select(t => t.Find("Content/RewardContainer/TextRewardName").GetComponent<Text>().text));
 			Assert.Equal(new[] { 1, 2 }, Game.Server.State["users"]["1"]["border_rewards"].AsArray().Select(x => (int)x));
 			Assert.Empty(Host.Exceptions);
+			// 600 pt reach the 500 pt special border as well: the notice names the highest border.
+			Game.StartAt("MiniGameSelect", s => s.State["new_user"]["e_point"] = 600);
+			Assert.True(Game.Until(() => Game.Texts().Contains("イベントPT：600pt")));
+			Game.Run($"tap {m}/RewardButton");
+			Assert.True(Game.Until(() => Game.Texts().Contains("500pt取得達成！\n報酬はプレゼントボックスに\n送られています。")));
 		}
 
 		[Fact]

@@ -426,8 +426,7 @@ public class AchievementRewardController : MonoBehaviour
         string assetBundleName = null;
         string spriteName = null;
 
-        // Keeps the pt of the last reached entry in list order, not the highest one; the notice
-        // relies on the data being sorted by ascending pt.
+        // Keeps the highest pt reached over both lists, for the notice.
         int lastGetRewardPoint = 0;
 
         foreach (List<AchievementReward> achievementRewardList in separationRewardList)
@@ -512,7 +511,7 @@ public class AchievementRewardController : MonoBehaviour
                     // Reached when the player's points equal or exceed the border, e.g. pt 1000 is
                     // marked at point 1000.
                     clearIcon.gameObject.SetActive(true);
-                    lastGetRewardPoint = achievementRewardRow.pt;
+                    lastGetRewardPoint = Math.Max(lastGetRewardPoint, achievementRewardRow.pt);
                 }
                 else
                 {
