@@ -175,8 +175,8 @@ public class SimpleAnimation : MonoBehaviour
                 {
                     if (isAll)
                     {
-                        // In isAll mode every object shares one alpha and the effect completes as
-                        // soon as that alpha reaches _maxValue.
+                        // In isAll mode every object shares one alpha and the effect completes once
+                        // the last object shows that alpha at _maxValue.
                         alpha += _value;
                         for (int i = 0; i < objects.Count; i++)
                         {
@@ -190,7 +190,7 @@ public class SimpleAnimation : MonoBehaviour
                                 objects[i].GetComponent<Transform>().localPosition = new Vector2(objects[i].GetComponent<Transform>().localPosition.x, Mathf.Lerp(_value_2 - 60, _value_2, img.color.a));
                             }
                             /** Alpha最大値に達した場合次のアニメーション **/
-                            if (alpha >= _maxValue)
+                            if (alpha >= _maxValue && i == objects.Count - 1)
                             {
                                 ExeNextAnimation();
                                 if (loop)
@@ -267,7 +267,7 @@ public class SimpleAnimation : MonoBehaviour
                         {
                             Image img = objects[i].GetComponent<Image>();
                             // When fading down, each later object stays 0.6 more opaque, so the
-                            // first object vanishes first.
+                            // first object vanishes first and the last one ends the fade.
                             img.color = new Color(img.color.r, img.color.g, img.color.b, Mathf.Clamp(alpha + (i * 0.6f), _minValue, _maxValue));
                             if (isMove)
                             {
@@ -276,7 +276,7 @@ public class SimpleAnimation : MonoBehaviour
                                 objects[i].GetComponent<Transform>().localPosition = new Vector2(objects[i].GetComponent<Transform>().localPosition.x, Mathf.Lerp(60, 120, 1 - img.color.a));
                             }
                             /** Alpha最小値に達した場合次のアニメーション **/
-                            if (alpha <= _minValue && i == objects.Count - 1)
+                            if (alpha + i * 0.6f <= _minValue && i == objects.Count - 1)
                             {
                                 ExeNextAnimation();
 
