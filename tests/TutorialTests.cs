@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using Common;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -152,7 +151,7 @@ namespace Tests
 			Press(B + "/OyajiDetail/SubmitButton");
 			Press(B + "/OyajiDetail/CloseButton");
 			// Another oyaji's page opened and closed before going home: chapter 12 does not run again.
-			ExecuteEvents.Execute(GameObject.Find(B + "/OyajiList/Content").transform.GetChild(1).gameObject, new PointerEventData(), ExecuteEvents.pointerClickHandler);
+			Tap(B + "/OyajiList/Content/_oyajiListNode(Clone)[1]");
 			Press(B + "/OyajiDetail/CloseButton");
 			Press(B + "/HomeButton");
 			Reached("Home");
